@@ -1,0 +1,201 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace L8Max
+{
+    public partial class PageButton : Page
+    {
+        private void Button_Click(object sender, RoutedEventArgs e)
+        {
+            // The previous selection is kept before button_select is overwritten, so its hover
+            // state can be reset once the new button is recorded.
+            Button button = null;
+            if (button_select != null)
+            {
+                button = this.button_select;
+            }
+            button_select = (Button)sender;
+            this.curMacroTitle = null;
+            if (button != null)
+            {
+                Button_MouseLeave(button, null);
+            }
+            // Tag must hold an integer string, or int.Parse throws.
+            this.curSelectKeyTag = int.Parse(this.button_select.Tag.ToString());
+            this.tabview.Visibility = Visibility.Visible;
+            TextBlock textBlock = (TextBlock)this.button_select.Content;
+            this.LoadMacroComboBox();
+            this.LoadPresetComboBox();
+            this.listPredefine = new List<string>();
+            foreach (L8Driver.PredefinedKey predefinedKey in L8Max.Common.JsonData.predefinedKeys)
+            {
+                // Left and Right are left out of this list, and DPI is appended after the loop.
+                if (!(predefinedKey.name == "Left") && !(predefinedKey.name == "Right"))
+                {
+                    this.listPredefine.Add(L8Driver.Utility.LanguageString(predefinedKey.name));
+                }
+            }
+            this.listPredefine.Add("DPI");
+            // The DPI button's label is looked up under the default entry's name. Every other
+            // button is matched by its visible label text.
+            L8Driver.PredefinedKey predefinedKey2 = L8Max.Common.JsonData.predefinedKeys.FirstOrDefault((L8Driver.PredefinedKey p) => p.name == ((textBlock.Text == L8Driver.Utility.LanguageString("button_dpi")) ? L8Driver.Utility.LanguageString("button_default") : textBlock.Text));
+            if (predefinedKey2 == null)
+            {
+                // If no name matches, the last predefined entry is selected instead. That entry is
+                // what the button_custom comparison below then sees.
+                predefinedKey2 = L8Max.Common.JsonData.predefinedKeys[L8Max.Common.JsonData.predefinedKeys.Count - 1];
+            }
+            this.list_box.SelectedItem = predefinedKey2;
+            this.list_box.ScrollIntoView(predefinedKey2);
+
+            // These are reset so values from the previously selected button don't carry over.
+            this.curMacroCode = "";
+            string text = "";
+            string text2 = "";
+            string obj = "";
+            string text3 = "";
+            if (predefinedKey2.name == L8Driver.Utility.LanguageString("button_custom"))
+            {
+                // Tag is read with "as string", so a non-string Tag leaves all four fields empty
+                // and the code falls through to the final else branch. Tags other than 1, 2, 3, 6,
+                // 7 and 8 do the same.
+                string a = this.button_select.Tag as string;
+                if (a != null)
+                {
+                    if (a == "1")
+                    {
+                        obj = (string)L8Max.Common.Config.Configs.Param.left.title;
+                        text = (string)L8Max.Common.Config.Configs.Param.left.code;
+                        text2 = (string)L8Max.Common.Config.Configs.Param.left.message;
+                        text3 = (string)L8Max.Common.Config.Configs.Param.left.macro_loop_count;
+                    }
+                    else if (a == "2")
+                    {
+                        obj = (string)L8Max.Common.Config.Configs.Param.right.title;
+                        text = (string)L8Max.Common.Config.Configs.Param.right.code;
+                        text2 = (string)L8Max.Common.Config.Configs.Param.right.message;
+                        text3 = (string)L8Max.Common.Config.Configs.Param.right.macro_loop_count;
+                    }
+                    else if (a == "3")
+                    {
+                        obj = (string)L8Max.Common.Config.Configs.Param.wheel_click.title;
+                        text = (string)L8Max.Common.Config.Configs.Param.wheel_click.code;
+                        text2 = (string)L8Max.Common.Config.Configs.Param.wheel_click.message;
+                        text3 = (string)L8Max.Common.Config.Configs.Param.wheel_click.macro_loop_count;
+                    }
+                    else if (a == "6")
+                    {
+                        obj = (string)L8Max.Common.Config.Configs.Param.key_5.title;
+                        text = (string)L8Max.Common.Config.Configs.Param.key_5.code;
+                        text2 = (string)L8Max.Common.Config.Configs.Param.key_5.message;
+                        text3 = (string)L8Max.Common.Config.Configs.Param.key_5.macro_loop_count;
+                    }
+                    else if (a == "7")
+                    {
+                        obj = (string)L8Max.Common.Config.Configs.Param.key_4.title;
+                        text = (string)L8Max.Common.Config.Configs.Param.key_4.code;
+                        text2 = (string)L8Max.Common.Config.Configs.Param.key_4.message;
+                        text3 = (string)L8Max.Common.Config.Configs.Param.key_4.macro_loop_count;
+                    }
+                    else if (a == "8")
+                    {
+                        obj = (string)L8Max.Common.Config.Configs.Param.dpi_key.title;
+                        text = (string)L8Max.Common.Config.Configs.Param.dpi_key.code;
+                        text2 = (string)L8Max.Common.Config.Configs.Param.dpi_key.message;
+                        text3 = (string)L8Max.Common.Config.Configs.Param.dpi_key.macro_loop_count;
+                    }
+                }
+                if (text.StartsWith("10"))
+                {
+                    this.curMacroCode = text;
+                    this.InitTabStartup();
+                    this.text_custom.Text = "";
+                    this.Tab_Default.SelectedIndex = 1;
+                    this.combo_Macros.SelectedItem = obj;
+                    // All four mode radios are cleared before exactly one is checked. The count
+                    // box falls back to 3 when count mode isn't the one in use.
+                    this.radio_default.IsChecked = new bool?(false);
+                    this.radio_release.IsChecked = new bool?(false);
+                    this.radio_press.IsChecked = new bool?(false);
+                    this.radio_count.IsChecked = new bool?(false);
+                    this.text_count.Text = "3";
+                    // An empty loop count is treated as 0, the default mode. Other non-numeric
+                    // text makes int.Parse throw.
+                    if (text3 == "")
+                    {
+                        text3 = "0";
+                    }
+                    int num = int.Parse(text3);
+                    // The loop count does two jobs. 0 is the default mode, 10001 is press mode,
+                    // 10002 is release mode, and any other value is a repeat count. For example,
+                    // "5" checks the count radio and shows 5.
+                    switch (num)
+                    {
+                        case 0:
+                            this.radio_default.IsChecked = new bool?(true);
+                            break;
+                        case 10001:
+                            this.radio_press.IsChecked = new bool?(true);
+                            break;
+                        case 10002:
+                            this.radio_release.IsChecked = new bool?(true);
+                            break;
+                        default:
+                            this.radio_count.IsChecked = new bool?(true);
+                            this.text_count.Text = text3.ToString();
+                            break;
+                    }
+                }
+                else if (text.StartsWith("062"))
+                {
+                    this.InitTabStartup();
+                    this.Tab_Default.SelectedIndex = 3;
+                    this.combo_Preset.SelectedItem = obj;
+                }
+                else if (text.StartsWith("06"))
+                {
+                    this.Tab_Default.SelectedIndex = 2;
+                    // Only a title equal to the localized run-program label selects the program
+                    // option. Any other title is shown as a web address.
+                    if (obj == L8Driver.Utility.LanguageString("button_run_program"))
+                    {
+                        this.radio_cmd.IsChecked = new bool?(true);
+                        this.text_exe.IsEnabled = true;
+                        this.button_exe.IsEnabled = true;
+                        this.text_exe.Text = text2;
+                        this.radio_url.IsChecked = new bool?(false);
+                        this.text_url.IsEnabled = false;
+                        this.txtInit = true;
+                        this.text_url.Text = "";
+                    }
+                    else
+                    {
+                        this.radio_cmd.IsChecked = new bool?(false);
+                        this.text_exe.IsEnabled = false;
+                        this.button_exe.IsEnabled = false;
+                        this.text_exe.Text = "";
+                        this.radio_url.IsChecked = new bool?(true);
+                        this.text_url.IsEnabled = true;
+                        this.txtInit = false;
+                        this.text_url.Text = text2;
+                    }
+                }
+                else
+                {
+                    this.Tab_Default.SelectedIndex = 0;
+                    this.InitTabStartup();
+                    this.MatchCustomKey();
+                }
+            }
+            else
+            {
+                this.Tab_Default.SelectedIndex = 0;
+                this.custom.Visibility = Visibility.Collapsed;
+                this.InitTabStartup();
+            }
+        }
+    }
+}
