@@ -1,7 +1,6 @@
 using HandyControl.Tools.Extension;
 using L8Driver;
 using DrateMex.Common;
-using DrateMex.Control;
 using MessageBoxDemo.Components;
 using Prism.Mvvm;
 using System;

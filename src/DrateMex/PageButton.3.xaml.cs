@@ -1,8 +1,6 @@
-using HandyControl.Data;
 using HandyControl.Tools.Extension;
 using L8Driver;
 using DrateMex.Common;
-using DrateMex.Model;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

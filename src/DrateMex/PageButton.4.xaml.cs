@@ -1,12 +1,5 @@
 using HandyControl.Controls;
-using HandyControl.Data;
-using L8.Driver;
 using DrateMex.Common;
-using DrateMex.Common.TMCmd;
-using DrateMex.Common.Uitls;
-using DrateMex.Common.Uitls.Communication;
-using DrateMex.Driver.Control.View;
-using DrateMex.Driver.Models;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,9 +1,7 @@
 using HandyControl.Controls;
-using HandyControl.Data;
 using HandyControl.Tools.Extension;
 using L8Driver;
 using DrateMex.Common;
-using DrateMex.PageSetting;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -4,7 +4,6 @@ using L8Driver;
 using DrateMex3950;
 using DrateMex3950.Common;
 using Newtonsoft.Json;
-using Prism.Commands;
 using System;
 using System.Diagnostics;
 using System.Runtime.InteropServices;

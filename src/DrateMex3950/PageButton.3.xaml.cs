@@ -1,6 +1,4 @@
-using HandyControl.Data;
 using DrateMex3950.Common;
-using DrateMex3950.Sample;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using HandyControl.Properties.Langs;
 using L8Driver;
 
 namespace DrateMex3950

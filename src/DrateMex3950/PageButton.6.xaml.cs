@@ -1,15 +1,7 @@
 using DrateMex3950.Common;
-using KeyMouse;
-using DrateMex3950.ThreeCamera;
 using System.Windows;
 using System.Windows.Controls;
-using DrateMex3950.RemoteController;
-using DrateMex3950.Common.Utility;
-using DrateMex3950.ThreeCamera.KeyMouse;
 using HandyControl.Controls;
-using DrateMex3950.ThreeCamera.UserControll;
-using WPFBinding.UserController.ButtonKeyEidt;
-using DrateMex3950.UserController.ButtonKeyEidt;
 
 namespace DrateMex3950
 {

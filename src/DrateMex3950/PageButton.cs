@@ -1,4 +1,3 @@
-using DrateMex3950.Common.enums;
 using System;
 using System.Windows;
 using DrateMex3950.Common;

@@ -1,6 +1,4 @@
 using EvsaTro.Common;
-using EvsaTro.Common.KeyEvent;
-using L8Driver.model;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,5 +1,4 @@
 using HandyControl.Controls;
-using HandyControl.Data;
 using L8Driver;
 using System;
 using System.CodeDom.Compiler;

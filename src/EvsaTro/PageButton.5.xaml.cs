@@ -4,11 +4,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;
 using HandyControl.Controls;
-using HandyControl.Data;
 using EvsaTro.Common;
 using Newtonsoft.Json.Linq;
-using Message = HandyControl.Data.Message;
-using MessageBox = HandyControl.Controls.MessageBox;
 using Path = System.IO.Path;
 
 namespace EvsaTro;

@@ -1,15 +1,11 @@
 using EvsaTro.Common;
 using L8Driver;
-using L8Driver.Cmd;
-using L8Driver.Mick;
 using System;
 using System.Windows;
 using System.Windows.Controls;
 using HandyControl.Controls;
 using MessageBox = System.Windows.MessageBox;
 using UserControl = System.Windows.Controls.UserControl;
-using L8Driver.Upg;
-using EvsaTro.ViewModels;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Microsoft.CSharp.RuntimeBinder;

@@ -2,10 +2,8 @@ using Newtonsoft.Json;
 using System.Windows;
 using System.Windows.Controls;
 using EvsaTro.Common;
-using Prism.Commands;
 using System.Windows.Threading;
 using HandyControl.Controls;
-using HandyControl.Data;
 using WinForms = System.Windows.Forms;
 using MessageBox = System.Windows.MessageBox;
 

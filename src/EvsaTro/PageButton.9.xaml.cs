@@ -1,4 +1,3 @@
-using HandyControl.Data;
 using EvsaTro.Common;
 using L8Driver;
 using System;

@@ -11,9 +11,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Text;
 using System.Reflection;
-using TaskDialogInterop;
 using MessageBoxDemo.Components;
-using L7DorriRix.Child_Window;
 
 namespace L7DorriRix
 {

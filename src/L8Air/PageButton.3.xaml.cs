@@ -1,8 +1,5 @@
-using ColorPickerWPF;
 using L8Air.Common;
 using L8Driver;
-using L8Driver.Model;
-using L8Driver.Properties;
 using Microsoft.SqlServer.Server;
 using Newtonsoft.Json;
 using System;

@@ -1,5 +1,4 @@
 using L8Air.Common;
-using L8Air.Controls.Common;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -2,11 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using HandyControl.Tools.Extension;
-using MouseHook;
 using Newtonsoft.Json;
-using WindowsInput;
-using WindowsInput.Native;
-using MouthCommon;
 using L8Air.Common;
 
 namespace L8Air

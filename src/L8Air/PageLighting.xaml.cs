@@ -1,5 +1,4 @@
 using HandyControl.Controls;
-using HandyControl.Data;
 using L8Air;
 using Microsoft.CSharp.RuntimeBinder;
 using Newtonsoft.Json;

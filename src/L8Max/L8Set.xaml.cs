@@ -1,11 +1,6 @@
 using HandyControl.Controls;
-using HandyControl.Data;
-using HandyControl.Expression.Media;
 using L8Driver;
-using L8Max.Alert;
 using L8Max.Common;
-using L8Max.Common.Layer;
-using L8Max.Model;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Prism.Mvvm;

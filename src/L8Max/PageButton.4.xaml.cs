@@ -1,10 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
 using L8Max.Common;
-using HandyControl.Data;
 using HandyControl.Tools.Extension;
 using HandyControl.Controls;
-using HandyControl.Interactivity;
 
 
 namespace L8Max

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using HandyControl.Themes;
 
 namespace L8Max {
     /// <summary>

@@ -1,4 +1,3 @@
-using Component.ControlExtension;
 using L8Driver;
 using L8Max.Common;
 using MessageBoxDemo.Components;
@@ -15,7 +14,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
-using UserManage;
 
 namespace L8Max
 {

@@ -1,4 +1,3 @@
-using HandyControl.Data;
 using L8Driver;
 using L8Max.Common;
 using Microsoft.Win32;

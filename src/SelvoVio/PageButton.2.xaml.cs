@@ -7,7 +7,6 @@ namespace SelvoVio
     using System.Windows;
     using System.Windows.Controls;
     using SelvoVio.Common;
-    using Prism.Ioc;
 
     public partial class PageButton : Page
     {

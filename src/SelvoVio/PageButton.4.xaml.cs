@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 using System.Windows.Input;
 using ComboBox = HandyControl.Controls.ComboBox;
-using MessageBox = HandyControl.Controls.MessageBox;
 using Screen = System.Windows.Forms.Screen;
 using TextBox = HandyControl.Controls.TextBox;
 

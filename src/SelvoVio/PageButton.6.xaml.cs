@@ -1,6 +1,5 @@
 using HandyControl.Tools;
 using SelvoVio.Common;
-using SelvoVio.Dialog;
 using L8Driver;
 using Microsoft.Win32;
 using Newtonsoft.Json;

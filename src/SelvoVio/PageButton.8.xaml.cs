@@ -1,6 +1,5 @@
 using HandyControl.Controls;
 using SelvoVio.Common;
-using SelvoVio.Controls;
 using L8Driver;
 using Microsoft.Win32;
 using Newtonsoft.Json;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using HandyControl.Themes;
 
 namespace SelvoVio
 {
@@ -11,7 +10,6 @@ namespace SelvoVio
     using System.Windows.Input;
     using System.Windows.Media;
     using SelvoVio.Common;
-    using HandyControl.Data;
     using System.Runtime.InteropServices;
     using System.Linq;
     using System.Globalization;

@@ -180,9 +180,7 @@ namespace windows_daltazo_cfu
 
             if (result != 0)
             {
-                // infoCallback is invoked without a null check, so it must be set before any
-                // public entry is called.
-                infoCallback(STATE_DONE_F, "zip update error");
+                infoCallback?.Invoke(STATE_DONE_F, "zip update error");
                 return false;
             }
             fieleVer = file762Ver;
@@ -217,7 +215,7 @@ namespace windows_daltazo_cfu
 
             if (result != 0)
             {
-                infoCallback(STATE_DONE_F, "zip update error");
+                infoCallback?.Invoke(STATE_DONE_F, "zip update error");
                 return false;
             }
             fieleVer = file762Ver;
