@@ -105,8 +105,8 @@ namespace L8Driver
                     {
                         CancelEventArgs arg = new CancelEventArgs();
                         Window_Closing(this, arg);
+                        this.WindowState = WindowState.Normal;
                     }));
-                    this.WindowState = WindowState.Normal;
                     App.toTray = false;
                 }
             }));
@@ -189,16 +189,16 @@ namespace L8Driver
             {
                 case "L8 Air 8k Daltazo":
                 case "L8 Max 8k Daltazo":
-                    device.imgPath = Config.GetImageSource(new Uri(Environment.CurrentDirectory + "/Image/mouse_L8Max.png", UriKind.Relative));
+                    device.imgPath = Config.GetImageSource(new Uri(Environment.CurrentDirectory + "/Image/mouse_L8Max.png", UriKind.Absolute));
                     break;
                 case "L8 Air":
                 case "L8 Max":
                 case "L8 Air 4k NearLink":
                 case "L8 Max 4k NearLink":
-                    device.imgPath = Config.GetImageSource(new Uri(Environment.CurrentDirectory + "/Image/mouse_DrateMex.png", UriKind.Relative));
+                    device.imgPath = Config.GetImageSource(new Uri(Environment.CurrentDirectory + "/Image/mouse_DrateMex.png", UriKind.Absolute));
                     break;
                 case "L7 Air NearLink":
-                    device.imgPath = Config.GetImageSource(new Uri(Environment.CurrentDirectory + "/Image/mouse_L7DorriRix.png", UriKind.Relative));
+                    device.imgPath = Config.GetImageSource(new Uri(Environment.CurrentDirectory + "/Image/mouse_L7DorriRix.png", UriKind.Absolute));
                     break;
             }
 
