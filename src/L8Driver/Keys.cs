@@ -8,7 +8,10 @@ namespace L8Driver
     /// </summary>
     public class PredefinedKey
     {
-        public string name { get; set; }
+        public string name
+        {
+            get { return key.LanguageString(); }
+        }
         public string key { get; set; }
         public string code { get; set; }
     }

@@ -265,10 +265,16 @@ namespace L8Driver
     }
 
     /// <summary>
-    /// A stored profile in the profile lists. The last character of title is the profile number.
+    /// A stored profile in the profile lists: title is its name in the current language, ending in its
+    /// number.
     /// </summary>
     public class RecordFiles
     {
-        public string title { get; set; }
+        public int number { get; set; }
+
+        public string title
+        {
+            get { return "set_text_profile".LanguageString() + number; }
+        }
     }
 }

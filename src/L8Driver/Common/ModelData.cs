@@ -30,7 +30,7 @@ namespace L8Driver.Common
         /// <summary>The program's defaults, with this model's polling rates.</summary>
         public static JObject Defaults()
         {
-            JObject json = ModelConfig<T>.GetJson(AppDomain.CurrentDomain.BaseDirectory + "default.json");
+            JObject json = ModelConfig<T>.GetJson(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "default.json"));
             json["Param"]["grades"] = new JArray(ModelConfig<T>.model.grades);
             return json;
         }
@@ -66,14 +66,10 @@ namespace L8Driver.Common
 
             menuInfos = defaults["menu"].ToObject<ObservableCollection<MenuInfo>>();
             predefinedKeys = defaults["predefined"].ToObject<ObservableCollection<PredefinedKey>>();
-            foreach (var predefinedKey in predefinedKeys)
-            {
-                predefinedKey.name = predefinedKey.key.LanguageString();
-            }
             recordFiles = new ObservableCollection<RecordFiles>();
             for (int i = 1; i <= 5; i++)
             {
-                recordFiles.Add(new RecordFiles { title = "set_text_profile".LanguageString() + i });
+                recordFiles.Add(new RecordFiles { number = i });
             }
             mouseSensities = new ObservableCollection<MouseSensity>();
             LoadSensities();
