@@ -17,7 +17,25 @@ namespace L8Driver.Common
         /// <summary>The buttons of Param by their tags: 1 left, 2 right, 3 wheel click, 6 key_5, 7 key_4, 8 dpi key.</summary>
         public static readonly string[,] buttons = { { "1", "left" }, { "2", "right" }, { "3", "wheel_click" }, { "6", "key_5" }, { "7", "key_4" }, { "8", "dpi_key" } };
 
-        public static ObservableCollection<MenuInfo> menuInfos;
+        private static ObservableCollection<MenuInfo> menus;
+        private static string menusLanguage;
+
+        /// <summary>
+        /// The side menu. After a language change it is handed out as a new list of the same items, so that a
+        /// list bound to it again shows the new texts.
+        /// </summary>
+        public static ObservableCollection<MenuInfo> menuInfos
+        {
+            get
+            {
+                if (menusLanguage != Config.language)
+                {
+                    menusLanguage = Config.language;
+                    menus = new ObservableCollection<MenuInfo>(menus);
+                }
+                return menus;
+            }
+        }
         public static ObservableCollection<PredefinedKey> predefinedKeys;
         public static ObservableCollection<RecordFiles> recordFiles;
         public static ObservableCollection<MouseSensity> mouseSensities;
@@ -64,7 +82,7 @@ namespace L8Driver.Common
                 ModelConfig<T>.SaveParam(module["module"].ToString());
             }
 
-            menuInfos = defaults["menu"].ToObject<ObservableCollection<MenuInfo>>();
+            menus = defaults["menu"].ToObject<ObservableCollection<MenuInfo>>();
             predefinedKeys = defaults["predefined"].ToObject<ObservableCollection<PredefinedKey>>();
             recordFiles = new ObservableCollection<RecordFiles>();
             for (int i = 1; i <= 5; i++)
