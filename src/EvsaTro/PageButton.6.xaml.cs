@@ -110,6 +110,7 @@ namespace EvsaTro
                 text_exe.IsEnabled = false;
                 button_exe.IsEnabled = false;
                 text_url.IsEnabled = true;
+                txtInit = false;
                 text_url.Focus();
                 if (text_url.Text.Length > 0)
                 {
@@ -123,7 +124,9 @@ namespace EvsaTro
         /* 独立功能，动作序列与按键码的交互 */
         private void text_url_TextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e)
         {
-            // Saves on every edit, so the stored address follows the box text.
+            // Saves every edit, so the stored address follows the box text; a text set while txtInit
+            // is on (the box being reset for another button) is not saved.
+            if (txtInit) return;
             KeySet(L8Driver.Utility.LanguageString("button_open_url"), "063000", "", text_url.Text, "", "", "");
         }
 

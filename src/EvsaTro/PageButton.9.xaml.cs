@@ -1,5 +1,6 @@
 using EvsaTro.Common;
 using L8Driver;
+using L8Max;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -119,15 +119,15 @@ namespace EvsaTro {
       list_record.DataContext = JsonData.recordFiles;
       // Matches only on the title's last character against the module number, e.g. a title ending
       // in "2" for module 2. A module number of two or more digits never matches.
-      var select = JsonData.recordFiles.FirstOrDefault(r => r.title.Substring(r.title.Length - 1).Equals(Config.Configs.module.Module.ToString()));
+      var select = JsonData.recordFiles.FirstOrDefault(r => r.title.Substring(r.title.Length - 1).Equals(Config.Configs.Module.module.ToString()));
       // Falls back to the first record file when none match, so recordFiles must not be empty.
       select = select == null ? JsonData.recordFiles[0] : select;
       list_record.SelectedItem = select;
       // An empty stored value means unchecked; any other value is read as a bool.
-      if (Config.Configs.interchange.Param.ToString() == "") {
+      if (Config.Configs.Param.interchange.ToString() == "") {
         checkbox.IsChecked = false;
       } else {
-        checkbox.IsChecked = Config.Configs.interchange.Param.ToObject<bool>();
+        checkbox.IsChecked = Config.Configs.Param.interchange.ToObject<bool>();
       }
       list_record.SelectionChanged += list_record_SelectionChanged;
     }

@@ -1,3 +1,4 @@
+using L8Driver;
 using L8Max.Common;
 using Newtonsoft.Json;
 using System.Windows.Controls;

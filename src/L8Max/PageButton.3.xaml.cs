@@ -105,7 +105,9 @@ namespace L8Max
         private void text_url_TextChanged(object sender, TextChangedEventArgs e)
         {
             // This saves on every edit, even when the text becomes empty. The radio handler saves
-            // only non-empty text.
+            // only non-empty text. While the box is disabled the text is being set or cleared by the
+            // code for another option or button, which must not become a URL.
+            if (!text_url.IsEnabled) return;
             KeySet(Utility.LanguageString("button_open_url"), "063000", "", text_url.Text, "", "", "");
         }
 

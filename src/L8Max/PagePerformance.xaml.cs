@@ -266,6 +266,9 @@ namespace L8Max
         private void Txt_TextChanged(object sender, TextChangedEventArgs e)
         {
             TextBox txt = (TextBox)sender;
+            // Only typing goes on to the slider: text set by the binding, as the rows load, would
+            // move the selected level's slider (and value) to another level's value.
+            if (!txt.IsKeyboardFocused) return;
 
             // Assigning Text raises TextChanged again. The second pass finds no spaces, so it
             // stops there. Setting Text also moves the caret, so it is put back at the end.
@@ -277,7 +280,7 @@ namespace L8Max
 
         void SetTextValue(TextBox tb, bool isEnter = false)
         {
-            int value = 50;
+            int value = 100;
 
             if (tb.Text.Length != 0)
             {

@@ -141,7 +141,7 @@ namespace L8Max
                     {
                         Common.Config.ReadConfig(dialog.FileName, cb2.SelectedValue.ToString());
                         // Data is reloaded only when the import went into the active profile.
-                        if (Common.Config.Configs.Module.module == cb2.SelectedValue)
+                        if (cb2.SelectedValue.ToString().EndsWith(Common.Config.Configs.Module.module.ToString()))
                         {
                             Common.JsonData.Init();
                         }

@@ -66,29 +66,33 @@ namespace L8Driver.Common
         }
 
         /// <summary>
-        /// Loads the active profile (made from the defaults when it doesn't exist yet) and the lists the pages show.
+        /// Loads the active profile and the lists the pages show; a profile that doesn't exist yet is made from the defaults.
         /// </summary>
         public static void Init()
         {
             JObject defaults = Defaults();
-            string modulePath = configPath + "module.json";
-            JObject module = File.Exists(modulePath) ? ModelConfig<T>.GetJson(modulePath) : new JObject(new JProperty("module", "1"));
-            string userPath = ModelConfig<T>.UserPath(module["module"].ToString());
-            JObject configs = File.Exists(userPath) ? ModelConfig<T>.GetJson(userPath) : new JObject(new JProperty("Param", defaults["Param"]));
-            configs["Module"] = module;
-            ModelConfig<T>.Configs = configs;
-            if (!File.Exists(userPath))
-            {
-                ModelConfig<T>.SaveParam(module["module"].ToString());
-            }
-
-            menus = defaults["menu"].ToObject<ObservableCollection<MenuInfo>>();
-            predefinedKeys = defaults["predefined"].ToObject<ObservableCollection<PredefinedKey>>();
             recordFiles = new ObservableCollection<RecordFiles>();
             for (int i = 1; i <= 5; i++)
             {
                 recordFiles.Add(new RecordFiles { number = i });
             }
+            string modulePath = configPath + "module.json";
+            JObject module = File.Exists(modulePath) ? ModelConfig<T>.GetJson(modulePath) : new JObject(new JProperty("module", "1"));
+            foreach (var record in recordFiles)
+            {
+                string path = ModelConfig<T>.UserPath(record.number.ToString());
+                if (!File.Exists(path))
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(path));
+                    File.WriteAllText(path, new JObject(new JProperty("Param", defaults["Param"])).ToString());
+                }
+            }
+            JObject configs = ModelConfig<T>.GetJson(ModelConfig<T>.UserPath(module["module"].ToString()));
+            configs["Module"] = module;
+            ModelConfig<T>.Configs = configs;
+
+            menus = defaults["menu"].ToObject<ObservableCollection<MenuInfo>>();
+            predefinedKeys = defaults["predefined"].ToObject<ObservableCollection<PredefinedKey>>();
             mouseSensities = new ObservableCollection<MouseSensity>();
             LoadSensities();
             mouseMacro = Read<Macro>("macro.json");
