@@ -1,5 +1,5 @@
-using L8Driver;
-using L8Max.Common;
+using L8Driver.Common;
+using PresetText = L8Max.PresetText;
 using MessageBoxDemo.Components;
 using Newtonsoft.Json.Linq;
 using System;
@@ -7,29 +7,16 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace L8Max
+namespace L8Driver
 {
     /// <summary>
-    /// PagePresetText.xaml 的交互逻辑: the preset texts (JsonData.mousePresetText) that PageButton offers in
+    /// PresetTextPage.xaml 的交互逻辑: the preset texts (JsonData.mousePresetText) that PageButton offers in
     /// combo_Preset.
     /// </summary>
-    public partial class PagePresetText : Page
+    public partial class PresetTextPage : Page
     {
-        private static PagePresetText _instance;
-
-        public static PagePresetText instance
-        {
-            get
-            {
-                // Created on first access and reused afterwards.
-                if (_instance == null)
-                {
-                    _instance = new PagePresetText();
-                }
-
-                return _instance;
-            }
-        }
+        private readonly Model Config;
+        private readonly Model JsonData;
 
         /// <summary>
         /// Shows MainPage's "saving" tip after a save.
@@ -38,8 +25,9 @@ namespace L8Max
 
         private PresetText selPreset;
 
-        public PagePresetText()
+        public PresetTextPage(Model model)
         {
+            Config = JsonData = model;
             InitializeComponent();
         }
 
@@ -183,6 +171,29 @@ namespace L8Max
             selPreset = (PresetText)list_box.SelectedItem;
             text_content.Text = selPreset == null ? "" : selPreset.content;
             Stack_PresetDetails.IsEnabled = selPreset != null;
+        }
+    }
+
+    /// <summary>
+    /// The preset text page of the model whose Config is T: a model's PagePresetText derives from it.
+    /// </summary>
+    public class PresetTextPage<T> : PresetTextPage
+    {
+        private static PresetTextPage<T> _instance;
+        public static PresetTextPage<T> instance
+        {
+            get
+            {
+                if (_instance == null)
+                {
+                    _instance = new PresetTextPage<T>();
+                }
+                return _instance;
+            }
+        }
+
+        public PresetTextPage() : base(new Model<T>())
+        {
         }
     }
 }

@@ -6,37 +6,26 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 
-using L8Driver;
-using EvsaTro.Common;
+using L8Driver.Common;
 
 using System.Collections.ObjectModel;
 
-namespace EvsaTro
+namespace L8Driver
 {
     /// <summary>
-    /// PagePerformance.xaml 的交互逻辑
+    /// PerformancePage.xaml 的交互逻辑: the performance page of the models without one of their own
+    /// (pattern L8Air/PagePerformance).
     /// </summary>
-    public partial class PagePerformance : Page
+    public partial class PerformancePage : Page
     {
-        #region 单实例
-        private static PagePerformance _instance;
-        public static PagePerformance instance
-        {
-            get
-            {
-                if (_instance == null)
-                {
-                    _instance = new PagePerformance();
-                }
-                return PagePerformance._instance;
-            }
-        }
-        #endregion
+        private readonly Model Config;
+        private readonly Model JsonData;
         private int leave = 0;
         private MouseSensity curSensity;
         private bool isWifiConnect = false;
-        public PagePerformance()
+        public PerformancePage(Model model)
         {
+            Config = JsonData = model;
             InitializeComponent();
         }
 
@@ -428,5 +417,28 @@ namespace EvsaTro
         }
 
         
+    }
+
+    /// <summary>
+    /// The performance page of the model whose Config is T: a model's PagePerformance derives from it.
+    /// </summary>
+    public class PerformancePage<T> : PerformancePage
+    {
+        private static PerformancePage<T> _instance;
+        public static PerformancePage<T> instance
+        {
+            get
+            {
+                if (_instance == null)
+                {
+                    _instance = new PerformancePage<T>();
+                }
+                return _instance;
+            }
+        }
+
+        public PerformancePage() : base(new Model<T>())
+        {
+        }
     }
 }

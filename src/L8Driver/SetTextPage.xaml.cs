@@ -1,35 +1,24 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using L8Driver;
+using L8Driver.Common;
 using System.IO;
 using Microsoft.Win32;
 using MessageBoxDemo.Components;
 
-namespace EvsaTro
+namespace L8Driver
 {
     /// <summary>
-    /// PageSetText.xaml 的交互逻辑
+    /// SetTextPage.xaml 的交互逻辑: profile export and import (pattern L8Max/PageSetText).
     /// </summary>
-    public partial class PageSetText : Page
+    public partial class SetTextPage : Page
     {
-        /// <summary>
-        /// One shared page is created on first access, so its selections survive navigation.
-        /// </summary>
-        public static PageSetText instance
-        {
-            get
-            {
-                if (_instance == null)
-                    _instance = new PageSetText();
-                return PageSetText._instance;
-            }
-        }
+        private readonly Model Config;
+        private readonly Model JsonData;
 
-        private static PageSetText _instance;
-
-        public PageSetText()
+        public SetTextPage(Model model)
         {
+            Config = JsonData = model;
             InitializeComponent();
         }
 
@@ -44,12 +33,12 @@ namespace EvsaTro
             // Cleared first because Loaded runs on every navigation to the shared page; both lists
             // show the same profile titles in the same order.
             cb1.Items.Clear();
-            foreach (RecordFiles t in Common.JsonData.recordFiles)
+            foreach (RecordFiles t in JsonData.recordFiles)
             {
                 cb1.Items.Add(t.title);
             }
             cb2.Items.Clear();
-            foreach (RecordFiles t in Common.JsonData.recordFiles)
+            foreach (RecordFiles t in JsonData.recordFiles)
             {
                 cb2.Items.Add(t.title);
             }
@@ -91,15 +80,15 @@ namespace EvsaTro
                     break;
                 case "3":
                     if (cb1.SelectedValue != null)
-                        Common.Config.SaveParam(cb1.SelectedValue.ToString());
+                        Config.SaveParam(cb1.SelectedValue.ToString());
                     break;
                 case "4":
                     if (cb2.SelectedValue != null)
                     {
                         // Persist the chosen profile as active, then reload the data for it.
-                        Common.Config.Configs.Module.module = cb2.SelectedValue.ToString();
-                        Common.Config.SaveModule();
-                        Common.JsonData.Init();
+                        Config.Configs.Module.module = cb2.SelectedValue.ToString();
+                        Config.SaveModule();
+                        JsonData.Init();
                     }
                     break;
                 default:
@@ -116,13 +105,12 @@ namespace EvsaTro
             if (saveFileDialog.ShowDialog() == true)
             {
                 // The profile folder comes from the title's last character, e.g. a title ending in
-                // 3 gives configs\Profile3 under the app directory.
-                string configPath = string.Format("{0}EvsaTro\\configs\\Profile{1}", AppDomain.CurrentDomain.BaseDirectory, configName[configName.Length - 1]);
-                string userPath = configPath + $@"\user.json";
+                // 3 gives configs\Profile3 in the model's data folder.
+                string userPath = Config.UserPath(configName);
                 // Replaces the in-memory user settings with that profile's file before exporting
                 // them.
-                Common.Config.user = Common.Config.GetJson(userPath);
-                File.WriteAllText(saveFileDialog.FileName, Common.Config.user.ToString());
+                Config.user = Config.GetJson(userPath);
+                File.WriteAllText(saveFileDialog.FileName, Config.user.ToString());
             }
         }
 
@@ -139,16 +127,39 @@ namespace EvsaTro
                 {
                     if (callback == MessageBoxResult.OK)
                     {
-                        Common.Config.ReadConfig(dialog.FileName, cb2.SelectedValue.ToString());
+                        Config.ReadConfig(dialog.FileName, cb2.SelectedValue.ToString());
                         // Data is reloaded only when the import went into the active profile.
-                        if (cb2.SelectedValue.ToString().EndsWith(Common.Config.Configs.Module.module.ToString()))
+                        if (cb2.SelectedValue.ToString().EndsWith(Config.Configs.Module.module.ToString()))
                         {
-                            Common.JsonData.Init();
+                            JsonData.Init();
                         }
                     }
                 },
                 MessageBoxWindow.ButtonType.OKCancel);
             }
+        }
+    }
+
+    /// <summary>
+    /// The profile page of the model whose Config is T: a model's PageSetText derives from it.
+    /// </summary>
+    public class SetTextPage<T> : SetTextPage
+    {
+        private static SetTextPage<T> _instance;
+        public static SetTextPage<T> instance
+        {
+            get
+            {
+                if (_instance == null)
+                {
+                    _instance = new SetTextPage<T>();
+                }
+                return _instance;
+            }
+        }
+
+        public SetTextPage() : base(new Model<T>())
+        {
         }
     }
 }

@@ -1,0 +1,6 @@
+using L8Driver;
+
+namespace L8Max
+{
+    public class PagePresetText : PresetTextPage<Common.Config> { }
+}
