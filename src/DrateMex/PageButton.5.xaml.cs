@@ -115,7 +115,9 @@ namespace DrateMex
 
         private void text_url_TextChanged(object sender, TextChangedEventArgs e)
         {
-            // Rebinds on every edit, including when the text is cleared.
+            // Rebinds on every edit, including when the text is cleared. While the box is disabled
+            // the code is clearing it for another button or option, which must not become a URL.
+            if (!text_url.IsEnabled) return;
             KeySet(Utility.LanguageString("button_open_url"), "063000", "", text_url.Text, "", "", "");
         }
 

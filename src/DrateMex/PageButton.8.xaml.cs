@@ -1,4 +1,5 @@
 using L8Driver;
+using L8Max;
 using DrateMex.Common;
 using System;
 using System.Collections.Generic;

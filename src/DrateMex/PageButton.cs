@@ -1,4 +1,6 @@
 using HandyControl.Controls;
+using L8Driver;
+using L8Max;
 using Microsoft.Win32;
 using System.Runtime;
 using System.Security.Cryptography;

@@ -178,6 +178,8 @@ namespace DrateMex
                 case "1":
                     
                     // 开始录制
+                    // Recording needs a selected macro to take the steps; stopping always works.
+                    if (macroInfos == null && record_mode != 1) break;
                     record_mode = record_mode == 1 ? 3 : 1;
                     Txt_StartRecord.Text = record_mode == 1 ? Utility.LanguageString("macro_record_stop") : Utility.LanguageString("macro_record_start");
                     if (record_mode == 1)
@@ -614,7 +616,7 @@ namespace DrateMex
             try
             {
                 selMacro.status = curStatus;
-                selMacro.MacroInfos = new string[macroInfos.Count];
+                string[] infos = new string[macroInfos.Count];
                 key_checks = new List<string>();
                 for (int i = 0; i < macroInfos.Count; i++)
                 {
@@ -653,7 +655,7 @@ namespace DrateMex
                     // and key_message "65" the record is "1234 50ms  ↓ A 65". The empty device
                     // leaves two spaces, and splitting on ' ' still yields six fields. No field
                     // may contain a space, or list_box_SelectionChanged reads the wrong columns.
-                    selMacro.MacroInfos[i] = string.Format("{0} {1} {2} {3} {4} {5}", info.id, info.interval, info.device, info.flag, info.key, info.key_message);
+                    infos[i] = string.Format("{0} {1} {2} {3} {4} {5}", info.id, info.interval, info.device, info.flag, info.key, info.key_message);
                 }
                 if (key_checks.Count > 0)
                 {
@@ -662,6 +664,7 @@ namespace DrateMex
                     }, MessageBoxDemo.Components.MessageBoxWindow.ButtonType.OK);
                     return;
                 }
+                selMacro.MacroInfos = infos;
                 // Replaces the stored macro that has the same id, or appends it if there is none.
                 bool isExis = false;
                 for (int i = 0; i < JsonData.mouseMacro.Count; i++)

@@ -105,7 +105,10 @@ namespace DrateMex3950
 
         private void text_url_TextChanged(object sender, TextChangedEventArgs e)
         {
-            // Runs on every keystroke, so an emptied box also rewrites the setting.
+            // Runs on every keystroke, so an emptied box also rewrites the setting. While the box is
+            // disabled the code is clearing it for another button or option, which must not become
+            // a URL.
+            if (!text_url.IsEnabled) return;
             KeySet(Utility.LanguageString("button_open_url"), "063000", "", text_url.Text);
         }
 

@@ -1,4 +1,5 @@
 using L8Driver;
+using L8Max;
 using DrateMex3950.Common;
 using System;
 using System.Collections.Generic;
@@ -12,6 +13,31 @@ namespace DrateMex3950
 {
     public partial class PageButton : Page
     {
+        //页面控件，由InitializeComponent创建
+        private bool _contentLoaded;
+        private Canvas Canvas1;
+        private Canvas Canvas2;
+        private Image key1, key2, key3, key6, key7, key8;
+        private TextBlock btn_left_title, btn_right_title, btn_wheel_click_title, btn_dpi_key_title, btn_key_5_title, btn_key_4_title;
+        private CheckBox checkbox;
+        private ListBox list_record;
+        private StackPanel tabview;
+        private TabControl Tab_Default;
+        private TabItem Tab_Macro;
+        private ListBox list_box;
+        private StackPanel custom;
+        private CheckBox Check_Ctrl, Check_Alt, Check_Shift, Check_Win;
+        private TextBox text_custom;
+        private HandyControl.Controls.ComboBox combo_Macros;
+        private Label lblUnable;
+        private RadioButton radio_default, radio_press, radio_release, radio_count;
+        private TextBox text_count;
+        private RadioButton radio_cmd, radio_url;
+        private HandyControl.Controls.TextBox text_exe;
+        private Button button_exe;
+        private HandyControl.Controls.TextBox text_url;
+        private HandyControl.Controls.ComboBox combo_Preset;
+
         /// <summary>
         /// 构建页面布局并关联事件
         /// </summary>
@@ -53,10 +79,15 @@ namespace DrateMex3950
             //配置文件区域
             Canvas2 = new Canvas();
             checkbox = new CheckBox();
+            checkbox.SetResourceReference(ContentControl.ContentProperty, "keyMapping_exchange_left_right");
+            Canvas.SetLeft(checkbox, 300);
             checkbox.Click += CheckBoxChange_Click;
             Canvas2.Children.Add(checkbox);
             list_record = new ListBox();
+            Canvas.SetLeft(list_record, 300);
+            Canvas.SetTop(list_record, 30);
             list_record.DisplayMemberPath = "title";
+            list_record.SetBinding(ItemsControl.ItemsSourceProperty, new System.Windows.Data.Binding());
             list_record.SelectionChanged += list_record_SelectionChanged;
             Canvas2.Children.Add(list_record);
             root.Children.Add(Canvas2);
@@ -73,6 +104,7 @@ namespace DrateMex3950
             StackPanel panelDefault = new StackPanel();
             list_box = new ListBox();
             list_box.DisplayMemberPath = "name";
+            list_box.SetBinding(ItemsControl.ItemsSourceProperty, new System.Windows.Data.Binding());
             list_box.SelectionChanged += list_box_SelectionChanged;
             panelDefault.Children.Add(list_box);
 
@@ -87,7 +119,9 @@ namespace DrateMex3950
             text_custom.PreviewKeyUp += TextBox_PreviewKeyDown;
             custom.Children.Add(text_custom);
             panelDefault.Children.Add(custom);
-            Tab_Default.Items.Add(new TabItem { Content = panelDefault });
+            TabItem tabKey = new TabItem { Tag = "0", Content = panelDefault };
+            tabKey.SetResourceReference(HeaderedContentControl.HeaderProperty, "keyMapping_title_hotkey");
+            Tab_Default.Items.Add(tabKey);
 
             //宏设置
             StackPanel panelMacro = new StackPanel();
@@ -98,40 +132,53 @@ namespace DrateMex3950
             lblUnable.Visibility = Visibility.Collapsed;
             panelMacro.Children.Add(lblUnable);
             Label labelMacro = new Label();
+            labelMacro.Tag = "1";
+            labelMacro.SetResourceReference(ContentControl.ContentProperty, "menu_macro");
             labelMacro.MouseDown += Label_MouseDown;
             panelMacro.Children.Add(labelMacro);
             radio_default = CreateRepeatRadioButton("0");
+            radio_default.SetResourceReference(ContentControl.ContentProperty, "keyMapping_marco_execute_default");
             panelMacro.Children.Add(radio_default);
             radio_press = CreateRepeatRadioButton("1");
+            radio_press.SetResourceReference(ContentControl.ContentProperty, "keyMapping_marco_execute_down");
             panelMacro.Children.Add(radio_press);
             radio_release = CreateRepeatRadioButton("2");
+            radio_release.SetResourceReference(ContentControl.ContentProperty, "keyMapping_marco_execute_up");
             panelMacro.Children.Add(radio_release);
             radio_count = CreateRepeatRadioButton("3");
+            radio_count.SetResourceReference(ContentControl.ContentProperty, "keyMapping_marco_loop");
             panelMacro.Children.Add(radio_count);
             text_count = new TextBox();
             text_count.TextChanged += text_count_TextChanged;
             text_count.PreviewTextInput += text_count_PreviewTextInput;
             panelMacro.Children.Add(text_count);
-            Tab_Macro = new TabItem { Content = panelMacro };
+            Tab_Macro = new TabItem { Tag = "1", Content = panelMacro };
+            Tab_Macro.SetResourceReference(HeaderedContentControl.HeaderProperty, "keyMapping_title_marco");
             Tab_Default.Items.Add(Tab_Macro);
 
             //程序与网址
             StackPanel panelLaunch = new StackPanel();
             radio_cmd = new RadioButton();
+            // RadioButton_Checked tells the two apart by this text.
+            radio_cmd.SetResourceReference(ContentControl.ContentProperty, "button_run_program");
             radio_cmd.Checked += RadioButton_Checked;
             panelLaunch.Children.Add(radio_cmd);
             radio_url = new RadioButton();
+            radio_url.SetResourceReference(ContentControl.ContentProperty, "button_open_url");
             radio_url.Checked += RadioButton_Checked;
             panelLaunch.Children.Add(radio_url);
             text_exe = new HandyControl.Controls.TextBox();
             panelLaunch.Children.Add(text_exe);
             button_exe = new Button();
+            button_exe.Content = "...";
             button_exe.Click += Button_Click_1;
             panelLaunch.Children.Add(button_exe);
             text_url = new HandyControl.Controls.TextBox();
             text_url.TextChanged += text_url_TextChanged;
             panelLaunch.Children.Add(text_url);
-            Tab_Default.Items.Add(new TabItem { Content = panelLaunch });
+            TabItem tabLaunch = new TabItem { Tag = "2", Content = panelLaunch };
+            tabLaunch.SetResourceReference(HeaderedContentControl.HeaderProperty, "keyMapping_marco_exe");
+            Tab_Default.Items.Add(tabLaunch);
 
             //预设文字
             StackPanel panelPreset = new StackPanel();
@@ -139,9 +186,16 @@ namespace DrateMex3950
             combo_Preset.SelectionChanged += combo_Preset_SelectionChanged;
             panelPreset.Children.Add(combo_Preset);
             Label labelPreset = new Label();
+            labelPreset.Tag = "2";
+            labelPreset.SetResourceReference(ContentControl.ContentProperty, "menu_preset_text");
             labelPreset.MouseDown += Label_MouseDown;
             panelPreset.Children.Add(labelPreset);
-            Tab_Default.Items.Add(new TabItem { Content = panelPreset });
+            TabItem tabPreset = new TabItem { Tag = "3", Content = panelPreset };
+            tabPreset.SetResourceReference(HeaderedContentControl.HeaderProperty, "keyMapping_title_text");
+            Tab_Default.Items.Add(tabPreset);
+
+            //关闭
+            Tab_Default.Items.Add(new TabItem { Tag = "666", Header = "×" });
 
             tabview.Children.Add(Tab_Default);
 
@@ -161,7 +215,10 @@ namespace DrateMex3950
             Button button = new Button();
             button.Tag = tag;
             button.Content = title;
+            Canvas.SetTop(button, Canvas1.Children.Count * 20);
             button.Click += Button_Click;
+            button.MouseEnter += Button_MouseEnter;
+            button.MouseLeave += Button_MouseLeave;
             Canvas1.Children.Add(button);
             Canvas1.Children.Add(image);
         }

@@ -220,6 +220,8 @@ namespace DrateMex3950
                     // record_mode is -1 when idle after save or clear, 1 while recording, 2 while
                     // inserting and 3 once stopped by a toggle. The key handlers act only on 1 and
                     // 2, and pressing record while inserting switches straight to 1.
+                    // Recording needs a selected macro to take the steps; stopping always works.
+                    if (macroInfos == null && record_mode != 1) break;
                     record_mode = record_mode != 1 ? 1 : 3;
 
                     Txt_StartRecord.Text = record_mode == 1 ? Utility.LanguageString("macro_record_stop") : Utility.LanguageString("macro_record_start");

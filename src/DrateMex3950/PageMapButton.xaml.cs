@@ -26,7 +26,7 @@ namespace DrateMex3950
             }
             this.button_select = (Button)sender;
             this.curMacroTitle = null;
-            if (b != null) this.Button_MouseLeave((System.Windows.Controls.Button)b, (RoutedEventArgs)null);
+            if (b != null) this.Button_MouseLeave((System.Windows.Controls.Button)b, null);
             // The Tag must be an integer string, or int.Parse throws.
             this.curSelectKeyTag = int.Parse(this.button_select.Tag.ToString());
             this.tabview.Visibility = Visibility.Visible;

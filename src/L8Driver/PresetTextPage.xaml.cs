@@ -97,7 +97,7 @@ namespace L8Driver
             string title = Txt_NewName.Text.Trim();
             if (title.Equals(""))
             {
-                MessageBoxHelper.Info(Utility.LanguageString("preset_text_enter_name_tips"), Utility.LanguageString("tips"), callback =>
+                MessageBoxHelper.Info(Utility.LanguageString("macro_enter_name_tips"), Utility.LanguageString("tips"), callback =>
                 {
                 }, MessageBoxWindow.ButtonType.OK);
                 return;
@@ -106,7 +106,7 @@ namespace L8Driver
             // PageButton finds a preset text by its title, so titles must differ.
             if (JsonData.mousePresetText.FirstOrDefault(p => p.title.Equals(title)) != null)
             {
-                MessageBoxHelper.Info(string.Format((string)Application.Current.Resources["preset_text_enter_name_tips2"], title), Utility.LanguageString("tips"), callback =>
+                MessageBoxHelper.Info(string.Format((string)Application.Current.Resources["macro_enter_name_tips2"], title), Utility.LanguageString("tips"), callback =>
                 {
                 }, MessageBoxWindow.ButtonType.OK);
                 return;
