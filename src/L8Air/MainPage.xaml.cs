@@ -166,14 +166,14 @@ namespace L8Air
             {
                 LogHelper.logInfo("keycode:" + keycode);
                 string result = "";
-                // Keycodes fall into three groups. 061x starts Param as a process, 063x opens it
+                // Keycodes fall into three groups. 061x starts message as a process, 063x opens it
                 // as a web address and 062x pastes preset text. The fourth digit picks the button:
                 // 1 left, 2 right, 3 wheel click, 6 key_5, 7 key_4, 8 dpi_key. Any other code does
                 // nothing.
                 if (keycode == "061100")
                 {
-                    result = Config.Configs.message.left.Param;
-                    // An empty Param is skipped silently here. OpenUrl shows a tip instead, and
+                    result = Config.Configs.Param.left.message;
+                    // An empty message is skipped silently here. OpenUrl shows a tip instead, and
                     // EnterPresetText still pastes.
                     if (result.Length > 0)
                     {
@@ -182,7 +182,7 @@ namespace L8Air
                 }
                 else if (keycode == "061200")
                 {
-                    result = Config.Configs.message.right.Param;
+                    result = Config.Configs.Param.right.message;
                     if (result.Length > 0)
                     {
                         Process.Start(result);
@@ -190,7 +190,7 @@ namespace L8Air
                 }
                 else if (keycode == "061300")
                 {
-                    result = Config.Configs.message.wheel_click.Param;
+                    result = Config.Configs.Param.wheel_click.message;
                     if (result.Length > 0)
                     {
                         Process.Start(result);
@@ -198,7 +198,7 @@ namespace L8Air
                 }
                 else if (keycode == "061600")
                 {
-                    result = Config.Configs.message.key_5.Param;
+                    result = Config.Configs.Param.key_5.message;
                     if (result.Length > 0)
                     {
                         Process.Start(result);
@@ -206,7 +206,7 @@ namespace L8Air
                 }
                 else if (keycode == "061700")
                 {
-                    result = Config.Configs.message.key_4.Param;
+                    result = Config.Configs.Param.key_4.message;
                     if (result.Length > 0)
                     {
                         Process.Start(result);
@@ -214,7 +214,7 @@ namespace L8Air
                 }
                 else if (keycode == "061800")
                 {
-                    result = Config.Configs.message.dpi_key.Param;
+                    result = Config.Configs.Param.dpi_key.message;
                     if (result.Length > 0)
                     {
                         Process.Start(result);
@@ -222,62 +222,62 @@ namespace L8Air
                 }
                 else if (keycode == "063100")
                 {
-                    result = Config.Configs.message.left.Param;
+                    result = Config.Configs.Param.left.message;
                     OpenUrl(result);
                 }
                 else if (keycode == "063200")
                 {
-                    result = Config.Configs.message.right.Param;
+                    result = Config.Configs.Param.right.message;
                     OpenUrl(result);
                 }
                 else if (keycode == "063300")
                 {
-                    result = Config.Configs.message.wheel_click.Param;
+                    result = Config.Configs.Param.wheel_click.message;
                     OpenUrl(result);
                 }
                 else if (keycode == "063600")
                 {
-                    result = Config.Configs.message.key_5.Param;
+                    result = Config.Configs.Param.key_5.message;
                     OpenUrl(result);
                 }
                 else if (keycode == "063700")
                 {
-                    result = Config.Configs.message.key_4.Param;
+                    result = Config.Configs.Param.key_4.message;
                     OpenUrl(result);
                 }
                 else if (keycode == "063800")
                 {
-                    result = Config.Configs.message.dpi_key.Param;
+                    result = Config.Configs.Param.dpi_key.message;
                     OpenUrl(result);
                 }
                 else if (keycode == "062100")
                 {
-                    result = Config.Configs.preset_txt.left.Param;
+                    result = Config.Configs.Param.left.preset_txt;
                     EnterPresetText(result);
                 }
                 else if (keycode == "062200")
                 {
-                    result = Config.Configs.preset_txt.right.Param;
+                    result = Config.Configs.Param.right.preset_txt;
                     EnterPresetText(result);
                 }
                 else if (keycode == "062300")
                 {
-                    result = Config.Configs.preset_txt.wheel_click.Param;
+                    result = Config.Configs.Param.wheel_click.preset_txt;
                     EnterPresetText(result);
                 }
                 else if (keycode == "062600")
                 {
-                    result = Config.Configs.preset_txt.key_5.Param;
+                    result = Config.Configs.Param.key_5.preset_txt;
                     EnterPresetText(result);
                 }
                 else if (keycode == "062700")
                 {
-                    result = Config.Configs.preset_txt.key_4.Param;
+                    result = Config.Configs.Param.key_4.preset_txt;
                     EnterPresetText(result);
                 }
                 else if (keycode == "062800")
                 {
-                    result = Config.Configs.preset_txt.dpi_key.Param;
+                    result = Config.Configs.Param.dpi_key.preset_txt;
                     EnterPresetText(result);
                 }
             }

@@ -360,7 +360,7 @@ namespace L8Air
                             // The executable is resolved against the current working directory,
                             // not the application base directory.
                             string path = Directory.GetCurrentDirectory();
-                            Process.Start(path + "\\LANSAVAN Driver.exe");
+                            Process.Start(path + "\\L8 Driver.exe");
                             Application.Current.Shutdown();
                         }
                         else

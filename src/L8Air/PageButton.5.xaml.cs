@@ -92,7 +92,10 @@ namespace L8Air
 
         private void text_url_TextChanged(object sender, TextChangedEventArgs e)
         {
-            // Every edit is saved at once, including one that empties the box.
+            // Every edit is saved at once, including one that empties the box. While the box is
+            // disabled the code is clearing it for another button or option, which must not
+            // become a URL.
+            if (!text_url.IsEnabled) return;
             KeySet(Utility.LanguageString("button_open_url"), "063000", "", text_url.Text, "", "", "");
         }
 

@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using L8Air.Common;
 using L8Driver;
+using L8Max;
 using Button = System.Windows.Controls.Button;
 using CheckBox = System.Windows.Controls.CheckBox;
 using ComboBox = System.Windows.Controls.ComboBox;

@@ -4,6 +4,8 @@ using System.Windows.Input;
 using HandyControl.Tools.Extension;
 using Newtonsoft.Json;
 using L8Air.Common;
+using L8Driver;
+using L8Max;
 
 namespace L8Air
 {

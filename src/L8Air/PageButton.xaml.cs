@@ -9,6 +9,7 @@ using HandyControl.Controls;
 using HandyControl.Tools.Extension;
 using L8Air.Common;
 using L8Driver;
+using L8Max;
 using Button = System.Windows.Controls.Button;
 //按键自定义界面
 namespace L8Air

@@ -13,8 +13,7 @@ using System.Collections.ObjectModel;
 namespace L8Driver
 {
     /// <summary>
-    /// PerformancePage.xaml 的交互逻辑: the performance page of the models without one of their own
-    /// (pattern L8Air/PagePerformance).
+    /// PerformancePage.xaml 的交互逻辑: the performance page of every model but L8Max (once L8Air's own).
     /// </summary>
     public partial class PerformancePage : Page
     {
