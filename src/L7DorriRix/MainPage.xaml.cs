@@ -11,7 +11,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Navigation;
 using System.Windows.Threading;
-using static L7DorriRix.Common.Config;
+using static L8Driver.Common.ModelConfig<L7DorriRix.Common.Config>;
 
 namespace L7DorriRix
 {
@@ -56,9 +56,9 @@ namespace L7DorriRix
                 if (obj != null)
                 {
                     LogHelper.logInfo(string.Format("L7DorriRix DEVICEREFRESH NOTI: {0}", (object)obj.devicePID));
-                    // Only PIDs 83 and 84 belong to this page. If neither a wired nor a wireless
+                    // Only PIDs 435 and 516 (0x1B3, 0x204) belong to this page. If neither a wired nor a wireless
                     // connection remains, the page hides itself and asks the host to go back.
-                    if (obj.devicePID != 83 && obj.devicePID != 84)
+                    if (obj.devicePID != 435 && obj.devicePID != 516)
                     {
                         return;
                     }

@@ -141,7 +141,9 @@ namespace L7DorriRix
         private void text_url_TextChanged(object sender, TextChangedEventArgs e)
         {
             // Rebinds on every keystroke, even when the text is empty, unlike the radio handler,
-            // which skips empty text.
+            // which skips empty text. While the box is disabled the code is clearing it for another
+            // button or option, which must not become a URL.
+            if (!text_url.IsEnabled) return;
             KeySet(Utility.LanguageString("button_open_url"), "063000", "", text_url.Text, "", "", "");
         }
 

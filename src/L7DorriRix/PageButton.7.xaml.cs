@@ -1,5 +1,6 @@
 using L7DorriRix.Common;
 using L8Driver;
+using L8Max;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -446,7 +447,7 @@ namespace L7DorriRix
                 // Button tag 3 gives "10" + "03" + "77" = "100377". The tag is padded to two
                 // digits here.
                 curMacroCode = "10" + button_select.Tag.ToString().PadLeft(2, '0') + "77";
-                KeySet(curMacroTitle, curMacroCode, curMacro.id, count: count);
+                KeySet(curMacroTitle, curMacroCode, curMacro.id, macroloopcount: count);
             }
         }
         #endregion
@@ -474,7 +475,7 @@ namespace L7DorriRix
                 }
                 // Button tag 3 gives "062300". The tag is not padded here, so tag 12 gives
                 // "0621200".
-                KeySet(item, string.Format("062{0}00", button_select.Tag), presetId: curPresetText.id, presetContent: curPresetText.content);
+                KeySet(item, string.Format("062{0}00", button_select.Tag), presetid: curPresetText.id, presettxt: curPresetText.content);
             }
         }
         #endregion
@@ -524,7 +525,7 @@ namespace L7DorriRix
             }
             // Nothing is sent until a macro is chosen. tabviewClose clears the title again.
             if (curMacroTitle != null)
-                KeySet(curMacroTitle, curMacroCode, curMacro.id, count: count);
+                KeySet(curMacroTitle, curMacroCode, curMacro.id, macroloopcount: count);
         }
         #endregion
 
@@ -558,7 +559,7 @@ namespace L7DorriRix
             }
 
             if (curMacroTitle != null)
-                KeySet(curMacroTitle, curMacroCode, curMacro.id, count: text_count.Text.Trim());
+                KeySet(curMacroTitle, curMacroCode, curMacro.id, macroloopcount: text_count.Text.Trim());
         }
         /// <summary>
         /// Allows only numbers to be entered on the text boxes

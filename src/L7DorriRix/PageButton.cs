@@ -1,6 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using L8Driver;
+using L8Max;
 
 namespace L7DorriRix
 {

@@ -43,7 +43,7 @@ namespace L7DorriRix
             "LWin Win","RWin Win","Oem3 `", "OemMinus -", "OemPlus =", "Subtract -", "Add +",
             "Decimal .", "OemQuestion /", "OemPeriod .", "OemComma ,", "OemQuotes '", "Oem1 ;",
             "Oem5 \\", "Oem6 ]","OemOpenBrackets [","Divide /","Multiply *"};
-        Dictionary<string, string> dic_escapes = new Dictionary<string, string>();
+        Dictionary<string, string> dic_escapes;
         List<string> listPredefine = new List<string>();
         int curSelectKeyTag = 0;
 
@@ -137,8 +137,8 @@ namespace L7DorriRix
             rf = rf == null ? JsonData.recordFiles[0] : rf;
             list_record.SelectedItem = rf;
 
-            // An empty stored value counts as unchecked. Setting IsChecked also runs
-            // key_exchange_CheckBox_Checked.
+            // An empty stored value counts as unchecked. Setting IsChecked raises no Click, so
+            // CheckBoxChange_Click does not swap the buttons here.
             if (Config.Configs.Param.interchange.ToString() == "")
             {
                 checkbox.IsChecked = false;

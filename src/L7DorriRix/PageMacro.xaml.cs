@@ -194,6 +194,8 @@ namespace L7DorriRix
                 case "1":/*开始录制*/
                     // Toggles between 1 and 3. previous is reset below, so the first captured
                     // event gets a 0ms delay.
+                    // Recording needs a selected macro to take the steps; stopping always works.
+                    if (macroInfos == null && record_mode != 1) break;
                     record_mode = record_mode == 1 ? 3 : 1;
                     Txt_StartRecord.Text = record_mode == 1 ? Utility.LanguageString("macro_record_stop") : Utility.LanguageString("macro_record_start");
                     if (record_mode == 1)
@@ -598,7 +600,7 @@ namespace L7DorriRix
 
                 // Steps serialize in list order, so their order on the device follows the list,
                 // not the ids.
-                selMacro.MacroInfos = new string[macroInfos.Count];
+                string[] infos = new string[macroInfos.Count];
                 key_checks = new List<string>();
                 for (int i = 0; i < macroInfos.Count; i++)
                 {
@@ -632,7 +634,7 @@ namespace L7DorriRix
                     }
                     // Six space-separated fields: id interval device flag key key_message.
                     // list_box_SelectionChanged reads them back by position.
-                    selMacro.MacroInfos[i] = string.Format("{0} {1} {2} {3} {4} {5}", info.id, info.interval, info.device, info.flag, info.key, info.key_message);
+                    infos[i] = string.Format("{0} {1} {2} {3} {4} {5}", info.id, info.interval, info.device, info.flag, info.key, info.key_message);
                 }
 
                 // Keys pressed but never released also block the save.
@@ -641,6 +643,7 @@ namespace L7DorriRix
                     MessageBoxHelper.Info(string.Format(Application.Current.Resources["macro_record_tips1"] as string, string.Join(",", key_checks)), Utility.LanguageString("tips"), (callback) => { });
                     return;
                 }
+                selMacro.MacroInfos = infos;
 
                 bool isExit = false;
                 // Replaces the stored macro with the same id, or appends it if none matches.
