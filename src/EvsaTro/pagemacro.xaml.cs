@@ -195,6 +195,8 @@ namespace EvsaTro
             switch (b.Tag.ToString())
             {
                 case "1":
+                    // Recording needs a selected macro to take the steps; stopping always works.
+                    if (macroInfos == null && record_mode != 1) break;
                     // record_mode values: -1 means idle, 1 recording, 2 inserting, and 3 stopped
                     // after either. Pressing while in mode 1 stops; any other mode starts
                     // recording.

@@ -165,6 +165,8 @@ namespace L8Air
             switch (button.Tag.ToString())
             {
                 case "1":// start record
+                    // Recording needs a selected macro to take the steps; stopping always works.
+                    if (macroInfos == null && record_mode != 1) break;
                     // Record toggles between 1 (recording) and 3 (stopped). Both 3 and -1 make the
                     // key handlers ignore input.
                     record_mode = record_mode == 1 ? 3 : 1;

@@ -210,6 +210,8 @@ namespace L8Max
             switch (btn.Tag.ToString())   //宏录制列表
             {
                 case "1":  //开始录制
+                    // Recording needs a selected macro to take the steps; stopping always works.
+                    if (macroInfos == null && record_mode != 1) break;
                     // The record button toggles between 1 (recording) and 3 (stopped). Starting it
                     // from insert mode switches straight to recording.
                     record_mode = (record_mode != 1) ? 1 : 3;

@@ -132,7 +132,7 @@ namespace SelvoVio
             Config.isWirelessConnect = false;
             foreach (var item in L8Driver.Common.Config.MouseDevices)
             {
-                if (item.deviceName == "LANSAVAN Air 4k NearLink")
+                if (item.deviceName == "L8 Air 4k NearLink")
                 {
                     Config.CurrentDevice = item;
                     break;

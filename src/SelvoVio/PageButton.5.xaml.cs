@@ -96,6 +96,7 @@ namespace SelvoVio
                 text_exe.IsEnabled = false;
                 button_exe.IsEnabled = false;
                 text_url.IsEnabled = true;
+                txtInit = false;
                 text_url.Focus();
                 if (text_url.Text.Length > 0)
                     KeySet(Utility.LanguageString("button_open_url"), "063000", "", text_url.Text,"","","");
@@ -104,8 +105,9 @@ namespace SelvoVio
 
         private void text_url_TextChanged(object sender, TextChangedEventArgs e)
         {
-            // Fires on every keystroke, including when the text is cleared, so each edit reassigns
-            // the button.
+            // Fires on every keystroke, so each edit reassigns the button. Text put in while a
+            // button's editor is filled in (txtInit) assigns nothing.
+            if (txtInit) return;
             KeySet(Utility.LanguageString("button_open_url"), "063000", "", text_url.Text,"","","");
         }
 

@@ -1,6 +1,7 @@
 using HandyControl.Controls;
 using SelvoVio.Common;
 using L8Driver;
+using L8Max;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using System;

@@ -71,7 +71,7 @@ namespace SelvoVio
             CZNotification.Add("ENABLE", (obj) =>
             {
                 lblUnable.Visibility = Visibility.Hidden;
-                tabview.Visibility = Visibility.Visible;
+                tabview.Visibility = Visibility.Hidden;
                 this.IsEnabled = obj;
             });
             CZNotification.Add("REFRESHKEY", (obj) =>
@@ -101,7 +101,7 @@ namespace SelvoVio
             else
             {
                 lblUnable.Visibility = Visibility.Hidden;
-                tabview.Visibility = Visibility.Visible;
+                tabview.Visibility = Visibility.Hidden;
             }
         }
 

@@ -270,6 +270,8 @@ namespace SelvoVio
                 //开始记录
                 case "1":
                     // The record button toggles between recording (1) and stopped (3).
+                    // Recording needs a selected macro to take the steps; stopping always works.
+                    if (macroInfos == null && record_mode != 1) break;
                     record_mode = record_mode == 1 ? 3 : 1; //记录模式
                     this.Txt_StartRecord.Text = record_mode == 1 ? Utility.LanguageString("macro_record_stop") : Utility.LanguageString("macro_record_start"); //按钮文字
                     if (record_mode == 1)

@@ -409,7 +409,7 @@ namespace SelvoVio
                             String basePath = AppDomain.CurrentDomain.BaseDirectory;
                             // The new instance is started before shutdown, so the app comes back
                             // after the device has been flashed.
-                            Process.Start(basePath + "\\LANSAVAN Driver.exe");
+                            Process.Start(basePath + "\\L8 Driver.exe");
                             Application.Current.Shutdown();
                         }
                         else

@@ -39,6 +39,7 @@ namespace L8Driver.Tests
             Check<EvsaTro.Common.Config>("EvsaTro", 125, 250, 500, 1000);
             Check<DrateMex.Common.Config>("DrateMex", 125, 250, 500, 1000);
             Check<DrateMex3950.Common.Config>("DrateMex3950", 125, 250, 500, 1000, 2000, 4000);
+            Check<SelvoVio.Common.Config>("SelvoVio", 125, 250, 500, 1000, 2000, 4000);
             Check<L7DorriRix.Common.Config>("L7DorriRix", 125, 250, 500, 1000, 2000, 4000);
 
             // Each model's settings stay its own.
