@@ -9,7 +9,7 @@ using MessageBoxDemo.Components;
 namespace L8Driver
 {
     /// <summary>
-    /// SetTextPage.xaml 的交互逻辑: profile export and import (pattern L8Max/PageSetText).
+    /// SetTextPage.xaml 的交互逻辑: profile export and import of every model (once L8Max's own).
     /// </summary>
     public partial class SetTextPage : Page
     {
@@ -146,6 +146,9 @@ namespace L8Driver
     public class SetTextPage<T> : SetTextPage
     {
         private static SetTextPage<T> _instance;
+        /// <summary>
+        /// One shared page is created on first access, so its selections survive navigation.
+        /// </summary>
         public static SetTextPage<T> instance
         {
             get
