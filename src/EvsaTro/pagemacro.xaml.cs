@@ -646,7 +646,7 @@ namespace EvsaTro
                 // nothing may be left pressed at the end. Each early return skips
                 // JsonData.SaveMacro.
                 selMacro.status = curStatus;
-                selMacro.MacroInfos = new string[macroInfos.Count];
+                string[] infos = new string[macroInfos.Count];
                 key_checks = new List<string>();
                 for (int i = 0; i < macroInfos.Count; i++)
                 {
@@ -683,7 +683,7 @@ namespace EvsaTro
                     // interval, device, flag, key and key_message. list_box_SelectionChanged reads
                     // them back in the same order. An empty device gives two spaces in a row, for
                     // example "1 0ms  ↓ A 65", which still splits into six fields.
-                    selMacro.MacroInfos[i] = $"{info.id} {info.interval} {info.device} {info.flag} { info.key} {info.key_message}";
+                    infos[i] = $"{info.id} {info.interval} {info.device} {info.flag} { info.key} {info.key_message}";
                 }
                 if (key_checks.Count > 0)
                 {
@@ -692,6 +692,7 @@ namespace EvsaTro
                     });
                     return;
                 }
+                selMacro.MacroInfos = infos;
                 bool isexist = false;
                 // Replaces the stored macro that has the same id, or appends it if no stored macro
                 // has that id.

@@ -633,7 +633,7 @@ namespace L8Air
             {
                 selMacro.status = curStatus;
 
-                selMacro.MacroInfos = new string[macroInfos.Count];
+                string[] infos = new string[macroInfos.Count];
 
                 // key_checks lists keys pressed and not yet released. A key pressed twice appears
                 // twice, so each release removes one entry; ↓A ↓A ↑A leaves one A open.
@@ -675,7 +675,7 @@ namespace L8Air
                     // a row, for example "5000 120ms  ↓ A 65". Split(' ') turns that back into six
                     // parts with an empty third one. A key name containing a space would shift the
                     // fields.
-                    selMacro.MacroInfos[i] = $"{item.id} {item.interval} {item.device} {item.flag} {item.key} {item.key_message}";
+                    infos[i] = $"{item.id} {item.interval} {item.device} {item.flag} {item.key} {item.key_message}";
                 }
 
                 if (key_checks.Count > 0)
@@ -684,6 +684,7 @@ namespace L8Air
                 }
                 else
                 {
+                    selMacro.MacroInfos = infos;
                     bool flag = false;
                     // This replaces the stored macro with the same id, or appends it when no id
                     // matches.

@@ -664,7 +664,7 @@ namespace L8Max
             try
             {
                 selMacro.status = curStatus;
-                selMacro.MacroInfos = new string[macroInfos.Count];
+                string[] infos = new string[macroInfos.Count];
                 key_checks = new List<string>();
                 // A release must match an earlier, still-open press of the same key. key_checks is
                 // a list, so two presses of one key need two releases.
@@ -708,7 +708,7 @@ namespace L8Max
                     // key, key_message. list_box_SelectionChanged splits them on single spaces, so
                     // no field may contain a space. An empty device still keeps its slot: "1234
                     // 50ms  ↓ A 65" splits into six fields with "" third.
-                    selMacro.MacroInfos[index] = string.Format("{0} {1} {2} {3} {4} {5}", info.id, info.interval,
+                    infos[index] = string.Format("{0} {1} {2} {3} {4} {5}", info.id, info.interval,
                         info.device, info.flag, info.key, info.key_message);
                 }
 
@@ -722,6 +722,7 @@ namespace L8Max
                         }, MessageBoxDemo.Components.MessageBoxWindow.ButtonType.OK);
                     return;
                 }
+                selMacro.MacroInfos = infos;
 
 
                 // The saved macro replaces the entry with the same id, or is appended if no entry
