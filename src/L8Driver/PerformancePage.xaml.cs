@@ -37,6 +37,17 @@ namespace L8Driver
                 InitRate(Config.isWirelessConnect);
                 InitData();
             });
+            CZNotification.Add("CURRENTDPILEVEL", (obj) =>
+            {
+                if (obj.deviceId != Config.CurrentDevice.mainDeviceInfo.deviceId && obj.deviceId != Config.CurrentDevice.dongleDeviceInfo.deviceId)
+                    return;
+                // The mouse reports the level switched on it, which overrides the saved dpiIndex.
+                this.Dispatcher.Invoke(new Action(() =>
+                {
+                    Config.Configs.Param.dpiIndex = obj.curDPI;
+                    list_box.SelectedIndex = Config.Configs.Param.dpiIndex.ToObject<int>();
+                }));
+            });
             InitData();
             Lbl_PollingRate_Tips.Content = string.Format(Application.Current.Resources["performance_rate_tips"].ToString(), "\r\n");
             Lbl_Debounce_Tips.Content = string.Format(Application.Current.Resources["performance_debounce_tips"].ToString(), "\r\n");

@@ -149,8 +149,8 @@ namespace L8Driver
         }
 
         /// <summary>
-        /// Saves the list, and gives the buttons that hold the selected preset text its title and text
-        /// (they are sent and saved with the profile by OK on the button page).
+        /// Saves the list, and gives the buttons that hold the selected preset text its title and text in the
+        /// active profile (they are sent by OK on the button page).
         /// </summary>
         private void SavePresetText()
         {
@@ -162,6 +162,7 @@ namespace L8Driver
                     button.Value["preset_txt"] = selPreset.content;
                 }
             }
+            Config.SaveParam(Config.Configs.Module.module.ToString());
             JsonData.SavePresetText();
             tip_action?.Invoke(true);
         }
