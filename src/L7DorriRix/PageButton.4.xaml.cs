@@ -1,5 +1,7 @@
 using System;
+using System.Windows;
 using System.Windows.Controls;
+using Newtonsoft.Json.Linq;
 using L7DorriRix.Common;
 
 namespace L7DorriRix
@@ -52,6 +54,29 @@ namespace L7DorriRix
             Config.Configs.Param.right.message = message;
             Config.Configs.Param.right.preset_id = preset_id;
             Config.Configs.Param.right.preset_txt = preset_txt;
+        }
+
+        /// <summary>
+        /// Swaps the forward and back buttons (key_4 and key_5) the way interchange() swaps left and right:
+        /// a "06" code gets its new button's tag, 7 for key_4 and 6 for key_5.
+        /// </summary>
+        private void CheckBox_Checked(object sender, RoutedEventArgs e)
+        {
+            JObject key4 = Config.Configs.Param.key_4, key5 = Config.Configs.Param.key_5;
+            foreach (string name in new[] { "title", "code", "enable", "macro_id", "macro_loop_count", "message", "preset_id", "preset_txt" })
+            {
+                JToken value = key4[name];
+                key4[name] = key5[name];
+                key5[name] = value;
+            }
+            if (((string)key4["code"]).StartsWith("06")) key4["code"] = ((string)key4["code"]).Substring(0, 3) + "700";
+            if (((string)key5["code"]).StartsWith("06")) key5["code"] = ((string)key5["code"]).Substring(0, 3) + "600";
+            this.RefreshButtonTitle();
+        }
+
+        private void CheckBox_Unchecked(object sender, RoutedEventArgs e)
+        {
+            CheckBox_Checked(sender, e);
         }
     }
 }

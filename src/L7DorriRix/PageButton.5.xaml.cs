@@ -147,6 +147,13 @@ namespace L7DorriRix
             KeySet(Utility.LanguageString("button_open_url"), "063000", "", text_url.Text, "", "", "");
         }
 
+        private void text_exe_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            // As text_url_TextChanged; the text the box is built with comes before any button is selected.
+            if (!text_exe.IsEnabled || button_select == null) return;
+            KeySet(Utility.LanguageString("button_run_program"), "061000", "", text_exe.Text, "", "", "");
+        }
+
         private void Button_Click_1(object sender, RoutedEventArgs e)
         {
 
