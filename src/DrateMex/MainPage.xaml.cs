@@ -66,11 +66,8 @@ namespace DrateMex
                         {
                             this.Dispatcher.Invoke(() =>
                             {
-                                this.Hide();
+                                Btn_Back_Click(null, null);
                             });
-
-                            //跳转到上层菜单
-                            CZNotification.Post("GOBACK", true);
                         }
                         else
                         {

@@ -357,6 +357,7 @@ namespace DrateMex
                 {
                     custom.Visibility = Visibility.Collapsed;
                     KeySet_Default();
+                    RefreshButtonTitle();
                 }
                 else
                 {

@@ -83,10 +83,8 @@ namespace DrateMex3950
                         //2.4g断开 进入蓝牙连接
                         this.Dispatcher.Invoke(new Action(() =>
                         {
-                            this.Hide();
+                            Btn_Back_Click(null, null);
                         }));
-
-                        CZNotification.Post("GOBACK", true);
                     }
                     else
                     {

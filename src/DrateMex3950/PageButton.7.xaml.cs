@@ -630,6 +630,7 @@ namespace DrateMex3950
                 {
                     custom.Visibility = Visibility.Collapsed;
                     KeySet_Default();
+                    RefreshButtonTitle();
                 }
                 else
                 {

@@ -59,9 +59,8 @@ namespace EvsaTro
                     {
                         Dispatcher.Invoke(new Action(() =>
                         {
-                            this.Hide();
+                            Btn_Back_Click(null, null);
                         }));
-                        CZNotification.Post("GOBACK", true);
                     }
                     else
                     {

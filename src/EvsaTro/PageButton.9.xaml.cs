@@ -371,6 +371,7 @@ namespace EvsaTro
                 {
                     custom.Visibility = Visibility.Collapsed;
                     KeySet_Default();
+                    RefreshButtonTitle();
                 }
                 else
                 {

@@ -67,9 +67,8 @@ namespace L7DorriRix
                     {
                         this.Dispatcher.Invoke(() =>
                         {
-                            this.Hide();
+                            Btn_Back_Click(null, null);
                         });
-                        CZNotification.Post("GOBACK", (object)true);
                     }
                     else
                     {

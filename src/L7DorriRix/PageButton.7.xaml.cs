@@ -65,6 +65,7 @@ namespace L7DorriRix
                 {
                     custom.Visibility = Visibility.Collapsed;
                     KeySet_Default();
+                    RefreshButtonTitle();
                 }
                 else
                 {

@@ -58,9 +58,8 @@ namespace L8Air
                         {
                             this.Dispatcher.Invoke(new Action(() =>
                             {
-                                this.Hide();
+                                Btn_Back_Click(null, null);
                             }));
-                            CZNotification.Post("GOBACK", true);
                         }
                         else
                         {

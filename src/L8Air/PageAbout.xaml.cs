@@ -80,7 +80,7 @@ namespace L8Air
         {
             if ((bool)e.NewValue)
             {
-                string sDeviceName = "LANSAVAN Air 8k Daltazo";
+                string sDeviceName = "L8 Air 8k Daltazo";
                 label_device_name.Content = Utility.LanguageString("about_device_name") + sDeviceName;
                 InitMouseFwData();
                 InitDongleFwData();

@@ -399,6 +399,7 @@ namespace L8Air
                 {
                     custom.Visibility = Visibility.Collapsed;
                     KeySet_Default();
+                    RefreshButtonTitle();
                 }
                 else
                 {

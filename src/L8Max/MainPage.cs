@@ -67,8 +67,7 @@ namespace L8Max
                     // hands control back.
                     if (!L8Max.Common.Config.isOpenMouse && !Config.isWirelessConnect)
                     {
-                        Dispatcher.Invoke(() => { this.Hide(); });
-                        L8Driver.CZNotification.Post("GOBACK", true);
+                        Dispatcher.Invoke(() => { Btn_Back_Click(null, null); });
                     }
                     else
                     {

@@ -66,9 +66,8 @@ namespace SelvoVio
                     {
                         Dispatcher.Invoke(() =>
                         {
-                            this.Hide();
+                            Btn_Back_Click(null, null);
                         });
-                        CZNotification.Post("GOBACK", true);
                     }
                     else
                     {

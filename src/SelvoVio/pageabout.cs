@@ -75,7 +75,7 @@ namespace SelvoVio
         {
             if (((bool)e.NewValue) == true)
             {
-                string modelname = "LANSAVAN Air 4k NearLink";
+                string modelname = "L8 Air 4k NearLink";
                 label_device_name.Content = Utility.LanguageString("about_device_name") + modelname;
 
                 // The labels and buttons are refreshed each time the page is shown, so that they

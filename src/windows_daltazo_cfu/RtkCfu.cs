@@ -47,6 +47,8 @@ namespace windows_daltazo_cfu
         private int updateIndex;
         private RtkCfu.DelegateProgress progressCallback;
         private DelegateForceUpdate forceUpdateCallback;
+        // Kept here while the library calls it during an update: a delegate made on the spot could be collected.
+        private DfuApi.UPDATE_STATUS_CALLBACK statusCallback;
 
         public DelegateInfo InfoCallback { get => infoCallback; set => infoCallback = value; }
         public DelegateProgress ProgressCallback { get => progressCallback; set => progressCallback = value; }
@@ -559,7 +561,8 @@ namespace windows_daltazo_cfu
         /// </summary>
         private int UpdateDevice(IntPtr hDevice,int state)
         {
-            int rst = DfuApi.RTKCFURegisterUpdateStatusCallback(hDevice, Callback);
+            statusCallback = Callback;
+            int rst = DfuApi.RTKCFURegisterUpdateStatusCallback(hDevice, statusCallback);
             if (rst != 0)
             {
                 infoCallback(state, "Register update status callback fail, rst = " + rst.ToString());
