@@ -215,6 +215,8 @@ namespace L8Driver
         /// <param name="data"></param>
         public void HotplugCallBack(StringBuilder data)
         {
+            // The device list and hotplugObj are shared with the report handlers, which run on the UI thread.
+            if (!this.Dispatcher.CheckAccess()) { this.Dispatcher.Invoke(new Action(() => HotplugCallBack(data))); return; }
             try
             {
                 LogHelper.logInfo(string.Format("HotplugCallBack: {0}", data));
@@ -446,7 +448,7 @@ namespace L8Driver
                     {
                         try
                         {
-                            Task.Delay(300);
+                            Task.Delay(300).Wait();
                             int result = HidMouseList.get_device_info(deviceID);
                             LogHelper.logInfo(string.Format("get_device_info: {0}", result));
                         }
@@ -795,7 +797,7 @@ namespace L8Driver
             // The file is lower-cased first so the "language=" match ignores case, and every line
             // is written back lower-cased.
             var s = File.ReadAllText(path).ToLower();
-            var conf = s.Replace("\n", "").Split('\r');
+            var conf = s.Replace("\r", "").Split('\n');
             var lanpz = "language=";
             var content = "";
             foreach (var c in conf)

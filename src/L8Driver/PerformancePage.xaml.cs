@@ -317,29 +317,30 @@ namespace L8Driver
 
 
         /// <summary>
-        /// Leaving the box settles the text the same way as Enter: empty becomes 100, and other
-        /// values are clamped and rounded to a step of 100.
+        /// Leaving the box settles the text the same way as Enter: empty or unreadable text becomes
+        /// 100, and other values are clamped and rounded to a step of 100.
         /// </summary>
         private void Txt_LostFocus(object sender, RoutedEventArgs e)
         {
             TextBox _TextBox = (TextBox)sender;
-            if (_TextBox.Text.Length == 0)
+            int value;
+            if (_TextBox.Text.Length == 0 || !int.TryParse(_TextBox.Text, out value))
             {
                 _TextBox.Text = "100";
             }
             else
             {
-                if (int.Parse(_TextBox.Text) > 26000)
+                if (value > 26000)
                 {
                     _TextBox.Text = "26000";
                 }
-                else if (int.Parse(_TextBox.Text) < 100)
+                else if (value < 100)
                 {
                     _TextBox.Text = "100";
                 }
                 else
                 {
-                    _TextBox.Text = Utility.Round(int.Parse(_TextBox.Text), 100).ToString();
+                    _TextBox.Text = Utility.Round(value, 100).ToString();
                 }
             }
         }

@@ -41,5 +41,41 @@ namespace L8Driver
         {
             return (int)Math.Round((double)value / step, MidpointRounding.AwayFromZero) * step;
         }
+
+        /// <summary>
+        /// True when the dotted version ver is newer than than, part by part as numbers ("1.10" is newer than "1.9",
+        /// a missing part counts as 0). An empty or unreadable ver is newer than nothing; an unreadable than is older than any.
+        /// </summary>
+        public static bool IsNewerVersion(string ver, string than)
+        {
+            int[] a = VersionParts(ver), b = VersionParts(than);
+            if (a == null)
+            {
+                return false;
+            }
+            for (int i = 0; b != null && i < Math.Max(a.Length, b.Length); i++)
+            {
+                int x = i < a.Length ? a[i] : 0, y = i < b.Length ? b[i] : 0;
+                if (x != y)
+                {
+                    return x > y;
+                }
+            }
+            return b == null;
+        }
+
+        private static int[] VersionParts(string ver)
+        {
+            string[] parts = (ver ?? "").Split('.');
+            int[] nums = new int[parts.Length];
+            for (int i = 0; i < parts.Length; i++)
+            {
+                if (!int.TryParse(parts[i], out nums[i]))
+                {
+                    return null;
+                }
+            }
+            return nums;
+        }
     }
 }

@@ -141,7 +141,7 @@ namespace L8Driver
             //语言设置读取
             string filePath = AppDomain.CurrentDomain.BaseDirectory + "\\systemsetting.ini";
             string str = File.ReadAllText(filePath).ToLower();
-            string[] strs = str.Replace("\n", "").Split('\r');
+            string[] strs = str.Replace("\r", "").Split('\n');
             string s1 = "language=";
             foreach (var item in strs)
             {
@@ -163,8 +163,11 @@ namespace L8Driver
                 }
             }
             Common.Config.resourceDictionary = q.FirstOrDefault(d => d.Source.OriginalString.Equals(requestedCulture));
-            System.Windows.Application.Current.Resources.MergedDictionaries.Remove(Common.Config.resourceDictionary);
-            System.Windows.Application.Current.Resources.MergedDictionaries.Add(Common.Config.resourceDictionary);
+            if (Common.Config.resourceDictionary != null)
+            {
+                System.Windows.Application.Current.Resources.MergedDictionaries.Remove(Common.Config.resourceDictionary);
+                System.Windows.Application.Current.Resources.MergedDictionaries.Add(Common.Config.resourceDictionary);
+            }
         }
 
         public void InitializeComponent()

@@ -151,9 +151,10 @@ namespace windows_daltazo_cfu
                 if (rst == 0)
                 {
                     DfuApi.COMPONENT_INFO_REPORT info = (DfuApi.COMPONENT_INFO_REPORT)Marshal.PtrToStructure(cpuVer, typeof(DfuApi.COMPONENT_INFO_REPORT));
-                    Marshal.FreeHGlobal(cpuVer);
                     ver = $"{info.componentVersionsAndProperty[0].ComponentVersion.major}.{info.componentVersionsAndProperty[0].ComponentVersion.minor}.{info.componentVersionsAndProperty[0].ComponentVersion.build}.{info.componentVersionsAndProperty[0].ComponentVersion.revision}";
                 }
+                Marshal.FreeHGlobal(cpuVer);
+                Close(hDevice);
        
             }
             catch (Exception e)
@@ -192,9 +193,8 @@ namespace windows_daltazo_cfu
                 return false;
             }
 
-            // Compared as strings with String.CompareTo; true only when the package version sorts
-            // after the device version.
-            var b = (file762Ver.CompareTo(devVer) > 0);
+            // True only when the package version is newer than the device version, part by part.
+            var b = Utility.IsNewerVersion(file762Ver, devVer);
             if (unzipFolder != null)
             {
                 //delete unzip folder
@@ -227,7 +227,7 @@ namespace windows_daltazo_cfu
                 return false;
             }
 
-            var b = (fieleVer.CompareTo(devVer) > 0);
+            var b = Utility.IsNewerVersion(fieleVer, devVer);
             if (unzipFolder != null)
             {
                 //delete unzip folder
@@ -697,7 +697,7 @@ namespace windows_daltazo_cfu
             // Only the first top-level directory of the archive is searched. Chip folders must sit
             // directly inside it, and a folder whose path contains "8762" or "8763" sets both the
             // version and the images; if several match, the last one listed wins.
-            string[] filePaths = Directory.GetDirectories(versionPaths[0]);
+            string[] filePaths = versionPaths.Length == 0 ? null : Directory.GetDirectories(versionPaths[0]);
             //有多个文件夹内部含有8762文件夹以及8763文件夹
             if (filePaths == null)
             {
@@ -1010,6 +1010,7 @@ namespace windows_daltazo_cfu
             /* LN932 and RC better using the parameters of below */
             hidDevConfig.UsagePage = USAGEPAGE_763;
             hidDevConfig.UsageTlc = USAGE_763;
+            hidDevConfig.ReportNumber = 5;
 
             DfuApi.HID_REPORRID_INFO reportInfo = new DfuApi.HID_REPORRID_INFO();
             reportInfo.Usage = reportUsageArr[0];
@@ -1154,7 +1155,7 @@ namespace windows_daltazo_cfu
 
             string[] versionPaths = Directory.GetDirectories(folder);
 
-            string[] filePaths = Directory.GetDirectories(versionPaths[0]);
+            string[] filePaths = versionPaths.Length == 0 ? null : Directory.GetDirectories(versionPaths[0]);
             //有多个文件夹内部含有8762文件夹以及8763文件夹
             if (filePaths == null)
             {

@@ -15,14 +15,14 @@ namespace L8Driver.Tests
         public void Dispose() { Directory.Delete(dir, true); }
 
         // Builds <NAME>.zip holding fw/8762G_v<ver>/<NAME>_offer.bin and <NAME>_payload.bin,
-        // the layout RtkCfu.UnzipFile reads; without images the package can't be read.
-        private string MakeZip(bool dongle, string ver, bool withImages = true)
+        // the layout RtkCfu.UnzipFile reads; without images, or with them at the root, the package can't be read.
+        private string MakeZip(bool dongle, string ver, bool withImages = true, bool inFolder = true)
         {
             string name = dongle ? "DONGLE" : "MOUSE";
             string zipPath = Path.Combine(dir, name + ".zip");
             using (var zip = ZipFile.Open(zipPath, ZipArchiveMode.Create))
             {
-                string folder = "fw/8762G_v" + ver + "/";
+                string folder = inFolder ? "fw/8762G_v" + ver + "/" : "";
                 if (withImages)
                 {
                     zip.CreateEntry(folder + name + "_offer.bin");
@@ -45,6 +45,7 @@ namespace L8Driver.Tests
         [InlineData(false, "0.0.34.0", true)]
         [InlineData(false, "0.0.33.0", false)]
         [InlineData(true, "0.0.34.0", true)]
+        [InlineData(false, "0.0.100.0", true)]
         public void Check_OffersOnlyANewerPackage(bool dongle, string packageVer, bool expected)
         {
             string zip = MakeZip(dongle, packageVer);
@@ -58,11 +59,12 @@ namespace L8Driver.Tests
 
         // The pages set InfoCallback only when the update starts, so the check runs without one.
         [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public void Check_UnreadablePackageIsRefusedWithoutCallback(bool dongle)
+        [InlineData(false, true)]
+        [InlineData(true, true)]
+        [InlineData(false, false)]
+        public void Check_UnreadablePackageIsRefusedWithoutCallback(bool dongle, bool inFolder)
         {
-            string zip = MakeZip(dongle, "0.0.34.0", withImages: false);
+            string zip = MakeZip(dongle, "0.0.34.0", withImages: !inFolder, inFolder: inFolder);
 
             bool result = Check(new RtkCfu(), dongle, zip, "0.0.33.0", out string fileVer);
 

@@ -53,7 +53,7 @@ namespace L8Driver.Common
         {
             isStartup = isChecked;
             string filePath = AppDomain.CurrentDomain.BaseDirectory + "\\systemsetting.ini";
-            string[] lines = File.ReadAllText(filePath).Replace("\n", "").Split('\r');
+            string[] lines = File.ReadAllText(filePath).Replace("\r", "").Split('\n');
             string content = "";
             foreach (var line in lines)
             {
