@@ -542,7 +542,7 @@ namespace DrateMex
                 // finished, the next tick just stops the timer.
                 if ((DateTime.Now - startTime).TotalSeconds >= 60)
                 {
-                    timerout.Stop();
+                    (sender as DispatcherTimer).Stop();
                     
                     this.Dispatcher.Invoke(() =>
                     {
@@ -561,7 +561,7 @@ namespace DrateMex
             }
             else
             {
-                timerout.Stop();
+                (sender as DispatcherTimer).Stop();
             }
 
         }
@@ -692,6 +692,7 @@ namespace DrateMex
             CZNotification.RemoveAll("ENABLE");
             CZNotification.RemoveAll("PRESETTEXT");
             CZNotification.RemoveAll("DEVICEREFRESH");
+            CZNotification.RemoveAll("CHANGELANGUAGE");
 
             this.Hide();
             //跳转到上层菜单

@@ -152,11 +152,10 @@ namespace DrateMex
             {
                 string filename = Path.GetFileNameWithoutExtension(file);
                 string[] fileStrs = filename.Split('-');
-                // Only the text after the last '-' in the file name is read, with 'V' and dots
-                // removed and the rest compared as one integer. For example, "x-V1.10" gives 110
-                // and beats "x-V1.9", which gives 19. A name whose last segment is not all digits
-                // throws here.
-                if (int.Parse(fileStrs[fileStrs.Length - 1].ToUpper().Replace("V", "").Replace(".","")) > int.Parse(curVer.Replace(".", "")))
+                // Only the text after the last '-' in the file name is read, with 'V' removed and
+                // the rest compared part by part as numbers. For example, "x-V1.10" beats "x-V1.9".
+                // A name whose last segment is not a version is skipped.
+                if (Utility.IsNewerVersion(fileStrs[fileStrs.Length - 1].ToUpper().Replace("V", ""), curVer))
                 {
                     curVer = fileStrs[fileStrs.Length - 1].ToUpper().Replace("V", "");
                     filepath = file;
@@ -254,7 +253,7 @@ namespace DrateMex
             }
 
             //比较版本信息
-            bool isNewer = int.Parse(fileMouseFwVer.Replace(".", "")) > int.Parse(JsonData.firmware.Replace(".", ""));
+            bool isNewer = Utility.IsNewerVersion(fileMouseFwVer, JsonData.firmware);
 
             if (!isNewer)
             {
@@ -284,7 +283,7 @@ namespace DrateMex
         private void Btn_DongleUpgrade_Click(object sender, RoutedEventArgs e)
         {
             //比较版本信息
-            bool isNewer = int.Parse(fileDongleFwVer.Replace(".", "")) > int.Parse(Config.sDongleVer.Replace(".", ""));
+            bool isNewer = Utility.IsNewerVersion(fileDongleFwVer, Config.sDongleVer);
 
             if (!isNewer)
             {
@@ -341,11 +340,24 @@ namespace DrateMex
             p.StartInfo = start;
             p.OutputDataReceived += P_OutputDataReceived;
             p.ErrorDataReceived += P_ErrorDataReceived;
+            p.Exited += P_Exited;
             p.EnableRaisingEvents = true;           // 启用 Exited 事件   
             p.Start();//启动程序
             //异步读取标准输出，启用新的线程
             p.BeginOutputReadLine();
             p.BeginErrorReadLine();
+        }
+        //程序退出回调函数
+        private void P_Exited(object sender, EventArgs e)
+        {
+            // Waits until the last output line is handled. A tool that left without a failure or
+            // done line is reported as a failed upgrade.
+            ((Process)sender).WaitForExit();
+            if (isUpdating && !isWaitingReconnect)
+            {
+                ShowMsgBox(Utility.LanguageString("about_upgrade_failed"));
+                isUpdating = false;
+            }
         }
         private void P_ErrorDataReceived(object sender, DataReceivedEventArgs e)
         {
@@ -415,15 +427,15 @@ namespace DrateMex
                             || details.ToLower().Contains("再起動"))
                         {
                             Assembly assembly = Assembly.GetEntryAssembly();
-                            // The executable is looked up in the working directory, not in the
-                            // application base directory.
-                            string dir = Directory.GetCurrentDirectory();
+                            // The executable is looked up in the program's own folder.
+                            string dir = Path.GetDirectoryName(assembly.Location);
                             Process.Start(dir + "\\L8 Driver.exe");
                             Application.Current.Shutdown();
                         }
                         else
                         {
-                            Btn_FwUpgrade.IsEnabled = true;
+                            InitMouseFwData();
+                            InitDongleFwData();
                             Progress_FW.Visibility = Visibility.Hidden;
                             Lbl_Tips.Visibility = Visibility.Hidden;
                             CZNotification.Post("ENABLE", true);

@@ -10,7 +10,7 @@ namespace DrateMex {
     public partial class PageButton : Page {
         private void KeySet(string name, string code, string macroId = "", string msg = "", string presetid = "", string presettxt = "", string macroloopcount = "") {
             // Nothing is stored until a button has been selected.
-            if (this.button_select.Tag == null) {
+            if (this.button_select == null || this.button_select.Tag == null) {
                 return;
             }
             var select = this.button_select.Tag.ToString();

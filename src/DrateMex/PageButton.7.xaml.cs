@@ -11,7 +11,7 @@ namespace DrateMex
         private void KeySet_Default()
         {
             // A null tag means no button is selected, so the config is left as it is.
-            if (button_select.Tag == null) return;
+            if (button_select == null || button_select.Tag == null) return;
             // Tags are compared as strings, so an int tag of 6 matches "6" just as the string
             // does.
             switch (button_select.Tag.ToString())

@@ -68,9 +68,9 @@ namespace DrateMex
                     if (listSystemKey.Contains(curKey))
                         listSystemKey.Remove(curKey);
                 }
-                // A Win key is sent at once as a group with no main key. Other modifiers only
-                // update the list.
-                if (curKey == Key.LWin || curKey == Key.RWin)
+                // A pressed Win key is sent at once as a group with no main key; its release sends
+                // nothing, so that binding stays. Other modifiers only update the list.
+                if (e.IsDown && (curKey == Key.LWin || curKey == Key.RWin))
                 {
                     SendKeyGroup(Key.None);
                 }
@@ -170,7 +170,7 @@ namespace DrateMex
                 listSystemKey = new List<Key>();
             }
             // The Checked handler rejects a fourth modifier by unticking the box. checkedCount is
-            // maintained by Checkbox_Click and CheckSelectedSystemKey.
+            // maintained by Checkbox_Click, CheckSelectedSystemKey and MatchCustomKey.
             if (checkedCount >= 3)
             {
                 CheckBox cb = (CheckBox)sender;
@@ -301,8 +301,8 @@ namespace DrateMex
                         if (!Utility.isChinese(keyItem) && !listPredefine.Contains(keyItem))
                         {
                             text_custom.Text = keyItem;
-                            // Only single characters are converted to a Key. Longer names leave
-                            // selKey as it was.
+                            // A single character is converted by KeyConverter and a longer name
+                            // such as "F5" is parsed as a Key name. An unknown one gives Key.None.
                             if (text_custom.Text.Length == 1)
                             {
                                 try
@@ -315,10 +315,16 @@ namespace DrateMex
                                     selKey = Key.None;
                                 }
                             }
+                            else
+                            {
+                                Enum.TryParse(keyItem, out selKey);
+                            }
                         }
                         break;
                 }
             }
+            // The boxes ticked from the label count toward the limit of three.
+            checkedCount = listSystemKey.Count;
         }
 
         private void list_record_SelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -121,7 +121,8 @@ namespace DrateMex
         /// Maps every localized label cb_button can show to the English name used as key in
         /// dictMouseButtonValue. cb_button_SelectionChanged indexes it directly, so a label from a
         /// new language that is missing here throws KeyNotFoundException. English names map to
-        /// themselves, so a step whose key is already "Left" counts as a mouse button in case "8".
+        /// themselves, so a step whose key is already "Left" with a mouse code counts as a mouse
+        /// button in case "8".
         /// </summary>
         Dictionary<string, string> dictMouseButton = new Dictionary<string, string>
         {
@@ -220,6 +221,8 @@ namespace DrateMex
                     // language was zh-CN. Leaving restores cn only in that case.
                     if (record_mode == 2)
                     {
+                        // As at recording start, the first inserted step gets "0ms".
+                        previous = 0;
                         Console.WriteLine(GetCultureType());
                         if (GetCultureType() == "zh-CN")
                         {
@@ -308,9 +311,11 @@ namespace DrateMex
                         // without typing a new key.
                         newKeyMessage = buttonStatus.selInfo.key_message;
                         bool isButton = false;
+                        // A mouse step has a mouse code ("04xxxx") as key_message; the Left and
+                        // Right arrow keys share its name but store a virtual-key number.
                         foreach (string name in dictMouseButton.Keys)
                         {
-                            if (name == buttonStatus.selInfo.key)
+                            if (name == buttonStatus.selInfo.key && buttonStatus.selInfo.key_message.StartsWith("04"))
                             {
                                 isButton = true;
                                 break;
@@ -615,7 +620,6 @@ namespace DrateMex
         {
             try
             {
-                selMacro.status = curStatus;
                 string[] infos = new string[macroInfos.Count];
                 key_checks = new List<string>();
                 for (int i = 0; i < macroInfos.Count; i++)
@@ -665,6 +669,7 @@ namespace DrateMex
                     return;
                 }
                 selMacro.MacroInfos = infos;
+                selMacro.status = curStatus;
                 // Replaces the stored macro that has the same id, or appends it if there is none.
                 bool isExis = false;
                 for (int i = 0; i < JsonData.mouseMacro.Count; i++)
@@ -764,8 +769,8 @@ namespace DrateMex
             else
             {
                 // The recorded delay is the gap to the previous event, e.g. ids 1500 and 1620 give
-                // "120ms". previous is reset to 0 when recording is toggled, so the first step
-                // after that gets "0ms".
+                // "120ms". previous is reset to 0 when recording is toggled or insert mode
+                // starts, so the first step after that gets "0ms".
                 info.interval_orginal = string.Format("{0}ms", info.id - previous);
             }
 
@@ -820,14 +825,15 @@ namespace DrateMex
                 {
                     string content = selMacro.MacroInfos[i];
                     string[] lists = content.Split(' ');
-                    // A record with fewer than six fields stops loading at that point. Earlier
-                    // steps stay in macroInfos, but list_info is left without a DataContext.
-                    if (lists.Length < 6)
+                    // A record with fewer than six fields or a non-numeric id stops loading at
+                    // that point. Earlier steps stay in macroInfos, but list_info is left without
+                    // a DataContext.
+                    if (lists.Length < 6 || !long.TryParse(lists[0], out long id))
                     {
                         return;
                     }
                     MacroInfo info = new MacroInfo();
-                    info.id = long.Parse(lists[0]);
+                    info.id = id;
                     info.interval = lists[1];
                     info.interval_orginal = lists[1];
                     info.device = lists[2];
@@ -1368,11 +1374,15 @@ namespace DrateMex
                 list_box.SelectedIndex = -1;
                 Grid_Rename.Visibility = Visibility.Collapsed;
                 Grid_Edit.Visibility = Visibility.Hidden;
-                // A recording still running is stopped by replaying a click on the record button;
-                // Button_Click reads only the sender.
+                // A recording or insert still running is stopped by replaying a click on its
+                // button; Button_Click reads only the sender.
                 if (record_mode == 1)
                 {
                     Button_Click(btn_record, null);
+                }
+                else if (record_mode == 2)
+                {
+                    Button_Click(btn_insert, null);
                 }
             }
         }

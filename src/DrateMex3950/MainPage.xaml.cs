@@ -542,7 +542,7 @@ namespace DrateMex3950
                 // With a 5 s interval, this is reached on about the 12th tick.
                 if (time.TotalSeconds >= 60)
                 {
-                    timerout.Stop();
+                    (sender as DispatcherTimer).Stop();
                     this.Dispatcher.Invoke(new Action(() =>
                     {
                         SetButtonEnable(true);
@@ -555,7 +555,7 @@ namespace DrateMex3950
             }
             else
             {
-                timerout.Stop();
+                (sender as DispatcherTimer).Stop();
             }
 
         }
@@ -664,8 +664,8 @@ namespace DrateMex3950
 
         /// <summary>
         /// MESSAGEBOXCLOSE goes out first, so any open box closes before the page hides. ENABLE,
-        /// PRESETTEXT and DEVICEREFRESH are removed here and added again in Page_Loaded;
-        /// CHANGELANGUAGE stays registered.
+        /// PRESETTEXT, DEVICEREFRESH and CHANGELANGUAGE are removed here and added again in
+        /// Page_Loaded.
         /// </summary>
         private void Btn_Back_Click(object sender, RoutedEventArgs e)
         {
@@ -673,6 +673,7 @@ namespace DrateMex3950
             CZNotification.RemoveAll("ENABLE");
             CZNotification.RemoveAll("PRESETTEXT");
             CZNotification.RemoveAll("DEVICEREFRESH");
+            CZNotification.RemoveAll("CHANGELANGUAGE");
             this.Hide();
             CZNotification.Post("GOBACK", true);
         }

@@ -153,10 +153,9 @@ namespace DrateMex3950
             {
                 string fileName = System.IO.Path.GetFileNameWithoutExtension(f);
                 string[] strSplit = fileName.Split('-');
-                // Versions are compared as the integer made of their digits with dots removed. For
-                // example, "fw-V1.2.3" counts as 123. A file name whose last '-' segment is not
-                // numeric after this throws FormatException.
-                if (int.Parse(strSplit[strSplit.Length - 1].ToUpper().Replace("V", "").Replace(".", "")) > int.Parse(fmVersionInCurrent.Replace(".", "")))
+                // Versions are compared part by part as numbers, so "fw-V1.10" beats "fw-V1.9". A
+                // file name whose last '-' segment is not a version is skipped.
+                if (L8Driver.Utility.IsNewerVersion(strSplit[strSplit.Length - 1].ToUpper().Replace("V", ""), fmVersionInCurrent))
                 {
                     fmVersionInCurrent = strSplit[strSplit.Length - 1].ToUpper().Replace("V", "");
                     filePath = f;
@@ -234,9 +233,9 @@ namespace DrateMex3950
                 return;
             }
 
-            // Both versions are reduced to their digits, so a file version of "1.2.0" compares as
-            // 120 against the device's digit string.
-            bool isNeedUpgrade = int.Parse(fileMouseFwVer.Replace(".", "")) > int.Parse(JsonData.firmware.Replace(".", ""));
+            // Both versions are compared part by part as numbers, so "1.10.0" is newer than
+            // "1.9.0". An empty or unreadable file version counts as not newer.
+            bool isNeedUpgrade = L8Driver.Utility.IsNewerVersion(fileMouseFwVer, JsonData.firmware);
             if (!isNeedUpgrade)
             {
                 MessageBoxHelper.Info((string)Application.Current.Resources["about_fw_upgrade_unable3"], L8Driver.Utility.LanguageString("tips"), callback => { }, MessageBoxWindow.ButtonType.OK);
@@ -263,7 +262,7 @@ namespace DrateMex3950
 
         private void Btn_DongleUpgrade_Click(object sender, RoutedEventArgs e)
         {
-            bool isNeedUpgrade = int.Parse(fileDongleFwVer.Replace(".", "")) > int.Parse(Config.sDongleVer.Replace(".", ""));
+            bool isNeedUpgrade = L8Driver.Utility.IsNewerVersion(fileDongleFwVer, Config.sDongleVer);
             if (!isNeedUpgrade)
             {
                 MessageBoxHelper.Info(L8Driver.Utility.LanguageString("about_fw_upgrade_unable3"), L8Driver.Utility.LanguageString("tips"), callback => { }, MessageBoxWindow.ButtonType.OK);
@@ -311,10 +310,23 @@ namespace DrateMex3950
             // need the redirected streams set above.
             t.OutputDataReceived += new DataReceivedEventHandler(P_OutputDataReceived);
             t.ErrorDataReceived += new DataReceivedEventHandler(P_ErrorDataReceived);
+            t.Exited += new EventHandler(P_Exited);
             t.EnableRaisingEvents = true;
             t.Start();
             t.BeginOutputReadLine();
             t.BeginErrorReadLine();
+        }
+
+        private void P_Exited(object sender, EventArgs e)
+        {
+            // Waits until the last output line is handled. A tool that left without a failure or
+            // done line is reported as a failed upgrade.
+            ((Process)sender).WaitForExit();
+            if (isUpdating && !isWaitingReconnect)
+            {
+                ShowMsgBox(L8Driver.Utility.LanguageString("about_upgrade_failed"));
+                isUpdating = false;
+            }
         }
 
         private void P_ErrorDataReceived(object sender, DataReceivedEventArgs e)
@@ -400,7 +412,8 @@ namespace DrateMex3950
                         }
                         else
                         {
-                            Btn_FwUpgrade.IsEnabled = true;
+                            InitMouseFwData();
+                            InitDongleFwData();
                             Progress_FW.Visibility = Visibility.Collapsed;
                             Lbl_Tips.Visibility = Visibility.Collapsed;
                             CZNotification.Post("ENABLE", true);

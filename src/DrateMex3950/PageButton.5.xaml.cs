@@ -12,7 +12,7 @@ namespace DrateMex3950
         void KeySet(string name, string code, string macroId="", string msg="", string presetid = "", string presettxt = "", string macroloopcount = "")
         {
             // Without a selected button there is no target, so nothing changes.
-            if (button_select.Tag == null)
+            if (button_select == null || button_select.Tag == null)
             {
                 return;
             }

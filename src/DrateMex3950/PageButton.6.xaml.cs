@@ -18,7 +18,7 @@ namespace DrateMex3950
         void KeySet_Default()
         {
             // With no tag there is no button to reset, so nothing is changed.
-            if (button_select.Tag == null)
+            if (button_select == null || button_select.Tag == null)
                 return;
 
             // The tag is matched as a string, so only the exact texts in the cases below take

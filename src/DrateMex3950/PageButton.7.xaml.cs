@@ -148,7 +148,7 @@ namespace DrateMex3950
             radio_count = CreateRepeatRadioButton("3");
             radio_count.SetResourceReference(ContentControl.ContentProperty, "keyMapping_marco_loop");
             panelMacro.Children.Add(radio_count);
-            text_count = new TextBox();
+            text_count = new TextBox { MaxLength = 5 };
             text_count.TextChanged += text_count_TextChanged;
             text_count.PreviewTextInput += text_count_PreviewTextInput;
             panelMacro.Children.Add(text_count);
@@ -310,10 +310,10 @@ namespace DrateMex3950
                     }
                 }
 
-                if (key == Key.LWin || key == Key.RWin)
+                if (e.IsDown && (key == Key.LWin || key == Key.RWin))
                 {
-                    // The Win keys send the group at once with no main key, so a combination made
-                    // only of modifiers is applied.
+                    // A pressed Win key sends the group at once with no main key, so a combination
+                    // made only of modifiers is applied. Its release sends nothing and keeps it.
                     SendKeyGroup(Key.None);
                 }
             }
@@ -573,8 +573,9 @@ namespace DrateMex3950
                         if (!Utility.isChinese(text) && !listPredefine.Contains(text))
                         {
                             text_custom.Text = text;
-                            // Only a single-character key is converted back to selKey. A failed
-                            // conversion leaves Key.None.
+                            // A single-character key is converted back to selKey and a longer
+                            // name such as "F5" is parsed as a Key name. A failed conversion leaves
+                            // Key.None.
                             if (text_custom.Text.Length == 1)
                             {
                                 try
@@ -587,10 +588,16 @@ namespace DrateMex3950
                                     selKey = Key.None;
                                 }
                             }
+                            else
+                            {
+                                Enum.TryParse(text, out selKey);
+                            }
                         }
                         break;
                 }
             }
+            // The boxes ticked from the label count toward the limit of three.
+            checkedCount = listSystemKey.Count;
         }
         //============================================================End
 

@@ -193,11 +193,16 @@ namespace DrateMex3950
                 Grid_Rename.Visibility = Visibility.Hidden;
                 Grid_Edit.Visibility = Visibility.Collapsed;
 
-                // Only recording is stopped when the page hides, by replaying the record button's
-                // click, whose Tag "1" toggles mode 1 off.
+                // Recording or inserting is stopped when the page hides, by replaying the record
+                // button's click (Tag "1" toggles mode 1 off) or the insert button's (Tag "3"
+                // toggles mode 2 off).
                 if (record_mode == 1)
                 {
                     Button_Click(btn_record, null);
+                }
+                else if (record_mode == 2)
+                {
+                    Button_Click(btn_insert, null);
                 }
             }
         }
@@ -265,6 +270,8 @@ namespace DrateMex3950
 
                     if (record_mode == 2)
                     {
+                        // As at recording start, the first inserted step gets 0ms.
+                        previous = 0;
                         Console.WriteLine(GetCultureType());
                         // Stopping insert restores the cn layout only when the input language was
                         // zh-CN here; any other starting language is left on en.
@@ -360,9 +367,11 @@ namespace DrateMex3950
                         //判断是不是鼠标键
                         var ifMouse = false;
 
+                        // A mouse step has a mouse code ("04xxxx") as key_message; the Left and
+                        // Right arrow keys share its name but store a virtual-key number.
                         foreach (var macro_button in dictMouseButton.Keys)
                         {
-                            if (macro_button == buttonStatus.selInfo.key)
+                            if (macro_button == buttonStatus.selInfo.key && buttonStatus.selInfo.key_message.StartsWith("04"))
                             {
                                 ifMouse = true;
                                 break;
@@ -667,8 +676,6 @@ namespace DrateMex3950
         {
             try
             {
-                selMacro.status = curStatus;
-
                 string[] infos = new string[macroInfos.Count];
 
                 key_checks = new List<string>();
@@ -722,6 +729,7 @@ namespace DrateMex3950
                 }
 
                 selMacro.MacroInfos = infos;
+                selMacro.status = curStatus;
 
                 // Replacing by id keeps the macro's position in the list; an id that is not found
                 // is appended.
@@ -828,8 +836,8 @@ namespace DrateMex3950
 
             info.flag = keyEvent.IsDown ? "↓" : "↑";
 
-            // previous is reset to 0 only when recording is toggled, so the first recorded step
-            // gets 0ms. Insert mode measures from the last captured event.
+            // previous is reset to 0 when recording is toggled or insert mode starts, so the
+            // first recorded or inserted step gets 0ms.
             if (previous == 0)
             {
                 info.interval_orginal = "0ms";
@@ -897,14 +905,15 @@ namespace DrateMex3950
                     string msg = selMacro.MacroInfos[i];
                     string[] ss = msg.Split(' ');
 
-                    // A line with fewer than six fields stops loading here. list_info stays
-                    // unbound, and the delay mode and buttons are not refreshed for this macro.
-                    if (ss.Length < 6)
+                    // A line with fewer than six fields or a non-numeric id stops loading here.
+                    // list_info stays unbound, and the delay mode and buttons are not refreshed
+                    // for this macro.
+                    if (ss.Length < 6 || !long.TryParse(ss[0], out long id))
                     {
                         return;
                     }
                     MacroInfo macroInfo = new MacroInfo();
-                    macroInfo.id = long.Parse(ss[0]);
+                    macroInfo.id = id;
                     macroInfo.interval = ss[1];
                     macroInfo.interval_orginal = ss[1];
                     macroInfo.device = ss[2];
