@@ -511,7 +511,7 @@ namespace EvsaTro
                 TimeSpan sp = DateTime.Now - startTime;
                 if (sp.TotalSeconds >= 60)
                 {
-                    timerout.Stop();
+                    (sender as DispatcherTimer).Stop();
                     Dispatcher.Invoke(new Action(() => {
                         SetButtonEnable(true);
                         MessageBoxHelper.Info(
@@ -526,7 +526,7 @@ namespace EvsaTro
             }
             else
             {
-                timerout.Stop();
+                (sender as DispatcherTimer).Stop();
             }
         }
 
@@ -635,8 +635,9 @@ namespace EvsaTro
         }
 
         /// <summary>
-        /// Drops the ENABLE, PRESETTEXT and DEVICEREFRESH handlers added in Page_Loaded before
-        /// hiding, so button events and device refreshes no longer reach this page.
+        /// Drops the ENABLE, PRESETTEXT, DEVICEREFRESH and CHANGELANGUAGE handlers added in
+        /// Page_Loaded before hiding, so button events, device refreshes and language changes no
+        /// longer reach this page.
         /// </summary>
         private void Btn_Back_Click(object sender, RoutedEventArgs e)
         {
@@ -644,6 +645,7 @@ namespace EvsaTro
             CZNotification.RemoveAll("ENABLE");
             CZNotification.RemoveAll("PRESETTEXT");
             CZNotification.RemoveAll("DEVICEREFRESH");
+            CZNotification.RemoveAll("CHANGELANGUAGE");
             this.Hide();
             CZNotification.Post("GOBACK", true);
         }

@@ -155,10 +155,10 @@ namespace EvsaTro
 
                 string[] names = filenameWithoutExtension.Split('-');
 
-                // The last '-' segment is read as the version, with 'V' and dots stripped and
-                // compared as an integer. "x-V1.2.3" gives 123. A segment that is not numeric
-                // makes int.Parse throw. With no .bin files the result is "".
-                if (int.Parse(names[names.Length-1].ToUpper().Replace("V", "").Replace(".", "")) > int.Parse(maxVer.Replace(".", ""))) 
+                // The last '-' segment is read as the version, with 'V' stripped, and compared
+                // part by part as numbers ("x-V1.10" beats "x-V1.9"). A segment that is not a
+                // version is skipped. With no .bin files the result is "".
+                if (Utility.IsNewerVersion(names[names.Length-1].ToUpper().Replace("V", ""), maxVer)) 
                 {
                     maxVer = names[names.Length - 1].ToUpper().Replace("V", "");
                     pathReturn = filePath;
@@ -241,7 +241,7 @@ namespace EvsaTro
             }
             else
             {
-                bool isNewRelease = int.Parse(fileMouseFwVer.Replace(".", "")) > int.Parse(JsonData.firmware.Replace(".", ""));
+                bool isNewRelease = Utility.IsNewerVersion(fileMouseFwVer, JsonData.firmware);
                 if (!(isNewRelease))
                 {
                     MessageBoxHelper.Info((string)Application.Current.Resources["about_fw_upgrade_unable3"], Utility.LanguageString("tips"), (callback) =>
@@ -269,9 +269,9 @@ namespace EvsaTro
 
         private void Btn_DongleUpgrade_Click(object sender, RoutedEventArgs e)
         {
-            // The dongle button has no connection or all-zero check here. The same int.Parse rule
-            // applies to both versions.
-            bool isNewRelease = int.Parse(fileDongleFwVer.Replace(".", "")) > int.Parse(Common.Config.sDongleVer.Replace(".", ""));
+            // The dongle button has no connection or all-zero check here. An empty or unreadable
+            // file version counts as not newer.
+            bool isNewRelease = Utility.IsNewerVersion(fileDongleFwVer, Common.Config.sDongleVer);
             if (!(isNewRelease))
             {
                 MessageBoxHelper.Info(Utility.LanguageString("about_fw_upgrade_unable3"), Utility.LanguageString("tips"), (callback) =>
@@ -414,17 +414,18 @@ namespace EvsaTro
                             || details.ToLower().Contains("reiniciará") || details.ToLower().Contains("reiniciado")
                             || details.ToLower().Contains("перезапущено") || details.ToLower().Contains("再起動"))
                         {
-                            // The executable is looked up in the current working directory, not
-                            // the base directory. It is launched before the shutdown.
-                            string pPath = Directory.GetCurrentDirectory();
+                            // The executable is looked up in the program's own folder. It is
+                            // launched before the shutdown.
+                            string pPath = Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location);
                             Process.Start(pPath+  "\\L8 Driver.exe");
                             Application.Current.Shutdown();
                         }
                         else
                         {
-                            // After the failure message this restores the page and re-enables the
-                            // rest of the app.
-                            Btn_FwUpgrade.IsEnabled = true;
+                            // After the failure message this restores the page, sets both upgrade
+                            // buttons from the device's versions and re-enables the rest of the app.
+                            InitMouseFwData();
+                            InitDongleFwData();
                             Progress_FW.Visibility = Visibility.Hidden;
                             Lbl_Tips.Visibility = Visibility.Hidden;
                             CZNotification.Post("ENABLE",true);

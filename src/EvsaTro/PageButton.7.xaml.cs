@@ -27,7 +27,7 @@ namespace EvsaTro
         /// </summary>
         private void KeySet(string name,string code,string macroId = "",string msg = "",string presetid="", string presettxt = "",string macroloopcount = "")
         {
-            if (button_select.Tag == null)
+            if (button_select == null || button_select.Tag == null)
                 return;
             string btnId = button_select.Tag.ToString();
 

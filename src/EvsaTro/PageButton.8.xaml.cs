@@ -22,7 +22,7 @@ namespace EvsaTro
         private void KeySet_Default()
         {
             // With no button selected, nothing is reset.
-            if (button_select.Tag == null)
+            if (button_select == null || button_select.Tag == null)
             {
 
             }

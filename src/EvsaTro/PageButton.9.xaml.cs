@@ -310,8 +310,8 @@ namespace EvsaTro
                         if ( !key.isChinese() && !listPredefine.Contains( key ) )
                         {
                             text_custom.Text = key;
-                            // Only a one-character key sets selKey. An unknown character gives
-                            // Key.None, and longer names leave selKey unchanged.
+                            // A one-character key is converted by KeyConverter and a longer name
+                            // such as "F5" is parsed as a Key name. An unknown one gives Key.None.
                             if ( text_custom.Text.Length == 1 )
                             {
                                 try
@@ -324,11 +324,16 @@ namespace EvsaTro
                                     selKey = Key.None;
                                 }
                             }
+                            else
+                            {
+                                Enum.TryParse( key, out selKey );
+                            }
                         }
                         break;
                 }
             }
-
+            // The boxes ticked from the label count toward the limit of three.
+            checkedCount = listSystemKey.Count;
         }
         /// <summary>
         /// 录制

@@ -184,6 +184,11 @@ namespace EvsaTro
                     // sets mode 3.
                     Button_Click(btn_record, null);
                 }
+                else if (record_mode == 2)
+                {
+                    // Insert mode is ended by its toggle too, which restores the keyboard layout.
+                    Button_Click(btn_insert, null);
+                }
             }
         }
 
@@ -255,6 +260,7 @@ namespace EvsaTro
                         }
                         PostMessage(hw_board, wm_in, IntPtr.Zero, LoadKeyboardLayout(en, klf));
                         Console.WriteLine(PageMacro.GetCultureType());
+                        previous = 0;
                         // Selecting the first step runs list_info_SelectionChanged, which sets
                         // insert_index to 0.
                         list_info.SelectedIndex = 0;
@@ -334,10 +340,12 @@ namespace EvsaTro
                         // Starts from the current code, so pressing OK without choosing a new key
                         // keeps it.
                         newKeyMessage = buttonStatus.selInfo.key_message;
+                        // A mouse step has a mouse code ("04xxxx") as key_message; the Left and
+                        // Right arrow keys share its name but store a virtual-key number.
                         bool b1 = false;
                         foreach (string k in dictMouseButton.Keys)
                         {
-                            if (k == buttonStatus.selInfo.key)
+                            if (k == buttonStatus.selInfo.key && buttonStatus.selInfo.key_message.StartsWith("04"))
                             {
                                 b1 = true;
                                 break;
@@ -645,7 +653,6 @@ namespace EvsaTro
                 // earlier unmatched "↓" of the same key, every step needs a key_message, and
                 // nothing may be left pressed at the end. Each early return skips
                 // JsonData.SaveMacro.
-                selMacro.status = curStatus;
                 string[] infos = new string[macroInfos.Count];
                 key_checks = new List<string>();
                 for (int i = 0; i < macroInfos.Count; i++)
@@ -693,6 +700,7 @@ namespace EvsaTro
                     return;
                 }
                 selMacro.MacroInfos = infos;
+                selMacro.status = curStatus;
                 bool isexist = false;
                 // Replaces the stored macro that has the same id, or appends it if no stored macro
                 // has that id.
@@ -779,7 +787,7 @@ namespace EvsaTro
 
                 // The id is a timestamp in milliseconds (ticks / 10000). The interval is the
                 // difference from the previous recorded step. When previous is 0, which is right
-                // after recording is toggled, the step gets 0ms.
+                // after recording is toggled or insert mode starts, the step gets 0ms.
                 info.id = DateTime.Now.Ticks / 10000;
                 info.key = k.ToString();
                 // Digit keys arrive as "D0" to "D9" and keypad keys as "NumPad0" to "NumPad9".
@@ -845,14 +853,14 @@ namespace EvsaTro
                 {
                     string item = selMacro.MacroInfos[i];
                     string[] ay = item.Split(' ');
-                    if (ay.Length < 6)
+                    if (ay.Length < 6 || !long.TryParse(ay[0], out long id))
                     {
-                        // A step string with fewer than six fields stops parsing. list_info is
-                        // then left without data.
+                        // A step string with fewer than six fields or a non-numeric id stops
+                        // parsing. list_info is then left without data.
                         return;
                     }
                     MacroInfo info = new MacroInfo();
-                    info.id = long.Parse(ay[0]);
+                    info.id = id;
                     info.interval = ay[1];
                     info.interval_orginal = ay[1];
                     info.device = ay[2];

@@ -531,7 +531,7 @@ namespace L7DorriRix
             {
                 if ((DateTime.Now - startTime).TotalSeconds >= 60)
                 {
-                    timerout.Stop();
+                    (sender as DispatcherTimer).Stop();
                     this.Dispatcher.Invoke(() =>
                     {
                         SetButtonEnable();
@@ -543,7 +543,7 @@ namespace L7DorriRix
             }
             else
             {
-                timerout.Stop();
+                (sender as DispatcherTimer).Stop();
             }
         }
 
@@ -655,6 +655,7 @@ namespace L7DorriRix
             CZNotification.RemoveAll("ENABLE");
             CZNotification.RemoveAll("PRESETTEXT");
             CZNotification.RemoveAll("DEVICEREFRESH");
+            CZNotification.RemoveAll("CHANGELANGUAGE");
 
             this.Hide();
             CZNotification.Post("GOBACK", (object)true);

@@ -150,18 +150,17 @@ namespace L7DorriRix
                 string fileName = Path.GetFileNameWithoutExtension(file);
                 string[] words = fileName.Split('-');
 
-                // Only the text after the last '-' in the file name counts. "V" and the dots are
-                // stripped and the rest is compared as an integer, so "fw-V1.2.3" gives 123, which
-                // beats the starting "0.0" (0). That segment must be digits once stripped, or
-                // int.Parse throws.
-                if (int.Parse(words[words.Length - 1].ToUpper().Replace("V", "").Replace(".", "")) > int.Parse(v.Replace(".", "")))
+                // Only the text after the last '-' in the file name counts. "V" is stripped and
+                // the rest is compared part by part as numbers, so "fw-V1.10" beats "fw-V1.9" and
+                // both beat the starting "0.0". A segment that is not a version is skipped.
+                if (Utility.IsNewerVersion(words[words.Length - 1].ToUpper().Replace("V", ""), v))
                 {
                     v = words[words.Length - 1].ToUpper().Replace("V", "");
                     filePath = file;
                 }
             }
 
-            // Stays "" when no .bin file is found or none scores above 0.
+            // Stays "" when no .bin file is found or none is newer than "0.0".
             return filePath;
         }
 
@@ -229,14 +228,11 @@ namespace L7DorriRix
                 MessageBoxHelper.Info(Utility.LanguageString("about_fw_upgrade_unable2"), Utility.LanguageString("tips"), (callback) => { }, MessageBoxWindow.ButtonType.OK);
                 return;
             }
-            // Versions are compared by joining their digits, so "1.2.0" becomes 120. This only
-            // orders correctly when both strings share the same layout. It relies on a mouse
-            // firmware file having been found, since "" cannot be parsed.
-            int r = int.Parse(fileMouseFwVer.Replace(".", ""));
-            int n = int.Parse(JsonData.firmware.Replace(".", ""));
+            // Versions are compared part by part as numbers, so "1.10.0" is newer than "1.9.0".
+            // A missing or unreadable file version counts as not newer.
             // Only a strictly newer file is offered. An equal version is refused like an older
             // one.
-            bool ischeck = r > n;
+            bool ischeck = Utility.IsNewerVersion(fileMouseFwVer, JsonData.firmware);
             if (!ischeck)
             {
                 MessageBoxHelper.Info($"{Application.Current.Resources["about_fw_upgrade_unable3"]}", Utility.LanguageString("tips"), (callback) => { }, MessageBoxWindow.ButtonType.OK);
@@ -260,7 +256,7 @@ namespace L7DorriRix
         //升级dongle固件
         private void Btn_DongleUpgrade_Click(object sender, RoutedEventArgs e)
         {
-            bool ischeck = int.Parse(fileDongleFwVer.Replace(".", "")) > int.Parse(Config.sDongleVer.Replace(".", ""));//对比大小
+            bool ischeck = Utility.IsNewerVersion(fileDongleFwVer, Config.sDongleVer);//对比大小
             if (!ischeck)
             {
                 MessageBoxHelper.Info(Utility.LanguageString("about_fw_upgrade_unable3"), Utility.LanguageString("tips"), (callback) => { }, MessageBoxWindow.ButtonType.OK);
@@ -400,14 +396,15 @@ namespace L7DorriRix
                         {//固件升级完需要重启软件
 
                             Assembly exeAssembly = Assembly.GetEntryAssembly();
-                            string currentPath = Directory.GetCurrentDirectory();
-                            // A new instance is launched from the working directory before
+                            string currentPath = Path.GetDirectoryName(exeAssembly.Location);
+                            // A new instance is launched from the program's own folder before
                             // shutting down, so the new firmware is read fresh at startup.
                             Process.Start($"{currentPath}\\L8 Driver.exe");
                             Application.Current.Shutdown();
                         } else
                         {
-                            Btn_FwUpgrade.IsEnabled = true;
+                            InitMouseFwData();
+                            InitDongleFwData();
                             Progress_FW.Visibility = Visibility.Collapsed;
                             Lbl_Tips.Visibility = Visibility.Collapsed;
                             CZNotification.Post("ENABLE", true);

@@ -23,7 +23,7 @@ namespace L7DorriRix
         {
 
             // With no button selected, nothing is stored.
-            if (button_select.Tag == null)
+            if (button_select == null || button_select.Tag == null)
             {
                 return;
             }

@@ -15,7 +15,7 @@ namespace L7DorriRix
         private void KeySet_Default()
         {
             // With no button selected there is nothing to reset, so the config is left unchanged.
-            if (button_select.Tag == null)
+            if (button_select == null || button_select.Tag == null)
             {
                 return;
             }

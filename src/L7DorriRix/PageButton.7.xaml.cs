@@ -380,8 +380,9 @@ namespace L7DorriRix
                         if (!Utility.isChinese(selectChar) && !listPredefine.Contains(selectChar))
                         {
                             text_custom.Text = selectChar;
-                            // Only a single-character part is converted to a Key. If conversion
-                            // fails, Key.None is used. A longer part leaves selKey unchanged.
+                            // A single-character part is converted by KeyConverter and a longer
+                            // part such as "F5" is parsed as a Key name. If either fails,
+                            // Key.None is used.
                             if (text_custom.Text.Length == 1)
                             {
                                 try
@@ -394,11 +395,17 @@ namespace L7DorriRix
                                     selKey = Key.None;
                                 }
                             }
+                            else
+                            {
+                                Enum.TryParse(selectChar, out selKey);
+                            }
                             break;
                         }
                         break;
                 }
             }
+            // The boxes ticked from the label count toward the limit of three.
+            checkedCount = listSystemKey.Count;
         }
         #endregion
 

@@ -176,11 +176,15 @@ namespace L7DorriRix
 
                 Grid_Rename.Visibility = Visibility.Hidden;
                 Grid_Edit.Visibility = Visibility.Collapsed;
-                // A recording still running is stopped through the normal toggle (1 becomes 3), so
-                // the button visuals reset too.
+                // A recording or insert still running is stopped through its normal toggle (1 or 2
+                // becomes 3), so the button visuals and keyboard layout reset too.
                 if (record_mode == 1)
                 {
                     Button_Click(btn_record, null);
+                }
+                else if (record_mode == 2)
+                {
+                    Button_Click(btn_insert, null);
                 }
             }
         }
@@ -248,6 +252,7 @@ namespace L7DorriRix
                         // are captured.
                         PostMessage(hw_board, wm_in, IntPtr.Zero, LoadKeyboardLayout(en, klf));
                         Console.WriteLine(GetCultureType());
+                        previous = 0;
                         // Selecting the first step fires list_info_SelectionChanged, which sets
                         // insert_index to 0. Inserts then start at the top.
                         list_info.SelectedIndex = 0;
@@ -320,11 +325,12 @@ namespace L7DorriRix
                         newKeyMessage = buttonStatus.selInfo.key_message;
 
                         // A step counts as a mouse step when its key matches any localized or
-                        // English button name.
+                        // English button name and its key_message is a mouse code ("04xxxx"); the
+                        // Left and Right arrow keys share the name but store a virtual-key number.
                         bool isMouse = false;
                         foreach (var item in dictMouseButton.Keys)
                         {
-                            if (item == buttonStatus.selInfo.key)
+                            if (item == buttonStatus.selInfo.key && buttonStatus.selInfo.key_message.StartsWith("04"))
                             {
                                 isMouse = true;
                                 break;
@@ -596,8 +602,6 @@ namespace L7DorriRix
         {
             try
             {
-                selMacro.status = curStatus;
-
                 // Steps serialize in list order, so their order on the device follows the list,
                 // not the ids.
                 string[] infos = new string[macroInfos.Count];
@@ -644,6 +648,7 @@ namespace L7DorriRix
                     return;
                 }
                 selMacro.MacroInfos = infos;
+                selMacro.status = curStatus;
 
                 bool isExit = false;
                 // Replaces the stored macro with the same id, or appends it if none matches.
@@ -786,14 +791,14 @@ namespace L7DorriRix
                     // Device is saved as "", so a recorded step has two adjacent spaces. Split('
                     // ') then still yields six fields, with devArr[2] as "".
                     var devArr = devInfo.Split(' ');
-                    if (devArr.Length < 6)
+                    if (devArr.Length < 6 || !long.TryParse(devArr[0], out long id))
                     {
-                        // A step with fewer than six fields stops the load; list_info stays
-                        // unbound and the delay mode is not applied.
+                        // A step with fewer than six fields or a non-numeric id stops the load;
+                        // list_info stays unbound and the delay mode is not applied.
                         return;
                     }
                     MacroInfo info = new MacroInfo();
-                    info.id = long.Parse(devArr[0]);
+                    info.id = id;
                     info.interval = devArr[1];
                     info.interval_orginal = devArr[1];
                     info.device = devArr[2];
