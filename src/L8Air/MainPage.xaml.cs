@@ -31,8 +31,9 @@ namespace L8Air
         #region #load
         private void Page_Loaded(object sender, RoutedEventArgs e)
         {
-            // Handlers are added on every load. Btn_Back_Click removes ENABLE, PRESETTEXT and
-            // DEVICEREFRESH again, so a reload after going back does not stack them.
+            // Handlers are added on every load. Btn_Back_Click removes ENABLE, PRESETTEXT,
+            // DEVICEREFRESH and CHANGELANGUAGE again, so a reload after going back does not
+            // stack them.
             CZNotification.Add("ENABLE", new Action<dynamic>(obj =>
             {
                 this.Dispatcher.Invoke(new Action(() =>
@@ -514,7 +515,7 @@ namespace L8Air
             {
                 if ((DateTime.Now- startTime).TotalSeconds >= 60)
                 {                        
-                        timerout.Stop();
+                        ((System.Windows.Threading.DispatcherTimer)sender).Stop();
                         this.Dispatcher.Invoke(new Action(() =>
                         {
                             SetButtonEnable();
@@ -526,7 +527,7 @@ namespace L8Air
             }
             else
             {
-                timerout.Stop();
+                ((System.Windows.Threading.DispatcherTimer)sender).Stop();
             }
         }
         #endregion
@@ -617,11 +618,12 @@ namespace L8Air
         private void Btn_Back_Click(object sender, RoutedEventArgs e)
         {
             // Open message boxes are closed and handlers removed before hiding. A hidden page then
-            // does not react to device, enable or preset-text events.
+            // does not react to device, enable, preset-text or language events.
             CZNotification.Post("MESSAGEBOXCLOSE", true);
             CZNotification.RemoveAll("ENABLE");
             CZNotification.RemoveAll("PRESETTEXT");
             CZNotification.RemoveAll("DEVICEREFRESH");
+            CZNotification.RemoveAll("CHANGELANGUAGE");
             this.Hide();
             CZNotification.Post("GOBACK", true);
         }

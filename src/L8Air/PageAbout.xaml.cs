@@ -357,18 +357,18 @@ namespace L8Air
                             details.ToLower().Contains("reiniciado") || details.ToLower().Contains("перезапущено") || details.ToLower().Contains("再起動"))
                         {
                             Assembly asm = Assembly.GetEntryAssembly();
-                            // The executable is resolved against the current working directory,
-                            // not the application base directory.
-                            string path = Directory.GetCurrentDirectory();
+                            // The executable is resolved against the program's own folder, not
+                            // the current working directory.
+                            string path = Path.GetDirectoryName(asm.Location);
                             Process.Start(path + "\\L8 Driver.exe");
                             Application.Current.Shutdown();
                         }
                         else
                         {
-                            // Only the mouse button is re-enabled here. The dongle button stays
-                            // disabled until InitDongleFwData runs again on the next visibility
-                            // change or DEVICEREFRESH.
-                            Btn_FwUpgrade.IsEnabled = true;
+                            // Both upgrade buttons are restored from the device's versions, as
+                            // when the page is shown.
+                            InitMouseFwData();
+                            InitDongleFwData();
                             Progress_FW.Visibility = Visibility.Hidden;
                             Lbl_Tips.Visibility = Visibility.Hidden;
                             CZNotification.Post("ENABLE", true);

@@ -40,7 +40,10 @@ namespace L8Air
 
         private void Page_MouseUp(object sender, MouseButtonEventArgs e)
         {
-            ChangeButtonSelect(button_select, false);
+            if (button_select != null)
+            {
+                ChangeButtonSelect(button_select, false);
+            }
             tabview.Visibility = Visibility.Hidden;
             selKey = Key.None;
             curMacroTitle = null;

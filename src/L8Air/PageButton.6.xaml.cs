@@ -7,7 +7,7 @@ namespace L8Air
 		private void KeySet(string name, string code, string macroId = "", string msg = "", string presetid = "", string presettxt = "", string macroloopcount = "")
 		{
 			// With no button selected, nothing is stored.
-			if (button_select.Tag == null)
+			if (button_select == null || button_select.Tag == null)
 			{
 				return;
 			}

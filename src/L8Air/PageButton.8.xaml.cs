@@ -193,8 +193,8 @@ namespace L8Air
                 checkedCount = 0;
                 listSystemKey = new List<System.Windows.Input.Key>();
             }
-            // checkedCount is kept by Checkbox_Click and CheckSelectedSystemKey; once it reaches
-            // three, a further check is reverted here.
+            // checkedCount is kept by Checkbox_Click, CheckSelectedSystemKey and MatchCustomKey;
+            // once it reaches three, a further check is reverted here.
             if (checkedCount >= 3)
             {
                 CheckBox checkBoxControl = (CheckBox)sender;
@@ -293,8 +293,8 @@ namespace L8Air
             //预定义截取
             text_custom.Text = "";
             // Rebuilds the custom editor from the current label, e.g. "Ctrl+Alt+A" checks Ctrl and
-            // Alt and puts "A" in the text box. Only a one-character key is converted back into
-            // selKey.
+            // Alt and puts "A" in the text box. The key is converted back into selKey, a longer
+            // name (F5, Space) as a Key name.
             string strCode = ((TextBlock)button_select.Content).Text;
             string[] keys = strCode.Split('+');
             for (int i = 0; i < keys.Length; i++)
@@ -340,11 +340,18 @@ namespace L8Air
                                     selKey = Key.None;
                                 }
                             }
+                            else
+                            {
+                                // An unknown name leaves selKey as None.
+                                Enum.TryParse<Key>(key, out selKey);
+                            }
 
                         }
                         break;
                 }
             }
+            // The boxes ticked from the label count toward the three-modifier limit.
+            checkedCount = listSystemKey.Count;
         }
         #endregion
         #region 鼠标录制

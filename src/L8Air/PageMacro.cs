@@ -140,11 +140,15 @@ namespace L8Air
                 Grid_Rename.Visibility = Visibility.Collapsed;
                 Grid_Edit.Visibility = Visibility.Hidden;
 
-                // This stops recording when the page is hidden. The null event args are fine
-                // because the record branch never reads them.
+                // This stops recording or insert mode when the page is hidden. The null event
+                // args are fine because neither branch reads them.
                 if (record_mode == 1)
                 {
                     Button_Click(btn_record, null);
+                }
+                else if (record_mode == 2)
+                {
+                    Button_Click(btn_insert, null);
                 }
             }
         }
@@ -152,7 +156,7 @@ namespace L8Air
         private int record_mode = -1;//-1-空闲 1-录制 2-插入 3-停止
         /// <summary>
         /// This is the ms timestamp of the last recorded step; 0 means none since recording started
-        /// or stopped.
+        /// or stopped, or insert mode started.
         /// </summary>
         long previous = 0;
         private void Button_Click(object sender, RoutedEventArgs e)
@@ -230,6 +234,7 @@ namespace L8Air
                         PostMessage(hw_board, WM_INPUTLANGCHANGEREQUEST, IntPtr.Zero, LoadKeyboardLayout(en, KLF_ACTIVATE));//改变当前输入法
 
                         Console.WriteLine(GetCultureType());
+                        previous = 0;
 
                         // Selecting the first step updates insert_index through
                         // list_info_SelectionChanged, so inserting starts in front of it unless
@@ -314,10 +319,12 @@ namespace L8Air
                         // pressing a key keeps it.
                         newKeyMessage = buttonStatus.selInfo.key_message;
                         //左右键 需要修改按键映射值
+                        // A mouse step has a mouse code ("04xxxx") as key_message; the Left and
+                        // Right arrow keys share its name but store a virtual-key number.
                         bool flag = false;
                         foreach (string key in dictMouseButton.Keys)
                         {
-                            if (key == buttonStatus.selInfo.key)
+                            if (key == buttonStatus.selInfo.key && buttonStatus.selInfo.key_message.StartsWith("04"))
                             {
                                 flag = true;
                                 break;
@@ -631,8 +638,6 @@ namespace L8Air
             // open at the end. A failed check shows a message and skips writing to disk.
             try
             {
-                selMacro.status = curStatus;
-
                 string[] infos = new string[macroInfos.Count];
 
                 // key_checks lists keys pressed and not yet released. A key pressed twice appears
@@ -685,6 +690,7 @@ namespace L8Air
                 else
                 {
                     selMacro.MacroInfos = infos;
+                    selMacro.status = curStatus;
                     bool flag = false;
                     // This replaces the stored macro with the same id, or appends it when no id
                     // matches.
@@ -795,8 +801,8 @@ namespace L8Air
                 else
                 {
                     // This is the gap to the previous step in ms; for example, ids 1000 and 1120
-                    // give "120ms". previous is 0 right after recording starts or stops, so the
-                    // first step gets "0ms".
+                    // give "120ms". previous is 0 right after recording starts or stops, or
+                    // insert mode starts, so the first step gets "0ms".
                     mac.interval_orginal = $"{(mac.id - previous)}ms";
                 }
 
@@ -860,16 +866,16 @@ namespace L8Air
                     string mac_string = selMacro.MacroInfos[i];
 
                     string[] ss = mac_string.Split(' ');
-                    // A stored step with fewer than six parts ends loading here. That happens
-                    // before the steps are bound to list_info and before the timing mode is read,
-                    // so the step list stays empty for this macro.
-                    if (ss.Length < 6)// 缺少
+                    // A stored step with fewer than six parts or a non-numeric id ends loading
+                    // here. That happens before the steps are bound to list_info and before the
+                    // timing mode is read, so the step list stays empty for this macro.
+                    if (ss.Length < 6 || !long.TryParse(ss[0], out long id))// 缺少
                     {
                         return;
                     }
 
                     MacroInfo mac = new MacroInfo();
-                    mac.id = long.Parse(ss[0]);
+                    mac.id = id;
                     mac.interval = ss[1];             //"0ms";
                     mac.interval_orginal = ss[1];     //"0ms";
                     mac.device = ss[2];               //"";

@@ -21,7 +21,7 @@ namespace L8Max
         private void KeySet(string name, string code, string macroId = "", string msg = "", string presetid = "", string presettxt = "", string macroloopcount = "")
         {
             // With no selected button, nothing changes.
-            if (button_select.Tag == null)
+            if (button_select == null || button_select.Tag == null)
             {
                 return;
             }

@@ -320,7 +320,7 @@ namespace L8Max
                         // Ctrl+V goes to whichever window has focus when the keys are sent.
                         System.Windows.Forms.SendKeys.SendWait("^{v}");
                     }
-                    catch (Exception e) { Console.WriteLine(e.Message); }
+                    catch (Exception e) { LogHelper.logInfo(e.Message); }
                 });
                 // System.Windows.Clipboard works only on an STA thread, so the apartment must be
                 // set before Start. The text replaces whatever was on the clipboard and is not
@@ -511,7 +511,7 @@ namespace L8Max
                 // isSetComplete, the next tick only stops the timer.
                 if (total >= 60)
                 {
-                    timerout.Stop();
+                    ((System.Windows.Threading.DispatcherTimer)sender).Stop();
                     Dispatcher.Invoke(() =>
                     {
                         SetButtonEnable(true);
@@ -522,7 +522,7 @@ namespace L8Max
             }
             else
             {
-                timerout.Stop();
+                ((System.Windows.Threading.DispatcherTimer)sender).Stop();
             }
         }
 
@@ -613,12 +613,13 @@ namespace L8Max
         /// <param name="e"></param>
         private void Btn_Back_Click(object sender, RoutedEventArgs e)
         {
-            // Any open message box is asked to close, and the device handlers added in Page_Loaded
-            // are removed, so that events stop reaching this page after it hides.
+            // Any open message box is asked to close, and the handlers added in Page_Loaded are
+            // removed, so that events stop reaching this page after it hides.
             CZNotification.Post("MESSAGEBOXCLOSE", true);
             CZNotification.RemoveAll("ENABLE");
             CZNotification.RemoveAll("PRESETTEXT");
             CZNotification.RemoveAll("DEVICEREFRESH");
+            CZNotification.RemoveAll("CHANGELANGUAGE");
             this.Hide();
             CZNotification.Post("GOBACK", true);
         }

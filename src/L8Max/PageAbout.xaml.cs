@@ -362,7 +362,7 @@ namespace L8Max
                 {
                     // Only the success message has about_restart appended, so finding the restart
                     // word in any supported language tells success from failure. On success the
-                    // driver is relaunched from the current directory and this instance shuts
+                    // driver is relaunched from the program's own folder and this instance shuts
                     // down.
                     if (details.Contains("重启") || 
                     details.ToLower().Contains("restart")||
@@ -372,15 +372,17 @@ namespace L8Max
                     details.ToLower().Contains("再起動"))
                     {
 
-                        string driveLetter = Directory.GetCurrentDirectory();
+                        string driveLetter = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location);
                         Process.Start(driveLetter + "\\L8 Driver.exe");
                         System.Windows.Application.Current.Shutdown();
                     }
                     else
                     {
-                        // Undoes ShowUpdateUI and posts the opposite notifications so other pages
-                        // become usable again.
-                        Btn_FwUpgrade.IsEnabled = true;
+                        // Undoes ShowUpdateUI, restoring both upgrade buttons from the device's
+                        // versions, and posts the opposite notifications so other pages become
+                        // usable again.
+                        InitMouseFwData();
+                        InitDongleFwData();
                         Progress_FW.Visibility = Visibility.Collapsed;
                         Lbl_Tips.Visibility = Visibility.Collapsed;
                         CZNotification.Post("ENABLE",true);

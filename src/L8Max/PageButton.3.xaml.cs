@@ -38,7 +38,10 @@ namespace L8Max
 
         private void Page_MouseUp(object sender, MouseButtonEventArgs e)
         {
-            ChangeButtonSelect(button_select,false);
+            if (button_select != null)
+            {
+                ChangeButtonSelect(button_select,false);
+            }
             tabview.Visibility = Visibility.Collapsed;
             selKey = Key.None;
             curMacroTitle = null;

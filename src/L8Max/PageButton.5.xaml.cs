@@ -300,8 +300,8 @@ namespace L8Max
                 else if (!Utility.isChinese(item) && !listPredefine.Contains(item))
                 {
                     text_custom.Text = item;
-                    // Only a one-character name is converted back to a Key. If the conversion
-                    // fails, selKey becomes Key.None.
+                    // A one-character name goes through KeyConverter, a longer one (F5, Space) is
+                    // parsed as a Key name. If the conversion fails, selKey becomes Key.None.
                     if (text_custom.Text.Length == 1)
                     {
                         try
@@ -314,8 +314,14 @@ namespace L8Max
                             selKey = Key.None;
                         }
                     }
+                    else
+                    {
+                        Enum.TryParse<Key>(item, out selKey);
+                    }
                 }
             }
+            // The boxes ticked from the label count toward the three-modifier limit.
+            checkedCount = listSystemKey.Count;
         }
 
         //配置模式选择

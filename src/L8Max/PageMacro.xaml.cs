@@ -190,11 +190,15 @@ namespace L8Max
                 list_box.SelectedIndex = -1;
                 Grid_Rename.Visibility = Visibility.Collapsed;
                 Grid_Edit.Visibility = Visibility.Hidden;
-                // Hiding the page while recording stops the recording through the record button's
-                // own toggle, which restores its look and the button states.
+                // Hiding the page while recording or inserting stops it through that button's own
+                // toggle, which restores its look, the button states and the keyboard layout.
                 if (record_mode == 1)
                 {
                     Button_Click(btn_record, null);
+                }
+                else if (record_mode == 2)
+                {
+                    Button_Click(btn_insert, null);
                 }
             }
         }
@@ -270,6 +274,7 @@ namespace L8Max
                         // takes insert_index from it.
                         PostMessage(hw_board, wm_in, IntPtr.Zero, LoadKeyboardLayout(en, klf));
                         Console.WriteLine(GetCultureType());
+                        previous = 0;
                         list_info.SelectedIndex = 0;
                     }
                     else
@@ -340,10 +345,12 @@ namespace L8Max
                         // The step keeps its original code unless a new key is pressed or picked
                         // before OK.
                         newKeyMessage = buttonStatus.selInfo.key_message;
+                        // A mouse step has a mouse code ("04xxxx") as key_message; the Left and
+                        // Right arrow keys share its name but store a virtual-key number.
                         bool ishave = false;
                         foreach (string key in dictMouseButton.Keys)
                         {
-                            if (key == buttonStatus.selInfo.key)
+                            if (key == buttonStatus.selInfo.key && buttonStatus.selInfo.key_message.StartsWith("04"))
                             {
                                 ishave = true;
                                 break;
@@ -663,7 +670,6 @@ namespace L8Max
         {
             try
             {
-                selMacro.status = curStatus;
                 string[] infos = new string[macroInfos.Count];
                 key_checks = new List<string>();
                 // A release must match an earlier, still-open press of the same key. key_checks is
@@ -723,6 +729,7 @@ namespace L8Max
                     return;
                 }
                 selMacro.MacroInfos = infos;
+                selMacro.status = curStatus;
 
 
                 // The saved macro replaces the entry with the same id, or is appended if no entry
@@ -826,8 +833,8 @@ namespace L8Max
                 temp.key_message = KeyInterop.VirtualKeyFromKey(key).ToString();
 
                 temp.flag = keyEvent.IsDown ? "↓" : "↑";
-                // previous is reset only when recording starts, so the first step after that gets
-                // 0ms.
+                // previous is reset when recording or insert mode starts, so the first step after
+                // that gets 0ms.
                 if (previous == 0)
                 {
                     temp.interval_orginal = "0ms";
@@ -886,14 +893,14 @@ namespace L8Max
                 {
                     string k_info = selMacro.MacroInfos[index];
                     string[] infos = k_info.Split(' ');
-                    // An entry with fewer than six fields ends loading here, before the steps are
-                    // bound to list_info.
-                    if (infos.Length < 6)
+                    // An entry with fewer than six fields or a non-numeric id ends loading here,
+                    // before the steps are bound to list_info.
+                    if (infos.Length < 6 || !long.TryParse(infos[0], out long id))
                     {
                         return;
                     }
                     MacroInfo temp = new MacroInfo();
-                    temp.id = long.Parse(infos[0]);
+                    temp.id = id;
                     temp.interval = infos[1];
                     temp.interval_orginal = infos[1];
                     temp.device = infos[2];

@@ -52,9 +52,13 @@ namespace L8Max
             });
             L8Driver.CZNotification.Add("ENABLE", (dynamic obj) =>
             {
-                IsEnabled = obj;
-                InitRate(Config.isWirelessConnect);
-                InitData();
+                // ENABLE may arrive off the UI thread, so the page is updated on the dispatcher.
+                this.Dispatcher.Invoke(new Action(() =>
+                {
+                    IsEnabled = obj;
+                    InitRate(Config.isWirelessConnect);
+                    InitData();
+                }));
             });
             InitData();
             //性能页面的pollingrate提示
@@ -338,24 +342,26 @@ namespace L8Max
         private void Txt_LostFocus(object sender, RoutedEventArgs e)
         {
             TextBox txt = (TextBox)sender;
-            if (txt.Text.Length == 0)
+            int value;
+            if (txt.Text.Length == 0 || !int.TryParse(txt.Text, out value))
             {
-                // Leaving the box empty resets it to the lowest DPI.
+                // Leaving the box empty, or with text that doesn't parse, resets it to the lowest
+                // DPI, as Enter does.
                 txt.Text = "100";
             }
             else
             {
-                if (int.Parse(txt.Text) > 30000)
+                if (value > 30000)
                 {
                     txt.Text = "30000";
                 }
-                else if (int.Parse(txt.Text) < 100)
+                else if (value < 100)
                 {
                     txt.Text = "100";
                 }
                 else
                 {
-                    txt.Text = Utility.Round(int.Parse(txt.Text), 50).ToString();
+                    txt.Text = Utility.Round(value, 50).ToString();
                 }
             }
         }
