@@ -33,9 +33,13 @@ namespace L8Driver
             CZNotification.Add("RATE", (obj) => { RateNoti(obj); });
             CZNotification.Add("ENABLE", (obj) =>
             {
-                this.IsEnabled = obj;
-                InitRate(Config.isWirelessConnect);
-                InitData();
+                // ENABLE may arrive off the UI thread, so the page is updated on the dispatcher.
+                this.Dispatcher.Invoke(new Action(() =>
+                {
+                    this.IsEnabled = obj;
+                    InitRate(Config.isWirelessConnect);
+                    InitData();
+                }));
             });
             CZNotification.Add("CURRENTDPILEVEL", (obj) =>
             {

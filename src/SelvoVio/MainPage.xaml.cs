@@ -522,7 +522,7 @@ namespace SelvoVio
             {
                 if ((DateTime.Now - startTime).TotalSeconds >= 60)
                 {
-                    timerout.Stop();
+                    (sender as DispatcherTimer).Stop();
                     Dispatcher.Invoke(() =>
                     {
                         SetButtonEnable();
@@ -534,7 +534,7 @@ namespace SelvoVio
             }
             else
             {
-                timerout.Stop();
+                (sender as DispatcherTimer).Stop();
                 return;
             }
         }
@@ -654,10 +654,11 @@ namespace SelvoVio
             CZNotification.Post("MESSAGEBOXCLOSE", true);
 
             // These handlers are removed so they stop firing while the page is hidden. Page_Loaded
-            // adds them again. CHANGELANGUAGE stays subscribed.
+            // adds them again.
             CZNotification.RemoveAll("ENABLE");
             CZNotification.RemoveAll("PRESETTEXT");
             CZNotification.RemoveAll("DEVICEREFRESH");
+            CZNotification.RemoveAll("CHANGELANGUAGE");
 
             this.Hide();
             CZNotification.Post("GOBACK", true);

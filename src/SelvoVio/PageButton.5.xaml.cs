@@ -106,8 +106,8 @@ namespace SelvoVio
         private void text_url_TextChanged(object sender, TextChangedEventArgs e)
         {
             // Fires on every keystroke, so each edit reassigns the button. Text put in while a
-            // button's editor is filled in (txtInit) assigns nothing.
-            if (txtInit) return;
+            // button's editor is filled in (txtInit), or with no button selected, assigns nothing.
+            if (txtInit || button_select == null) return;
             KeySet(Utility.LanguageString("button_open_url"), "063000", "", text_url.Text,"","","");
         }
 

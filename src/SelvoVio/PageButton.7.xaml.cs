@@ -12,9 +12,9 @@ namespace SelvoVio
         // 按键默认值
         private void KeySet_Default()
         {
-            // A button with no Tag has nothing selected, so the method leaves every key setting
-            // unchanged.
-            if(button_select.Tag == null)
+            // With no button selected, or a button with no Tag, the method leaves every key
+            // setting unchanged.
+            if(button_select == null || button_select.Tag == null)
             {
 
             }

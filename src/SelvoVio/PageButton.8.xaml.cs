@@ -291,8 +291,8 @@ namespace SelvoVio
                         if (!Utility.isChinese(key) && !listPredefine.Contains(key))
                         {
                             text_custom.Text = key;
-                            // Only a single character is converted; longer names leave selKey as
-                            // it was.
+                            // A single character goes through KeyConverter; a longer name such as
+                            // "F5" or "Space" is read as a Key name, and an unknown one gives none.
                             if (text_custom.Text.Length == 1)
                             {
                                 try
@@ -307,10 +307,16 @@ namespace SelvoVio
                                     selKey = Key.None;
                                 }
                             }
+                            else
+                            {
+                                Enum.TryParse(key, out selKey);
+                            }
                         }
                         break;
                 }
             }
+            // The boxes ticked from the label count toward the limit of three.
+            checkedCount = listSystemKey.Count;
         }
         #endregion
         #region 宏组合选择

@@ -248,11 +248,15 @@ namespace SelvoVio
                 list_box.SelectedIndex = -1;
                 Grid_Rename.Visibility = Visibility.Collapsed;
                 Grid_Edit.Visibility = Visibility.Visible;
-                // Hiding the page while recording stops the recording through the record button's
-                // own path, whose Tag is "1".
+                // Hiding the page while recording or inserting stops it through the record or
+                // insert button's own path, whose Tag is "1" or "3".
                 if (record_mode == 1)
                 {
                     Button_Click(btn_record, null);
+                }
+                else if (record_mode == 2)
+                {
+                    Button_Click(btn_insert, null);
                 }
             }
         }
@@ -327,6 +331,7 @@ namespace SelvoVio
                         // must be restored when insert mode ends.
                         PostMessage(HWND_BROADCAST, WM_INPUTLANGCHANGEREQUEST, IntPtr.Zero, LoadKeyboardLayout(en, KLF_ACTIVATE));
                         Console.WriteLine( GetCultureType());
+                        previous = 0;
                         // record_mode is already 2 here. Selecting the first row therefore sets
                         // insert_index to 0 through list_info_SelectionChanged without enabling
                         // the edit buttons, and inserting starts before the first step.
@@ -415,12 +420,13 @@ namespace SelvoVio
 
                         bool flag = false;
 
-                        // A key that matches any label in dictMouseButton is edited as a mouse
-                        // button, including the English names stored for mouse steps. Any other
-                        // key is edited as a keyboard key.
+                        // A step is edited as a mouse button when its key matches a label in
+                        // dictMouseButton and its key_message is a mouse code ("04..."), so the
+                        // Left and Right arrow keys stay keyboard keys. Any other step is edited
+                        // as a keyboard key.
                         foreach (var key in dictMouseButton.Keys)
                         {
-                            if (key == buttonStatus.selInfo.key)
+                            if (key == buttonStatus.selInfo.key && buttonStatus.selInfo.key_message.StartsWith("04"))
                             {
                                 flag = true;
                                 break;
@@ -734,7 +740,6 @@ namespace SelvoVio
         {
             try
             {
-                this.selMacro.status = curStatus;
                 var newInfos = new string[macroInfos.Count];
                 //自动检测key_check个数，为零则可进行下一步动作
 
@@ -800,8 +805,10 @@ namespace SelvoVio
 
                     return;
                 }
-                // The entries are replaced only after every step has passed the checks above.
+                // The entries and status are replaced only after every step has passed the checks
+                // above.
                 this.selMacro.MacroInfos = newInfos;
+                this.selMacro.status = curStatus;
                 bool exist = false;
                 // The stored macro with the same id is replaced; if none has that id, the macro is
                 // appended.
@@ -917,8 +924,8 @@ namespace SelvoVio
             info.key = info.key.Replace("NumPad", "");
             info.key_message = KeyInterop.VirtualKeyFromKey(key).ToString();
             info.flag = keyEvent.IsDown ? "↓" : "↑";
-            // previous is reset to 0 whenever recording starts or stops, so the first step of a
-            // recording has no delay.
+            // previous is reset to 0 whenever recording starts or stops and when inserting starts,
+            // so the first step of either has no delay.
             if (previous == 0)
             {
                 info.interval_orginal = "0ms";
@@ -973,15 +980,15 @@ namespace SelvoVio
                 {
                     var task = selMacro.MacroInfos[i];
                     var dt = task.Split(' ');
-                    // An entry with fewer than six fields ends the load here. Later entries are
-                    // skipped and list_info is not bound.
-                    if (dt.Length < 6)
+                    // An entry with fewer than six fields, or whose id is not a number, ends the
+                    // load here. Later entries are skipped and list_info is not bound.
+                    if (dt.Length < 6 || !long.TryParse(dt[0], out long id))
                     {
                         return;
                     }
 
                     MacroInfo info = new MacroInfo();
-                    info.id = long.Parse(dt[0]);
+                    info.id = id;
                     info.interval = dt[1];
                     info.interval_orginal = dt[1];
                     info.device = dt[2];

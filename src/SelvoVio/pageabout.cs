@@ -149,10 +149,9 @@ namespace SelvoVio
                 string[] splits = filename.Split('-');
 
                 // The version is the last dash-separated part of the file name, with a leading "V"
-                // removed and the dots dropped before parsing. For example, "X-V1.0.5" gives 105,
-                // which beats the starting "0.0" (0). Every .bin name must end in digits and dots,
-                // or Int32.Parse throws.
-                if (Int32.Parse(splits[splits.Length - 1].ToUpper().Replace("V", "").Replace(".", "")) > Int32.Parse(maxFileVersion.Replace(".", "")))
+                // removed, compared part by part as numbers. For example, "X-V1.0.5" beats the
+                // starting "0.0". A name whose version cannot be read is skipped.
+                if (Utility.IsNewerVersion(splits[splits.Length - 1].ToUpper().Replace("V", ""), maxFileVersion))
                 {
                     maxFileVersion = splits[splits.Length - 1].ToUpper().Replace("V", "");
                     filePath = file;
@@ -242,10 +241,9 @@ namespace SelvoVio
                 }), MessageBoxDemo.Components.MessageBoxWindow.ButtonType.OK);
                 return;
             }
-            // Versions are compared as plain integers after removing the dots. For example, a file
-            // at "1.2.0" (120) is newer than a device at "1.1.0" (110). An empty file version
-            // makes Int32.Parse throw here.
-            bool check = (Int32.Parse(fileMouseFwVer.Replace(".", "")) > Int32.Parse(JsonData.firmware.Replace(".", "")));
+            // Versions are compared part by part as numbers. For example, a file at "1.10.0" is
+            // newer than a device at "1.9.0". An empty file version is never newer.
+            bool check = Utility.IsNewerVersion(fileMouseFwVer, JsonData.firmware);
             if (!check)
             {
                 MessageBoxDemo.Components.MessageBoxHelper.Info(Application.Current.Resources["about_fw_upgrade_unable3"] + "", Utility.LanguageString("tips"), new Action<System.Windows.MessageBoxResult>((callback) =>
@@ -273,9 +271,9 @@ namespace SelvoVio
         private void Btn_DongleUpgrade_Click(object sender, RoutedEventArgs e)
         {
 
-            // The same dot-stripped integer comparison is used as for the mouse. An equal or older
-            // bundled file is refused.
-            bool check = (Int32.Parse(fileDongleFwVer.Replace(".", "")) > Int32.Parse(Config.sDongleVer.Replace(".", "")));
+            // The same part-by-part comparison is used as for the mouse. An equal, older or
+            // unreadable bundled file is refused.
+            bool check = Utility.IsNewerVersion(fileDongleFwVer, Config.sDongleVer);
             if (!check)
             {
                 MessageBoxDemo.Components.MessageBoxHelper.Info(Utility.LanguageString("about_fw_upgrade_unable3"), Utility.LanguageString("tips"), new Action<System.Windows.MessageBoxResult>((callback) =>
@@ -414,7 +412,8 @@ namespace SelvoVio
                         }
                         else
                         {
-                            Btn_FwUpgrade.IsEnabled = true;
+                            InitMouseFwData();
+                            InitDongleFwData();
 
                             Progress_FW.Visibility = Visibility.Hidden;
                             Lbl_Tips.Visibility = Visibility.Hidden;
