@@ -269,6 +269,7 @@ namespace DrateMex
             listSystemKey = new List<Key>();
             InitCustomKeyGroup();
             text_custom.Text = "";
+            selKey = Key.None;
             var btn = ((TextBlock)button_select.Content).Text;
 
             string[] keyGroup = btn.Split('+');

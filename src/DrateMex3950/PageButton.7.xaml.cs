@@ -538,6 +538,7 @@ namespace DrateMex3950
 
             InitCustomKeyGroup();
             text_custom.Text = "";
+            selKey = Key.None;
 
             //读取主界面的按键值
             string button_text = ((TextBlock)button_select.Content).Text;

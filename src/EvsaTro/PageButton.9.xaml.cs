@@ -77,8 +77,9 @@ namespace EvsaTro
                     }
                 }
 
-                // A Win key press or release sends the modifier set at once, with no main key.
-                if ( curKey == Key.LWin || curKey == Key.RWin )
+                // A Win key press sends the modifier set at once, with no main key; its release
+                // sends nothing, so that binding stays.
+                if ( e.IsDown && ( curKey == Key.LWin || curKey == Key.RWin ) )
                 {
                     SendKeyGroup( Key.None );
                 }
@@ -278,6 +279,7 @@ namespace EvsaTro
             listSystemKey = new List<Key> { };
             InitCustomKeyGroup();
             text_custom.Text = "";
+            selKey = Key.None;
             // Rebuilds the editor from the current label of the selected button. Parts are matched
             // case-insensitively after trimming.
             string content = ( (TextBlock)button_select.Content ).Text;

@@ -127,8 +127,9 @@ namespace L7DorriRix
                     if (listSystemKey.Contains(key))
                         listSystemKey.Remove(key);
                 }
-                // A Win key sends at once with no main key, on both press and release.
-                if (key == Key.LWin || key == Key.RWin)
+                // A Win key press sends at once with no main key; its release sends nothing, so
+                // that binding stays.
+                if (e.IsDown && (key == Key.LWin || key == Key.RWin))
                     SendKeyGroup(Key.None);
             }
             else
@@ -347,6 +348,7 @@ namespace L7DorriRix
             listSystemKey = new List<Key>();
             InitCustomKeyGroup();
             text_custom.Text = "";
+            selKey = Key.None;
             // The label of the current button is split on '+'. Modifier names match regardless of
             // case and spacing. Any other part becomes the main key only if it is not Chinese and
             // not a predefined action name.

@@ -83,10 +83,10 @@ namespace L8Air
                     }
                 }
                 //win 组合键 手动添加显示
-                if (key == System.Windows.Input.Key.LWin || key == System.Windows.Input.Key.RWin) //Win键
+                if (e.IsDown && (key == System.Windows.Input.Key.LWin || key == System.Windows.Input.Key.RWin)) //Win键
                 {
                     // Win is pushed right away because it reaches no other path that updates the
-                    // display.
+                    // display. Its release sends nothing, so that binding stays.
                     SendKeyGroup(Key.None);
                 }
             }
@@ -292,6 +292,7 @@ namespace L8Air
             InitCustomKeyGroup();
             //预定义截取
             text_custom.Text = "";
+            selKey = Key.None;
             // Rebuilds the custom editor from the current label, e.g. "Ctrl+Alt+A" checks Ctrl and
             // Alt and puts "A" in the text box. The key is converted back into selKey, a longer
             // name (F5, Space) as a Key name.

@@ -74,8 +74,9 @@ namespace L8Max
                         listSystemKey.Remove(key);
                     }
                 }
-                // A Win key press or release is sent at once with no main key.
-                if (key == Key.LWin || key == Key.RWin)
+                // A Win key press is sent at once with no main key; its release sends nothing, so
+                // that binding stays.
+                if (e.IsDown && (key == Key.LWin || key == Key.RWin))
                 {
                     SendKeyGroup(Key.None);
                 }
@@ -270,6 +271,7 @@ namespace L8Max
             listSystemKey = new List<Key>();
             InitCustomKeyGroup();
             text_custom.Text = "";
+            selKey = Key.None;
             string str = ((TextBlock)button_select.Content).Text;
             // The button label is split on '+'. Chinese and predefined parts are not taken as a
             // custom key.

@@ -71,8 +71,9 @@ namespace SelvoVio
                         listSystemKey.Remove(key);
                     }
                 }
-                // The Win keys resend the modifier set with no main key.
-                if (key == Key.LWin || key == Key.RWin)
+                // A pressed Win key resends the modifier set with no main key; its release sends
+                // nothing, so that binding stays.
+                if (e.IsDown && (key == Key.LWin || key == Key.RWin))
                 {
                     SendKeyGroup(Key.None);
                 }
@@ -258,6 +259,7 @@ namespace SelvoVio
             listSystemKey = new List<Key>() { };
             InitCustomKeyGroup();
             text_custom.Text = "";
+            selKey = Key.None;
             // The button content must be a TextBlock; otherwise the cast yields null and .Text
             // throws.
             string btnStr = (button_select.Content as TextBlock).Text;
