@@ -337,12 +337,25 @@ namespace EvsaTro
             pro.StartInfo = startInfo;
             pro.OutputDataReceived += new DataReceivedEventHandler(P_OutputDataReceived);
             pro.ErrorDataReceived += new DataReceivedEventHandler(P_ErrorDataReceived);
+            pro.Exited += new EventHandler(P_Exited);
             pro.EnableRaisingEvents = true;
             pro.Start();
             // Asynchronous reading can only begin after Start. Until then no handlers fire.
             pro.BeginOutputReadLine();
             pro.BeginErrorReadLine();
 
+        }
+
+        private void P_Exited(object sender, EventArgs e)
+        {
+            // Waits until the last output line is handled. A tool that left without a failure or
+            // done line is reported as a failed upgrade.
+            ((Process)sender).WaitForExit();
+            if (isUpdating && !isWaitingReconnect)
+            {
+                ShowMsgBox(Utility.LanguageString("about_upgrade_failed"));
+                isUpdating = false;
+            }
         }
 
         private void P_ErrorDataReceived(object sender, DataReceivedEventArgs e)

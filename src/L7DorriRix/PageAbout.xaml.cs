@@ -315,12 +315,25 @@ namespace L7DorriRix
             p.StartInfo = info;
             p.OutputDataReceived += new DataReceivedEventHandler(P_OutputDataReceived);
             p.ErrorDataReceived += new DataReceivedEventHandler(P_ErrorDataReceived);
+            p.Exited += new EventHandler(P_Exited);
             p.EnableRaisingEvents = true;
             p.Start();//启动进程
             // Asynchronous reads can only begin after Start. From then on the output handlers run
             // on thread-pool threads.
             p.BeginOutputReadLine();//开始异步读取输出
             p.BeginErrorReadLine();
+        }
+
+        private void P_Exited(object sender, EventArgs e)
+        {
+            // Waits until the last output line is handled. A tool that left without a failure or
+            // done line is reported as a failed upgrade.
+            ((Process)sender).WaitForExit();
+            if (isUpdating && !isWaitingReconnect)
+            {
+                ShowMsgBox(Utility.LanguageString("about_upgrade_failed"));
+                isUpdating = false;
+            }
         }
 
         private void P_ErrorDataReceived(object sender, DataReceivedEventArgs e)

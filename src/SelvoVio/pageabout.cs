@@ -328,12 +328,25 @@ namespace SelvoVio
             p.StartInfo = psi;
             p.OutputDataReceived += new DataReceivedEventHandler(P_OutputDataReceived);
             p.ErrorDataReceived += new DataReceivedEventHandler(P_ErrorDataReceived);
+            p.Exited += new EventHandler(P_Exited);
             p.EnableRaisingEvents = true;
             p.Start();
             // Asynchronous reads can start only after Start. Until they begin, no output events
             // are raised.
             p.BeginOutputReadLine();
             p.BeginErrorReadLine();
+        }
+
+        private void P_Exited(object sender, EventArgs e)
+        {
+            // Waits until the last output line is handled. A tool that left without a failure or
+            // done line is reported as a failed upgrade.
+            ((Process)sender).WaitForExit();
+            if (isUpdating && !isWaitingReconnect)
+            {
+                ShowMsgBox(Utility.LanguageString("about_upgrade_failed"));
+                isUpdating = false;
+            }
         }
 
         private void P_ErrorDataReceived(object sender, DataReceivedEventArgs e)
