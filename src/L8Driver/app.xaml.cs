@@ -30,9 +30,9 @@ namespace L8Driver
                     toTray = true;
                 }
             }
-            mutex = new Mutex(true, TitleName, out bool ret);
+            mutex = new Mutex(true, TitleName, out bool createdNew);
             ChangeLanguage();
-            if (!ret)
+            if (!createdNew)
             {
                 process = Process.GetCurrentProcess();
                 Process[] arrayProcess = Process.GetProcessesByName(process.ProcessName);
@@ -68,7 +68,7 @@ namespace L8Driver
             IntPtr hWnd = process.MainWindowHandle;
             if (hWnd == IntPtr.Zero)
             {
-                hWnd = FindWindow((string)null, TitleName);
+                hWnd = FindWindow(null, TitleName);
                 int id = -1;
                 GetWindowThreadProcessId(hWnd, out id);
                 if (id == process.Id)
@@ -89,7 +89,7 @@ namespace L8Driver
                 RemoveTrayIcon();
             trayIcon = new System.Windows.Forms.NotifyIcon();
             // trayIcon 是开启是否托盘的全局的一个变量 来判断如果托盘没有开启需要重新给他赋值，表示已经打开托盘
-            trayIcon.Icon = new System.Drawing.Icon(AppDomain.CurrentDomain.BaseDirectory + "\\Image\\icon.ico"); ;
+            trayIcon.Icon = new System.Drawing.Icon(AppDomain.CurrentDomain.BaseDirectory + "\\Image\\icon.ico");
             trayIcon.Text = TitleName;
             trayIcon.Visible = true;
             // 双击打开窗口  
@@ -103,9 +103,9 @@ namespace L8Driver
             // 右键单击进行的菜单选择，比如退出选项
             System.Windows.Forms.ContextMenu contextMenu = new System.Windows.Forms.ContextMenu();
 
-            var item2 = new System.Windows.Forms.MenuItem();
-            item2.Text = Utility.LanguageString("button_exit");
-            item2.Click += (s, args) =>
+            var exitItem = new System.Windows.Forms.MenuItem();
+            exitItem.Text = Utility.LanguageString("button_exit");
+            exitItem.Click += (s, args) =>
             {
                 Current.Shutdown();
             };
@@ -118,7 +118,7 @@ namespace L8Driver
             };
             contextMenu.MenuItems.Add(subItem);
             contextMenu.MenuItems.Add("-");
-            contextMenu.MenuItems.Add(item2);
+            contextMenu.MenuItems.Add(exitItem);
             trayIcon.ContextMenu = contextMenu;
         }
 
@@ -142,27 +142,27 @@ namespace L8Driver
             string filePath = AppDomain.CurrentDomain.BaseDirectory + "\\systemsetting.ini";
             string str = File.ReadAllText(filePath).ToLower();
             string[] strs = str.Replace("\r", "").Split('\n');
-            string s1 = "language=";
+            string languageKey = "language=";
             foreach (var item in strs)
             {
-                if (item.Contains(s1))
+                if (item.Contains(languageKey))
                 {
-                    language = item.Replace(s1, "");
+                    language = item.Replace(languageKey, "");
                     break;
                 }
             }
             L8Driver.Common.Config.language = language;
             string requestedCulture = @"pack://application:,,,/L8 Driver;component/Languages/" + language + ".xaml";
-            var q = new List<ResourceDictionary>();
+            var languageDictionaries = new List<ResourceDictionary>();
             foreach (ResourceDictionary item in System.Windows.Application.Current.Resources.MergedDictionaries)
             {
                 if (item.Source.ToString().Contains("en-us") || item.Source.ToString().Contains("zh-cn") || item.Source.ToString().Contains("es")
                     || item.Source.ToString().Contains("pt") || item.Source.ToString().Contains("ru") || item.Source.ToString().Contains("jp"))
                 {
-                    q.Add(item);
+                    languageDictionaries.Add(item);
                 }
             }
-            Common.Config.resourceDictionary = q.FirstOrDefault(d => d.Source.OriginalString.Equals(requestedCulture));
+            Common.Config.resourceDictionary = languageDictionaries.FirstOrDefault(d => d.Source.OriginalString.Equals(requestedCulture));
             if (Common.Config.resourceDictionary != null)
             {
                 System.Windows.Application.Current.Resources.MergedDictionaries.Remove(Common.Config.resourceDictionary);
@@ -199,11 +199,11 @@ namespace L8Driver
             L8Driver.Common.Config.isStartup = false;
             string filePath = AppDomain.CurrentDomain.BaseDirectory + "\\systemsetting.ini";
             string str = File.ReadAllText(filePath).ToLower();
-            string s1 = "startup=";
-            if (str.Contains(s1))
+            string startupKey = "startup=";
+            if (str.Contains(startupKey))
             {
-                int index = str.IndexOf(s1);
-                L8Driver.Common.Config.isStartup = str.Substring(index + s1.Length, 1) == "1" ? true : false;
+                int index = str.IndexOf(startupKey);
+                L8Driver.Common.Config.isStartup = str.Substring(index + startupKey.Length, 1) == "1";
                 SetMeAutoStart(L8Driver.Common.Config.isStartup);
             }
         }
@@ -218,17 +218,17 @@ namespace L8Driver
             if (onOff)
             {//设置开机自启动
                 //快捷方式的目录 
-                System.Collections.Generic.List<string> aqs = GetQuickFromFolder(sysStartPath, appAllPath);
-                if (aqs.Count >= 2)
+                System.Collections.Generic.List<string> shortcuts = GetQuickFromFolder(sysStartPath, appAllPath);
+                if (shortcuts.Count >= 2)
                 {//如果不止一个,就要修复一下
                     //修复
-                    for (int i = 1; i < aqs.Count; i++)
+                    for (int i = 1; i < shortcuts.Count; i++)
                     {
-                        DeleteFile(aqs[i]);
+                        DeleteFile(shortcuts[i]);
                     }
 
                 }
-                else if (aqs.Count < 1)
+                else if (shortcuts.Count < 1)
                 {//如果一个也没有
                     CreateShortcut(sysStartPath, QuickName, appAllPath, QuickName);
                     //创建
@@ -236,12 +236,12 @@ namespace L8Driver
             }
             else
             {//取消，则删除快捷方式
-                System.Collections.Generic.List<string> aqs = GetQuickFromFolder(sysStartPath, appAllPath);
-                if (aqs.Count > 0)
+                System.Collections.Generic.List<string> shortcuts = GetQuickFromFolder(sysStartPath, appAllPath);
+                if (shortcuts.Count > 0)
                 {
-                    for (int i = 0; i < aqs.Count; i++)
+                    for (int i = 0; i < shortcuts.Count; i++)
                     {
-                        DeleteFile(aqs[i]);
+                        DeleteFile(shortcuts[i]);
                     }
                 }
             }
@@ -284,13 +284,13 @@ namespace L8Driver
         //查看某文件夹里面指定指向的快捷方式
         private System.Collections.Generic.List<string> GetQuickFromFolder(string directory, string targetPath)
         {
-            System.Collections.Generic.List<string> aqList = new System.Collections.Generic.List<string>();
-            aqList.Clear();
+            System.Collections.Generic.List<string> shortcuts = new System.Collections.Generic.List<string>();
+            shortcuts.Clear();
             string quickTargetPath = null;
             string[] quicks = System.IO.Directory.GetFiles(directory, "*.lnk");
             if ((quicks == null) || (quicks.Length < 1))
             {
-                return aqList;
+                return shortcuts;
             }
 
             for (int i = 0; i < quicks.Length; i++)
@@ -298,10 +298,10 @@ namespace L8Driver
                 quickTargetPath = this.GetAppPathFromQuick(quicks[i]);
                 if (quickTargetPath == targetPath)
                 {
-                    aqList.Add(quicks[i]);
+                    shortcuts.Add(quicks[i]);
                 }
             }
-            return aqList;
+            return shortcuts;
         }
         //通过快捷方式的存放路径来读取快捷方式的目标路径(如果没有找到就返回"")
         private string GetAppPathFromQuick(string shortcutPath)
@@ -310,8 +310,7 @@ namespace L8Driver
             {
                 IWshRuntimeLibrary.WshShell shell = new IWshRuntimeLibrary.WshShell();
                 IWshRuntimeLibrary.IWshShortcut shortcut = (IWshRuntimeLibrary.IWshShortcut)shell.CreateShortcut(shortcutPath);
-                string returnValue = shortcut.TargetPath;
-                return returnValue;
+                return shortcut.TargetPath;
             }
             else
                 return "";
@@ -320,8 +319,8 @@ namespace L8Driver
         //最高机制 如果项目是文件夹类型的，直接删除文件夹，如果是文件模式的，直接删除。
         private void DeleteFile(string path)
         {
-            System.IO.FileAttributes atrr = System.IO.File.GetAttributes(path);
-            if (atrr == System.IO.FileAttributes.Directory)
+            System.IO.FileAttributes attributes = System.IO.File.GetAttributes(path);
+            if (attributes == System.IO.FileAttributes.Directory)
             {
                 System.IO.Directory.Delete(path, true);
             }
