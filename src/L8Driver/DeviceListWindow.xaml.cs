@@ -16,6 +16,7 @@ using Utility = L8Driver.Utility;
 using System.ComponentModel;
 using System.Windows.Interop;
 using Color = System.Windows.Media.Color;
+using windows_daltazo_cfu;
 
 namespace L8Driver
 {
@@ -67,7 +68,6 @@ namespace L8Driver
         /// <param name="e"></param>
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            var h = new WindowInteropHelper(this).Handle;
             lbl_ver.Content = "v2.0 bulid 0212";
 
             AddNotifications();
@@ -441,10 +441,10 @@ namespace L8Driver
                         //更新主控
                         RefreshMouseList(true, PID, deviceID, sVer);
                     }
-                    // The decimal values 163, 180, 19 and 20 are 0xA3, 0xB4, 0x13 and 0x14, the
-                    // two "8k Daltazo" pairs. Those are queried with get_device_info and answered
-                    // as "get_device_info" (ReportDaltazoDataBack). All other models use get_tlv.
-                    if (PID == 163 || PID == 180 || PID == 19 || PID == 20)
+                    // The two "8k Daltazo" pairs (0xA3/0xB4 and 0x13/0x14) are queried with
+                    // get_device_info and answered as "get_device_info" (ReportDaltazoDataBack).
+                    // All other models use get_tlv.
+                    if (PID == RtkCfu.PID_AIR || PID == RtkCfu.DONGLE_PID_AIR || PID == RtkCfu.PID_MAX || PID == RtkCfu.DONGLE_PID_MAX)
                     {
                         try
                         {
@@ -798,19 +798,19 @@ namespace L8Driver
             // is written back lower-cased.
             var s = File.ReadAllText(path).ToLower();
             var conf = s.Replace("\r", "").Split('\n');
-            var lanpz = "language=";
+            var languageKey = "language=";
             var content = "";
             foreach (var c in conf)
             {
                 // Every line containing "language=" is replaced with the new setting, and all
                 // other lines are kept.
-                if (!c.Contains(lanpz))
+                if (!c.Contains(languageKey))
                 {
                     content += c + "\r\n";
                 }
                 else
                 {
-                    content += lanpz + Config.language + "\r\n";
+                    content += languageKey + Config.language + "\r\n";
                 }
             }
             File.WriteAllText(path, content);
