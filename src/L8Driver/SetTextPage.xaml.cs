@@ -32,15 +32,15 @@ namespace L8Driver
 
             // Cleared first because Loaded runs on every navigation to the shared page; both lists
             // show the same profile titles in the same order.
-            cb1.Items.Clear();
+            cb_save_profile.Items.Clear();
             foreach (RecordFiles t in JsonData.recordFiles)
             {
-                cb1.Items.Add(t.title);
+                cb_save_profile.Items.Add(t.title);
             }
-            cb2.Items.Clear();
+            cb_read_profile.Items.Clear();
             foreach (RecordFiles t in JsonData.recordFiles)
             {
-                cb2.Items.Add(t.title);
+                cb_read_profile.Items.Add(t.title);
             }
         }
 
@@ -51,7 +51,7 @@ namespace L8Driver
             switch (btn.Tag.ToString())
             {
                 case "1":
-                    if (cb1.SelectedItem == null)
+                    if (cb_save_profile.SelectedItem == null)
                     {
                         MessageBoxHelper.Info(Utility.LanguageString("set_text_save_other_tips"), Utility.LanguageString("tips"), (callback) =>
                         {
@@ -61,11 +61,11 @@ namespace L8Driver
                     }
                     else
                     {
-                        SaveOtherFile(cb1.SelectedItem.ToString());
+                        SaveOtherFile(cb_save_profile.SelectedItem.ToString());
                     }
                     break;
                 case "2":
-                    if (cb2.SelectedItem == null)
+                    if (cb_read_profile.SelectedItem == null)
                     {
                         MessageBoxHelper.Info(Utility.LanguageString("set_text_read_other_tips"), Utility.LanguageString("tips"), (callback) =>
                         {
@@ -79,14 +79,14 @@ namespace L8Driver
                     }
                     break;
                 case "3":
-                    if (cb1.SelectedValue != null)
-                        Config.SaveParam(cb1.SelectedValue.ToString());
+                    if (cb_save_profile.SelectedValue != null)
+                        Config.SaveParam(cb_save_profile.SelectedValue.ToString());
                     break;
                 case "4":
-                    if (cb2.SelectedValue != null)
+                    if (cb_read_profile.SelectedValue != null)
                     {
                         // Persist the chosen profile as active, then reload the data for it.
-                        Config.Configs.Module.module = cb2.SelectedValue.ToString();
+                        Config.Configs.Module.module = cb_read_profile.SelectedValue.ToString();
                         Config.SaveModule();
                         JsonData.Init();
                     }
@@ -123,13 +123,13 @@ namespace L8Driver
             if (dialog.ShowDialog() == true)
             {
                 // The confirmation text gets the target profile title as its {0} argument.
-                MessageBoxHelper.Ask(string.Format((string)Application.Current.Resources["set_text_read_other_confirm"], cb2.SelectedValue), Utility.LanguageString("tips"), (callback) =>
+                MessageBoxHelper.Ask(string.Format((string)Application.Current.Resources["set_text_read_other_confirm"], cb_read_profile.SelectedValue), Utility.LanguageString("tips"), (callback) =>
                 {
                     if (callback == MessageBoxResult.OK)
                     {
-                        Config.ReadConfig(dialog.FileName, cb2.SelectedValue.ToString());
+                        Config.ReadConfig(dialog.FileName, cb_read_profile.SelectedValue.ToString());
                         // Data is reloaded only when the import went into the active profile.
-                        if (cb2.SelectedValue.ToString().EndsWith(Config.Configs.Module.module.ToString()))
+                        if (cb_read_profile.SelectedValue.ToString().EndsWith(Config.Configs.Module.module.ToString()))
                         {
                             JsonData.Init();
                         }
