@@ -782,17 +782,16 @@ namespace windows_daltazo_cfu
         {
             devicePath = null;
             GenerateDevConfig(ic, dongle);
-            int STATE_1 = 1;
-            infoCallback(STATE_1, "set device constraint");
+            infoCallback(STATE_GET_DEVICE_INFO, "set device constraint");
             DfuApi.RTKHIDSetDeviceConstraint(hidDevConfig);
 
-            infoCallback(STATE_1, "RTKHIDSetDeviceConstraint over");
+            infoCallback(STATE_GET_DEVICE_INFO, "RTKHIDSetDeviceConstraint over");
 
             var listEPPathSize = DfuApi.RTKHIDGetDeviceEPPathListSize();
-            infoCallback(STATE_1, $"RTKHIDGetDeviceEPPathListSize over epPathSize: { listEPPathSize }");
+            infoCallback(STATE_GET_DEVICE_INFO, $"RTKHIDGetDeviceEPPathListSize over epPathSize: { listEPPathSize }");
             if (listEPPathSize <= 0)
             {
-                infoCallback(STATE_1, "Get device ep path size fail, size = " + listEPPathSize.ToString());
+                infoCallback(STATE_GET_DEVICE_INFO, "Get device ep path size fail, size = " + listEPPathSize.ToString());
                 return 2;
             }
 
@@ -800,12 +799,12 @@ namespace windows_daltazo_cfu
 
 
 
-            infoCallback(STATE_1, "get device end point path");
+            infoCallback(STATE_GET_DEVICE_INFO, "get device end point path");
             int rst = DfuApi.RTKHIDGetDeviceEPPathList(strEPPathList, listEPPathSize);
 
             if (rst != 0)
             {
-                infoCallback(STATE_1, "Get device endpoint path fail, rst= " + rst.ToString());
+                infoCallback(STATE_GET_DEVICE_INFO, "Get device endpoint path fail, rst= " + rst.ToString());
                 return 3;
             }
 
@@ -852,9 +851,8 @@ namespace windows_daltazo_cfu
         /// </summary>
         private void SetDeviceConfig(DfuApi.IC_PARTNUMBER ic, DfuApi.HID_DEVICE_CONFIG hidDevConfig)
         {
-            int STATE_2 = 2;
             /* Config the parameters of RT chip by information of LN932 device */
-            infoCallback(STATE_2, "set config and init cfu");
+            infoCallback(STATE_SET_DEVICE_CONFIG, "set config and init cfu");
 
             DfuApi.RTKCFUSetDeviceConfig(hidDevConfig, true);
             DfuApi.RTKCFUInit(ic);
@@ -865,7 +863,7 @@ namespace windows_daltazo_cfu
                 forceIgnoreVersion = 0,
                 forceReset = 0
             };
-            infoCallback(STATE_2, "update config");
+            infoCallback(STATE_SET_DEVICE_CONFIG, "update config");
             DfuApi.RTKCFUSetUpdateConfig(config);
 
 
