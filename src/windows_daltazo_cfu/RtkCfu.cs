@@ -194,13 +194,13 @@ namespace windows_daltazo_cfu
             }
 
             // True only when the package version is newer than the device version, part by part.
-            var b = Utility.IsNewerVersion(file762Ver, devVer);
+            var isNewer = Utility.IsNewerVersion(file762Ver, devVer);
             if (unzipFolder != null)
             {
                 //delete unzip folder
                 ClearFolderForCfu(unzipFolder);
             }
-            return b;
+            return isNewer;
 
         }
 
@@ -227,13 +227,13 @@ namespace windows_daltazo_cfu
                 return false;
             }
 
-            var b = Utility.IsNewerVersion(fieleVer, devVer);
+            var isNewer = Utility.IsNewerVersion(fieleVer, devVer);
             if (unzipFolder != null)
             {
                 //delete unzip folder
                 ClearFolderForCfu(unzipFolder);
             }
-            return b;
+            return isNewer;
         }
 
         /// <summary>
@@ -608,16 +608,16 @@ namespace windows_daltazo_cfu
 
             infoCallback(state, $"Device ver = {devVer}, File ver = {ver} ");
 
-            bool b = ver.CompareTo(devVer) == 0;
+            bool sameVersion = ver.CompareTo(devVer) == 0;
 
 
-            if (b)
+            if (sameVersion)
             {
                 bool re = forceUpdateCallback(ver, devVer);
                 return re;
             }
 
-            return !b;
+            return !sameVersion;
         }
 
         /// <summary>
