@@ -435,7 +435,7 @@ namespace windows_daltazo_cfu
                 files = files762;
                 if (ic == DfuApi.IC_PARTNUMBER.PARTNUMBER_8763E_MOUSE)
                 {
-                    files = files763; ;
+                    files = files763;
                 }
             }
 
