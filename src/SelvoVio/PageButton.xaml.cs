@@ -66,7 +66,7 @@ namespace SelvoVio
         {
             CZNotification.Add("UNCHECK", (obj) =>
             {
-                checkbox.IsChecked = false;
+                Check_Interchange.IsChecked = false;
             });
             CZNotification.Add("ENABLE", (obj) =>
             {
@@ -129,9 +129,9 @@ namespace SelvoVio
             // An empty interchange value leaves the swap box unchecked; any other value is read as
             // a bool.
             if (Config.Configs.Param.interchange.ToString() == "")
-                checkbox.IsChecked = false;
+                Check_Interchange.IsChecked = false;
             else
-                checkbox.IsChecked = Config.Configs.Param.interchange.ToObject<bool>();
+                Check_Interchange.IsChecked = Config.Configs.Param.interchange.ToObject<bool>();
             list_record.SelectionChanged += list_record_SelectionChanged;
         }
     }
