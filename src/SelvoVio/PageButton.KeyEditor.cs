@@ -450,7 +450,7 @@ namespace SelvoVio
         {
             var radio = (RadioButton)sender;
             radio.IsChecked = true;
-            string progra = "0";
+            string loopCount = "0";
             switch (radio.Tag.ToString())
             {
                 case "0":
@@ -462,25 +462,25 @@ namespace SelvoVio
                     radio_count.IsChecked = false;
                     radio_release.IsChecked = false;
                     radio_default.IsChecked = false;
-                    progra = "10001";
+                    loopCount = "10001";
                     break;
                 case "2":
                     radio_count.IsChecked = false;
                     radio_default.IsChecked = false;
                     radio_press.IsChecked = false;
-                    progra = "10002";
+                    loopCount = "10002";
                     break;
                 case "3":
                     radio_default.IsChecked = false;
                     radio_release.IsChecked = false;
                     radio_press.IsChecked = false;
-                    progra = text_count.Text.Trim();
+                    loopCount = text_count.Text.Trim();
                     break;
             }
             // Nothing is sent until a macro is chosen; tabviewClose resets the title to null.
             if (curMacroTitle == null)
                 return;
-            KeySet(curMacroTitle, curMacroCode, curMacro.id, "", "", "", progra);
+            KeySet(curMacroTitle, curMacroCode, curMacro.id, "", "", "", loopCount);
         }
 
         private void text_count_TextChanged(object sender, TextChangedEventArgs e)
