@@ -418,7 +418,7 @@ namespace SelvoVio
 
                         //用于显示操作类型
 
-                        bool flag = false;
+                        bool isMouseButton = false;
 
                         // A step is edited as a mouse button when its key matches a label in
                         // dictMouseButton and its key_message is a mouse code ("04..."), so the
@@ -428,12 +428,12 @@ namespace SelvoVio
                         {
                             if (key == buttonStatus.selInfo.key && buttonStatus.selInfo.key_message.StartsWith("04"))
                             {
-                                flag = true;
+                                isMouseButton = true;
                                 break;
                             }
                         }
 
-                        if (flag)
+                        if (isMouseButton)
                         {
                             // Index 0 of cb_operation is mouse buttons and index 1 is keyboard
                             // keys, in the order filled in Page_Loaded.
