@@ -1264,28 +1264,28 @@ namespace SelvoVio
             {
                 
                 TextBox textBox = (TextBox)sender;
-                int i = (int)key;
-                string copy = "";
+                int keyNum = (int)key;
+                string text = "";
                 if (dic_escapes.ContainsKey(key.ToString()))
                 {
-                    copy = dic_escapes[key.ToString()];
+                    text = dic_escapes[key.ToString()];
                 }
                 else
                 {
                     // Key.D0 to Key.D9 are 34 to 43, so this turns a top-row digit into "0" to
                     // "9", e.g. Key.D7 (41) gives "7".
-                    if (i >= 34 && i <= 43)
+                    if (keyNum >= 34 && keyNum <= 43)
                     {
-                        copy = (i - 34).ToString();
+                        text = (keyNum - 34).ToString();
 
                     }
                     else
                     {
-                        copy = key.ToString();
+                        text = key.ToString();
                     }
-                    copy = copy.Replace("NumPad", "");
+                    text = text.Replace("NumPad", "");
                 }
-                textBox.Text = copy;
+                textBox.Text = text;
                 this.newKeyMessage = KeyInterop.VirtualKeyFromKey(key).ToString();
                 
                 // Marking the key handled keeps the TextBox from inserting the typed character, so
