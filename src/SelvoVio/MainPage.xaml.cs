@@ -324,7 +324,7 @@ namespace SelvoVio
             lock (lockTxt)
             {
                 // The clipboard calls need an STA thread, so they run on a thread of their own.
-                System.Threading.Thread thread2 = new System.Threading.Thread(() =>
+                System.Threading.Thread pasteThread = new System.Threading.Thread(() =>
                 {
                     try
                     {
@@ -339,8 +339,8 @@ namespace SelvoVio
                         LogHelper.logInfo(delEx.Message);
                     }
                 });
-                thread2.TrySetApartmentState(System.Threading.ApartmentState.STA);
-                thread2.Start();
+                pasteThread.TrySetApartmentState(System.Threading.ApartmentState.STA);
+                pasteThread.Start();
                 // The caller waits 300 ms inside the lock, so back-to-back presses start at least
                 // 300 ms apart.
                 System.Threading.Thread.Sleep(300);
@@ -361,10 +361,10 @@ namespace SelvoVio
         {
             if (e.AddedItems.Count > 0)
             {
-                var type = (MenuInfo)e.AddedItems[0];
+                var menuInfo = (MenuInfo)e.AddedItems[0];
                 // Menu ids are 1-based strings, so id "1" gives index 0. A non-numeric id throws.
                 // lastSelectIndex also decides what OK and Default apply.
-                lastSelectIndex = int.Parse(type.id) - 1;
+                lastSelectIndex = int.Parse(menuInfo.id) - 1;
                 switch (lastSelectIndex)
                 {
                     case 0:
