@@ -65,13 +65,13 @@ namespace SelvoVio
             {
                 Color color_背景 = Color.FromRgb(30, 156, 254);
                     SolidColorBrush solidColorBrush_背景 = new SolidColorBrush(color_背景);
-                    button.Foreground=(Brush)solidColorBrush_背景;
+                    button.Foreground=solidColorBrush_背景;
             }
             else
             {
                     Color color_背景 = Color.FromRgb(230, 230, 230);
                     SolidColorBrush solidColorBrush_背景 = new SolidColorBrush(color_背景);
-                    button.Foreground = (Brush)solidColorBrush_背景;
+                    button.Foreground = solidColorBrush_背景;
             }
         }
 
