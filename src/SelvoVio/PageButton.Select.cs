@@ -143,7 +143,7 @@ namespace SelvoVio
 						// and shows 5.
 						default:
 							radio_count.IsChecked = true;
-							text_count.Text = pressCount.ToString();
+							text_count.Text = pressCount;
 							break;
 					}
 				}
