@@ -243,8 +243,7 @@ namespace SelvoVio
             }
             // Versions are compared part by part as numbers. For example, a file at "1.10.0" is
             // newer than a device at "1.9.0". An empty file version is never newer.
-            bool check = Utility.IsNewerVersion(fileMouseFwVer, JsonData.firmware);
-            if (!check)
+            if (!Utility.IsNewerVersion(fileMouseFwVer, JsonData.firmware))
             {
                 MessageBoxDemo.Components.MessageBoxHelper.Info(Application.Current.Resources["about_fw_upgrade_unable3"] + "", Utility.LanguageString("tips"), new Action<System.Windows.MessageBoxResult>((callback) =>
                 {
@@ -273,8 +272,7 @@ namespace SelvoVio
 
             // The same part-by-part comparison is used as for the mouse. An equal, older or
             // unreadable bundled file is refused.
-            bool check = Utility.IsNewerVersion(fileDongleFwVer, Config.sDongleVer);
-            if (!check)
+            if (!Utility.IsNewerVersion(fileDongleFwVer, Config.sDongleVer))
             {
                 MessageBoxDemo.Components.MessageBoxHelper.Info(Utility.LanguageString("about_fw_upgrade_unable3"), Utility.LanguageString("tips"), new Action<System.Windows.MessageBoxResult>((callback) =>
                 {
@@ -365,7 +363,7 @@ namespace SelvoVio
         {
             if (e.Data != null)
             {
-                LogHelper.logInfo(e.Data.ToString());
+                LogHelper.logInfo(e.Data);
 
                 if (e.Data.Contains("failed") || e.Data.Contains("Error during download"))
                 {
