@@ -978,23 +978,23 @@ namespace SelvoVio
                 macroInfos = new ObservableCollection<MacroInfo>();
                 for (int i = 0; i < selMacro.MacroInfos.Length; i++)
                 {
-                    var task = selMacro.MacroInfos[i];
-                    var dt = task.Split(' ');
+                    var entry = selMacro.MacroInfos[i];
+                    var fields = entry.Split(' ');
                     // An entry with fewer than six fields, or whose id is not a number, ends the
                     // load here. Later entries are skipped and list_info is not bound.
-                    if (dt.Length < 6 || !long.TryParse(dt[0], out long id))
+                    if (fields.Length < 6 || !long.TryParse(fields[0], out long id))
                     {
                         return;
                     }
 
                     MacroInfo info = new MacroInfo();
                     info.id = id;
-                    info.interval = dt[1];
-                    info.interval_orginal = dt[1];
-                    info.device = dt[2];
-                    info.flag = dt[3];
-                    info.key = dt[4];
-                    info.key_message = dt[5];
+                    info.interval = fields[1];
+                    info.interval_orginal = fields[1];
+                    info.device = fields[2];
+                    info.flag = fields[3];
+                    info.key = fields[4];
+                    info.key_message = fields[5];
                     macroInfos.Add(info);
                     interval = info.interval;
                 }
