@@ -1467,8 +1467,8 @@ namespace SelvoVio
         //修改键盘指示器状态
         private static void SwitchToLanguageMode(string cultureType)
         {
-           System.Windows.Forms.InputLanguageCollection ppLanguage = System.Windows.Forms.InputLanguage.InstalledInputLanguages;
-            if (ppLanguage.Cast<System.Windows.Forms.InputLanguage>().Any(i => i.Culture.Name == cultureType))
+           System.Windows.Forms.InputLanguageCollection installedLanguages = System.Windows.Forms.InputLanguage.InstalledInputLanguages;
+            if (installedLanguages.Cast<System.Windows.Forms.InputLanguage>().Any(i => i.Culture.Name == cultureType))
             {
                 System.Windows.Forms.InputLanguage.CurrentInputLanguage = System.Windows.Forms.InputLanguage.FromCulture(CultureInfo.GetCultureInfo(cultureType));
             }
