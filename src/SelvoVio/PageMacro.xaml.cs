@@ -418,7 +418,7 @@ namespace SelvoVio
 
                         //用于显示操作类型
 
-                        bool flag = false;
+                        bool isMouseButton = false;
 
                         // A step is edited as a mouse button when its key matches a label in
                         // dictMouseButton and its key_message is a mouse code ("04..."), so the
@@ -428,12 +428,12 @@ namespace SelvoVio
                         {
                             if (key == buttonStatus.selInfo.key && buttonStatus.selInfo.key_message.StartsWith("04"))
                             {
-                                flag = true;
+                                isMouseButton = true;
                                 break;
                             }
                         }
 
-                        if (flag)
+                        if (isMouseButton)
                         {
                             // Index 0 of cb_operation is mouse buttons and index 1 is keyboard
                             // keys, in the order filled in Page_Loaded.
@@ -978,23 +978,23 @@ namespace SelvoVio
                 macroInfos = new ObservableCollection<MacroInfo>();
                 for (int i = 0; i < selMacro.MacroInfos.Length; i++)
                 {
-                    var task = selMacro.MacroInfos[i];
-                    var dt = task.Split(' ');
+                    var entry = selMacro.MacroInfos[i];
+                    var fields = entry.Split(' ');
                     // An entry with fewer than six fields, or whose id is not a number, ends the
                     // load here. Later entries are skipped and list_info is not bound.
-                    if (dt.Length < 6 || !long.TryParse(dt[0], out long id))
+                    if (fields.Length < 6 || !long.TryParse(fields[0], out long id))
                     {
                         return;
                     }
 
                     MacroInfo info = new MacroInfo();
                     info.id = id;
-                    info.interval = dt[1];
-                    info.interval_orginal = dt[1];
-                    info.device = dt[2];
-                    info.flag = dt[3];
-                    info.key = dt[4];
-                    info.key_message = dt[5];
+                    info.interval = fields[1];
+                    info.interval_orginal = fields[1];
+                    info.device = fields[2];
+                    info.flag = fields[3];
+                    info.key = fields[4];
+                    info.key_message = fields[5];
                     macroInfos.Add(info);
                     interval = info.interval;
                 }
@@ -1264,28 +1264,28 @@ namespace SelvoVio
             {
                 
                 TextBox textBox = (TextBox)sender;
-                int i = (int)key;
-                string copy = "";
+                int keyNum = (int)key;
+                string text = "";
                 if (dic_escapes.ContainsKey(key.ToString()))
                 {
-                    copy = dic_escapes[key.ToString()];
+                    text = dic_escapes[key.ToString()];
                 }
                 else
                 {
                     // Key.D0 to Key.D9 are 34 to 43, so this turns a top-row digit into "0" to
                     // "9", e.g. Key.D7 (41) gives "7".
-                    if (i >= 34 && i <= 43)
+                    if (keyNum >= 34 && keyNum <= 43)
                     {
-                        copy = (i - 34).ToString();
+                        text = (keyNum - 34).ToString();
 
                     }
                     else
                     {
-                        copy = key.ToString();
+                        text = key.ToString();
                     }
-                    copy = copy.Replace("NumPad", "");
+                    text = text.Replace("NumPad", "");
                 }
-                textBox.Text = copy;
+                textBox.Text = text;
                 this.newKeyMessage = KeyInterop.VirtualKeyFromKey(key).ToString();
                 
                 // Marking the key handled keeps the TextBox from inserting the typed character, so
@@ -1467,8 +1467,8 @@ namespace SelvoVio
         //修改键盘指示器状态
         private static void SwitchToLanguageMode(string cultureType)
         {
-           System.Windows.Forms.InputLanguageCollection ppLanguage = System.Windows.Forms.InputLanguage.InstalledInputLanguages;
-            if (ppLanguage.Cast<System.Windows.Forms.InputLanguage>().Any(i => i.Culture.Name == cultureType))
+           System.Windows.Forms.InputLanguageCollection installedLanguages = System.Windows.Forms.InputLanguage.InstalledInputLanguages;
+            if (installedLanguages.Cast<System.Windows.Forms.InputLanguage>().Any(i => i.Culture.Name == cultureType))
             {
                 System.Windows.Forms.InputLanguage.CurrentInputLanguage = System.Windows.Forms.InputLanguage.FromCulture(CultureInfo.GetCultureInfo(cultureType));
             }
