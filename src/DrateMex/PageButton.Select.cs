@@ -39,8 +39,7 @@ namespace DrateMex
 			this.LoadMacroComboBox();
 			this.LoadPresetComboBox();
 			this.listPredefine = new global::System.Collections.Generic.List<global::System.String>();
-			global::System.Collections.Generic.IList<global::L8Driver.PredefinedKey> pre = global::DrateMex.Common.JsonData.predefinedKeys;
-			foreach (L8Driver.PredefinedKey predefinedKey in pre)
+			foreach (L8Driver.PredefinedKey predefinedKey in global::DrateMex.Common.JsonData.predefinedKeys)
 			{
 				// Left and Right are left out of the assignable list. DPI is added at the end.
 				if (predefinedKey.name != "Left" && predefinedKey.name != "Right")
@@ -71,54 +70,54 @@ namespace DrateMex
 			this.curMacroCode = "";
 			global::System.String curShortcut = "";
 			string curMacroTitle = "";
-			global::System.String curConsumer = "";
+			global::System.String curLoopCount = "";
 			global::System.String curExeCmd = "";
 			// Only buttons set to a custom entry have saved values to load.
 			if (pred.name == L8Driver.Utility.LanguageString("button_custom"))
 			{
 				object obj = this.button_select.Tag;
-				string text2;
+				string tag;
 				// Only tags 1, 2, 3, 6, 7 and 8 read saved values. Any other tag leaves every
 				// value empty, which falls through to the custom-key tab.
-				if (obj is string && (text2 = (obj as string)) != null)
+				if (obj is string && (tag = (obj as string)) != null)
 				{
-					switch (text2)
+					switch (tag)
 					{
 					case "1":
 						curMacroTitle = global::DrateMex.Common.Config.Configs.Param.left.title;
 						curShortcut = global::DrateMex.Common.Config.Configs.Param.left.code;
 						curExeCmd = global::DrateMex.Common.Config.Configs.Param.left.message;
-						curConsumer = global::DrateMex.Common.Config.Configs.Param.left.macro_loop_count;
+						curLoopCount = global::DrateMex.Common.Config.Configs.Param.left.macro_loop_count;
 						break;
 					case "2":
 						curMacroTitle = global::DrateMex.Common.Config.Configs.Param.right.title;
 						curShortcut = global::DrateMex.Common.Config.Configs.Param.right.code;
 						curExeCmd = global::DrateMex.Common.Config.Configs.Param.right.message;
-						curConsumer = global::DrateMex.Common.Config.Configs.Param.right.macro_loop_count;
+						curLoopCount = global::DrateMex.Common.Config.Configs.Param.right.macro_loop_count;
 						break;
 					case "3":
 						curMacroTitle = global::DrateMex.Common.Config.Configs.Param.wheel_click.title;
 						curShortcut = global::DrateMex.Common.Config.Configs.Param.wheel_click.code;
 						curExeCmd = global::DrateMex.Common.Config.Configs.Param.wheel_click.message;
-						curConsumer = global::DrateMex.Common.Config.Configs.Param.wheel_click.macro_loop_count;
+						curLoopCount = global::DrateMex.Common.Config.Configs.Param.wheel_click.macro_loop_count;
 						break;
 					case "6":
 						curMacroTitle = global::DrateMex.Common.Config.Configs.Param.key_5.title;
 						curShortcut = global::DrateMex.Common.Config.Configs.Param.key_5.code;
 						curExeCmd = global::DrateMex.Common.Config.Configs.Param.key_5.message;
-						curConsumer = global::DrateMex.Common.Config.Configs.Param.key_5.macro_loop_count;
+						curLoopCount = global::DrateMex.Common.Config.Configs.Param.key_5.macro_loop_count;
 						break;
 					case "7":
 						curMacroTitle = global::DrateMex.Common.Config.Configs.Param.key_4.title;
 						curShortcut = global::DrateMex.Common.Config.Configs.Param.key_4.code;
 						curExeCmd = global::DrateMex.Common.Config.Configs.Param.key_4.message;
-						curConsumer = global::DrateMex.Common.Config.Configs.Param.key_4.macro_loop_count;
+						curLoopCount = global::DrateMex.Common.Config.Configs.Param.key_4.macro_loop_count;
 						break;
 					case "8":
 						curMacroTitle = global::DrateMex.Common.Config.Configs.Param.dpi_key.title;
 						curShortcut = global::DrateMex.Common.Config.Configs.Param.dpi_key.code;
 						curExeCmd = global::DrateMex.Common.Config.Configs.Param.dpi_key.message;
-						curConsumer = global::DrateMex.Common.Config.Configs.Param.dpi_key.macro_loop_count;
+						curLoopCount = global::DrateMex.Common.Config.Configs.Param.dpi_key.macro_loop_count;
 						break;
 					}
 				}
@@ -138,14 +137,14 @@ namespace DrateMex
 					// The count box holds 3 unless a saved repeat count replaces it.
 					this.text_count.Text = "3";
 					// An empty loop count is treated as 0, the default mode.
-					if (curConsumer == "")
+					if (curLoopCount == "")
 					{
-						curConsumer = "0";
+						curLoopCount = "0";
 					}
 					// A loop count of 0 means default, 10001 means repeat while pressed and 10002
 					// means repeat until released. Any other value is a repeat count shown in
 					// text_count. A non-numeric value throws here.
-					switch (int.Parse(curConsumer))
+					switch (int.Parse(curLoopCount))
 					{
 					case 0:
 						this.radio_default.IsChecked = new global::System.Nullable<global::System.Boolean>(true);
@@ -158,7 +157,7 @@ namespace DrateMex
 						break;
 					default:
 						this.radio_count.IsChecked = new global::System.Nullable<global::System.Boolean>(true);
-						this.text_count.Text = curConsumer.ToString();
+						this.text_count.Text = curLoopCount.ToString();
 						break;
 					}
 				}
