@@ -44,21 +44,21 @@ namespace DrateMex
             {
                 if (e.IsDown)
                 {
-                    bool bol = false;
+                    bool contains = false;
                     foreach (var item in listSystemKey)
                     {
                         // Compares only the last three letters of the key name, so left and right
                         // variants match ("LeftCtrl" and "RightCtrl" both give "trl"). At most one
                         // key per modifier is kept. Assumes the key name is at least three
                         // characters long.
-                        string istr = curKey.ToString().ToLower().Substring(curKey.ToString().Length - 3, 3);
-                        if (item.ToString().ToLower().Contains(istr))
+                        string suffix = curKey.ToString().ToLower().Substring(curKey.ToString().Length - 3, 3);
+                        if (item.ToString().ToLower().Contains(suffix))
                         {
-                            bol = true;
+                            contains = true;
                             break;
                         }
                     }
-                    if (bol == false)
+                    if (contains == false)
                     {
                         listSystemKey.Add(curKey);
                     }
@@ -148,8 +148,8 @@ namespace DrateMex
                 {
                     // The same three-letter suffix match removes both the left and right variant
                     // of the unticked modifier.
-                    string istr = curKey.ToString().ToLower().Substring(curKey.ToString().Length - 3, 3);
-                    if (!item.ToString().ToLower().Contains(istr))
+                    string suffix = curKey.ToString().ToLower().Substring(curKey.ToString().Length - 3, 3);
+                    if (!item.ToString().ToLower().Contains(suffix))
                     {
                         newList.Add(item);
                     }
@@ -270,9 +270,9 @@ namespace DrateMex
             InitCustomKeyGroup();
             text_custom.Text = "";
             selKey = Key.None;
-            var btn = ((TextBlock)button_select.Content).Text;
+            var buttonText = ((TextBlock)button_select.Content).Text;
 
-            string[] keyGroup = btn.Split('+');
+            string[] keyGroup = buttonText.Split('+');
             for (int i = 0; i < keyGroup.Length; i++)
             {
                 string keyItem = keyGroup[i];
@@ -430,10 +430,10 @@ namespace DrateMex
             {
                 // 自定文本输出
                 PresetText model = new PresetText();
-                string syncModel = (string)e.AddedItems[0];
+                string presetTitle = (string)e.AddedItems[0];
                 foreach (var item in JsonData.mousePresetText)
                 {
-                    if (item.title == syncModel)
+                    if (item.title == presetTitle)
                     {
                         model = item;
                     }
@@ -441,7 +441,7 @@ namespace DrateMex
 
                 // Unlike the macro code, the tag is not padded here. Tag 3 gives "062300" and tag
                 // 12 gives "0621200".
-                KeySet(syncModel, $"062{button_select.Tag}00", "", "", model.id, model.content);
+                KeySet(presetTitle, $"062{button_select.Tag}00", "", "", model.id, model.content);
             }
         }
 
