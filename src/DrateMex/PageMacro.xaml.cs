@@ -975,14 +975,14 @@ namespace DrateMex
         private void text_interval_PreviewKeyDown(object sender, KeyEventArgs e)
         {
             // Only Back, Delete and the two key ranges below pass. The first range is the one
-            // text_button_PreviewKeyDown turns into digits by subtracting 34. Every other key,
+            // text_button_PreviewKeyDown turns into digits by subtracting Key.D0. Every other key,
             // including Tab and the arrows, is blocked.
             int keyValue = (int)e.Key;
             if (e.Key == Key.Back || e.Key == Key.Delete)
             {
                 e.Handled = false;
             }
-            else if ((keyValue >= 34 && keyValue <= 43) || (keyValue >= 74 && keyValue <= 83))
+            else if ((keyValue >= (int)Key.D0 && keyValue <= (int)Key.D9) || (keyValue >= (int)Key.NumPad0 && keyValue <= (int)Key.NumPad9))
             {
                 e.Handled = false;
             }
@@ -1131,10 +1131,10 @@ namespace DrateMex
                     newVal = dic_escapes[k.ToString()];
                 } else
                 {
-                    // fk - 34 turns this range into its digit, e.g. 39 gives "5".
-                    if (fk >= 34 && fk <= 43)
+                    // fk - Key.D0 turns this range into its digit, e.g. Key.D5 gives "5".
+                    if (fk >= (int)Key.D0 && fk <= (int)Key.D9)
                     {
-                        newVal = (fk - 34).ToString();
+                        newVal = (fk - (int)Key.D0).ToString();
                     }
                     else
                     {
