@@ -411,8 +411,8 @@ namespace DrateMex
             }
             else
             {
-                var fa = JsonData.mouseMacro.FirstOrDefault(ma => ma.title.Equals(Txt_NewName.Text));
-                if (fa != null)
+                var duplicate = JsonData.mouseMacro.FirstOrDefault(ma => ma.title.Equals(Txt_NewName.Text));
+                if (duplicate != null)
                 {
                     MessageBoxDemo.Components.MessageBoxHelper.Info(string.Format((string)Application.Current.Resources["macro_enter_name_tips2"], Txt_NewName.Text), Utility.LanguageString("tips"), callback =>
                     {
@@ -580,16 +580,16 @@ namespace DrateMex
                     if (arr.Length > 0)
                     {
                         string title = arr[0];
-                        var fa = JsonData.mouseMacro.FirstOrDefault(ma => ma.title.Equals(title));
-                        if (fa != null)
+                        var duplicate = JsonData.mouseMacro.FirstOrDefault(ma => ma.title.Equals(title));
+                        if (duplicate != null)
                         {
                             // On a title clash, the lowest free suffix from 1 to 9999 is appended.
                             // For example, with "Jump" and "Jump(1)" taken, the import becomes
                             // "Jump(2)". If none is free, the duplicate title is kept.
                             for (int i = 1; i < 10000; i++)
                             {
-                                fa = JsonData.mouseMacro.FirstOrDefault(ma => ma.title.Equals(string.Format("{0}({1})", title, i)));
-                                if (fa == null)
+                                duplicate = JsonData.mouseMacro.FirstOrDefault(ma => ma.title.Equals(string.Format("{0}({1})", title, i)));
+                                if (duplicate == null)
                                 {
                                     title = string.Format("{0}({1})", title, i);
                                     break;
@@ -812,7 +812,7 @@ namespace DrateMex
         {
             if (e != null && e.AddedItems.Count > 0)
             {
-                string title = "";
+                string lastInterval = "";
                 selMacro = new Macro();
                 selMacro = (Macro)e.AddedItems[0];
 
@@ -841,9 +841,9 @@ namespace DrateMex
                     info.key = lists[4];
                     info.key_message = lists[5];
                     macroInfos.Add(info);
-                    // title ends up as the last step's interval. In fixed mode all steps share it,
-                    // so it fills text_lock, e.g. "50ms" gives "50".
-                    title = info.interval;
+                    // In fixed mode all steps share the interval, so the last one fills text_lock,
+                    // e.g. "50ms" gives "50".
+                    lastInterval = info.interval;
                 }
                 buttonStatus.enable21 = true;
                 // Macros without a status load as "0", recorded delays.
@@ -856,7 +856,7 @@ namespace DrateMex
                 {
                     case "1":
                         radio_lock.IsChecked = true;
-                        text_lock.Text = title.Replace("ms", "");
+                        text_lock.Text = lastInterval.Replace("ms", "");
                         break;
                     case "2":
                         radio_zero.IsChecked = true;
@@ -1123,7 +1123,7 @@ namespace DrateMex
             else
             {
                 TextBox tb = (TextBox)sender;
-                int fk = (int)k;
+                int keyValue = (int)k;
                 string newVal = "";
 
                 if (dic_escapes.ContainsKey(k.ToString()))
@@ -1131,10 +1131,10 @@ namespace DrateMex
                     newVal = dic_escapes[k.ToString()];
                 } else
                 {
-                    // fk - Key.D0 turns this range into its digit, e.g. Key.D5 gives "5".
-                    if (fk >= (int)Key.D0 && fk <= (int)Key.D9)
+                    // keyValue - Key.D0 turns this range into its digit, e.g. Key.D5 gives "5".
+                    if (keyValue >= (int)Key.D0 && keyValue <= (int)Key.D9)
                     {
-                        newVal = (fk - (int)Key.D0).ToString();
+                        newVal = (keyValue - (int)Key.D0).ToString();
                     }
                     else
                     {
