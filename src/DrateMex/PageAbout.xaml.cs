@@ -384,7 +384,7 @@ namespace DrateMex
                     // After spaces are removed, the text between the first ']' and the next '%'
                     // must be a whole number.
                     string[] progress = e.Data.Replace(" ", "").Split(']');
-                    string[] progress2 = progress[1].Split('%');
+                    string[] percentParts = progress[1].Split('%');
 
                     // Output callbacks run off the UI thread, so the controls are updated through
                     // the dispatcher.
@@ -392,13 +392,13 @@ namespace DrateMex
                     {
                         // A reported 100 is held at 99, so completion is signalled only by the
                         // "download done" line.
-                        if (int.Parse(progress2[0]) == 100)
+                        if (int.Parse(percentParts[0]) == 100)
                         {
                             Progress_FW.Value = 99;
                         }
                         else
                         {
-                            Progress_FW.Value = int.Parse(progress2[0]);
+                            Progress_FW.Value = int.Parse(percentParts[0]);
                         }
                     }));
                 }
