@@ -26,13 +26,13 @@ namespace DrateMex
         [DllImport("user32.dll", EntryPoint = "PostMessage")]
         static extern bool PostMessage(int hwnd, uint msg, IntPtr wparam, IntPtr lparam);
 
-        private static uint wm_in = 0x50;
+        private static uint WM_INPUTLANGCHANGEREQUEST = 0x50;
         private static int hw_board = 0xffff;
         [DllImport("user32.dll", EntryPoint = "LoadKeyboardLayout")]
         static extern IntPtr LoadKeyboardLayout(string pwszKLID, uint flags);
         private static string en = "00000409";
         private static string cn = "00000804";
-        private static uint klf = 1;
+        private static uint KLF_ACTIVATE = 1;
         
         /// <summary>
         /// 获取按钮状态组
@@ -231,7 +231,7 @@ namespace DrateMex
                         {
                             languageBack = false;
                         }
-                        PostMessage(hw_board, wm_in, IntPtr.Zero, LoadKeyboardLayout(en, klf));
+                        PostMessage(hw_board, WM_INPUTLANGCHANGEREQUEST, IntPtr.Zero, LoadKeyboardLayout(en, KLF_ACTIVATE));
                         Console.WriteLine(GetCultureType());
                         // Selecting the first row sets insert_index to 0 through
                         // list_info_SelectionChanged, so inserts start at the top unless another
@@ -241,7 +241,7 @@ namespace DrateMex
                     {
                         if (languageBack)
                         {
-                            PostMessage(hw_board, wm_in, IntPtr.Zero, LoadKeyboardLayout(cn, klf));
+                            PostMessage(hw_board, WM_INPUTLANGCHANGEREQUEST, IntPtr.Zero, LoadKeyboardLayout(cn, KLF_ACTIVATE));
                         }
                     }
                     break;
@@ -411,8 +411,8 @@ namespace DrateMex
             }
             else
             {
-                var fa = JsonData.mouseMacro.FirstOrDefault(ma => ma.title.Equals(Txt_NewName.Text));
-                if (fa != null)
+                var duplicate = JsonData.mouseMacro.FirstOrDefault(ma => ma.title.Equals(Txt_NewName.Text));
+                if (duplicate != null)
                 {
                     MessageBoxDemo.Components.MessageBoxHelper.Info(string.Format((string)Application.Current.Resources["macro_enter_name_tips2"], Txt_NewName.Text), Utility.LanguageString("tips"), callback =>
                     {
@@ -580,16 +580,16 @@ namespace DrateMex
                     if (arr.Length > 0)
                     {
                         string title = arr[0];
-                        var fa = JsonData.mouseMacro.FirstOrDefault(ma => ma.title.Equals(title));
-                        if (fa != null)
+                        var duplicate = JsonData.mouseMacro.FirstOrDefault(ma => ma.title.Equals(title));
+                        if (duplicate != null)
                         {
                             // On a title clash, the lowest free suffix from 1 to 9999 is appended.
                             // For example, with "Jump" and "Jump(1)" taken, the import becomes
                             // "Jump(2)". If none is free, the duplicate title is kept.
                             for (int i = 1; i < 10000; i++)
                             {
-                                fa = JsonData.mouseMacro.FirstOrDefault(ma => ma.title.Equals(string.Format("{0}({1})", title, i)));
-                                if (fa == null)
+                                duplicate = JsonData.mouseMacro.FirstOrDefault(ma => ma.title.Equals(string.Format("{0}({1})", title, i)));
+                                if (duplicate == null)
                                 {
                                     title = string.Format("{0}({1})", title, i);
                                     break;
@@ -812,7 +812,7 @@ namespace DrateMex
         {
             if (e != null && e.AddedItems.Count > 0)
             {
-                string title = "";
+                string lastInterval = "";
                 selMacro = new Macro();
                 selMacro = (Macro)e.AddedItems[0];
 
@@ -841,9 +841,9 @@ namespace DrateMex
                     info.key = lists[4];
                     info.key_message = lists[5];
                     macroInfos.Add(info);
-                    // title ends up as the last step's interval. In fixed mode all steps share it,
-                    // so it fills text_lock, e.g. "50ms" gives "50".
-                    title = info.interval;
+                    // In fixed mode all steps share the interval, so the last one fills text_lock,
+                    // e.g. "50ms" gives "50".
+                    lastInterval = info.interval;
                 }
                 buttonStatus.enable21 = true;
                 // Macros without a status load as "0", recorded delays.
@@ -856,7 +856,7 @@ namespace DrateMex
                 {
                     case "1":
                         radio_lock.IsChecked = true;
-                        text_lock.Text = title.Replace("ms", "");
+                        text_lock.Text = lastInterval.Replace("ms", "");
                         break;
                     case "2":
                         radio_zero.IsChecked = true;
@@ -975,14 +975,14 @@ namespace DrateMex
         private void text_interval_PreviewKeyDown(object sender, KeyEventArgs e)
         {
             // Only Back, Delete and the two key ranges below pass. The first range is the one
-            // text_button_PreviewKeyDown turns into digits by subtracting 34. Every other key,
+            // text_button_PreviewKeyDown turns into digits by subtracting Key.D0. Every other key,
             // including Tab and the arrows, is blocked.
             int keyValue = (int)e.Key;
             if (e.Key == Key.Back || e.Key == Key.Delete)
             {
                 e.Handled = false;
             }
-            else if ((keyValue >= 34 && keyValue <= 43) || (keyValue >= 74 && keyValue <= 83))
+            else if ((keyValue >= (int)Key.D0 && keyValue <= (int)Key.D9) || (keyValue >= (int)Key.NumPad0 && keyValue <= (int)Key.NumPad9))
             {
                 e.Handled = false;
             }
@@ -1123,7 +1123,7 @@ namespace DrateMex
             else
             {
                 TextBox tb = (TextBox)sender;
-                int fk = (int)k;
+                int keyValue = (int)k;
                 string newVal = "";
 
                 if (dic_escapes.ContainsKey(k.ToString()))
@@ -1131,10 +1131,10 @@ namespace DrateMex
                     newVal = dic_escapes[k.ToString()];
                 } else
                 {
-                    // fk - 34 turns this range into its digit, e.g. 39 gives "5".
-                    if (fk >= 34 && fk <= 43)
+                    // keyValue - Key.D0 turns this range into its digit, e.g. Key.D5 gives "5".
+                    if (keyValue >= (int)Key.D0 && keyValue <= (int)Key.D9)
                     {
-                        newVal = (fk - 34).ToString();
+                        newVal = (keyValue - (int)Key.D0).ToString();
                     }
                     else
                     {
