@@ -35,7 +35,6 @@ namespace L7DorriRix
 
             this.curSelectKeyTag = int.Parse(this.button_select.Tag.ToString());
             this.tabview.Visibility = Visibility.Visible;
-            TextBlock txt = (TextBlock)this.button_select.Content;
 
             this.LoadMacroComboBox();
             this.LoadPresetComboBox();
