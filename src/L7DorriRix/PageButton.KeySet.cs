@@ -46,11 +46,11 @@ namespace L7DorriRix
 
             // The config title keeps the untranslated name, and only the label gets the translated
             // text.
-            string key = L8Driver.Utility.LanguageString(_name);
-            if (key == null)
+            string labelText = L8Driver.Utility.LanguageString(_name);
+            if (labelText == null)
             {
                 // This falls back to the caller's name, not to the name found by code.
-                key = name;
+                labelText = name;
             }
             // A null code leaves both the config and the label unchanged, even though the name
             // lookup has already run.
@@ -77,7 +77,7 @@ namespace L7DorriRix
                     Common.Config.Configs.Param.left.message = msg;
                     Common.Config.Configs.Param.left.preset_id = presetid;
                     Common.Config.Configs.Param.left.preset_txt = presettxt;
-                    btn_left_title.Text = key;
+                    btn_left_title.Text = labelText;
                     break;
                 case "2":
                     Common.Config.Configs.Param.right.title = _name;
@@ -87,7 +87,7 @@ namespace L7DorriRix
                     Common.Config.Configs.Param.right.message = msg;
                     Common.Config.Configs.Param.right.preset_id = presetid;
                     Common.Config.Configs.Param.right.preset_txt = presettxt;
-                    btn_right_title.Text = key;
+                    btn_right_title.Text = labelText;
                     break;
                 case "3":
                     Common.Config.Configs.Param.wheel_click.title = _name;
@@ -97,7 +97,7 @@ namespace L7DorriRix
                     Common.Config.Configs.Param.wheel_click.message = msg;
                     Common.Config.Configs.Param.wheel_click.preset_id = presetid;
                     Common.Config.Configs.Param.wheel_click.preset_txt = presettxt;
-                    btn_wheel_click_title.Text = key;
+                    btn_wheel_click_title.Text = labelText;
                     break;
                 case "6":
                     Common.Config.Configs.Param.key_5.title = _name;
@@ -107,7 +107,7 @@ namespace L7DorriRix
                     Common.Config.Configs.Param.key_5.message = msg;
                     Common.Config.Configs.Param.key_5.preset_id = presetid;
                     Common.Config.Configs.Param.key_5.preset_txt = presettxt;
-                    btn_key_5_title.Text = key;
+                    btn_key_5_title.Text = labelText;
                     break;
                 case "7":
                     Common.Config.Configs.Param.key_4.title = _name;
@@ -117,7 +117,7 @@ namespace L7DorriRix
                     Common.Config.Configs.Param.key_4.message = msg;
                     Common.Config.Configs.Param.key_4.preset_id = presetid;
                     Common.Config.Configs.Param.key_4.preset_txt = presettxt;
-                    btn_key_4_title.Text = key;
+                    btn_key_4_title.Text = labelText;
                     break;
                 case "8":
                     Common.Config.Configs.Param.dpi_key.title = _name;
@@ -127,7 +127,7 @@ namespace L7DorriRix
                     Common.Config.Configs.Param.dpi_key.message = msg;
                     Common.Config.Configs.Param.dpi_key.preset_id = presetid;
                     Common.Config.Configs.Param.dpi_key.preset_txt = presettxt;
-                    btn_dpi_key_title.Text = key;
+                    btn_dpi_key_title.Text = labelText;
                     break;
             }
         }
