@@ -21,18 +21,12 @@ namespace L7DorriRix
             {
                 // Only a null lookup result falls back to the raw title. An empty string is shown
                 // as is.
-                string strPushLeft = L8Driver.Utility.LanguageString(Common.Config.Configs.Param.left.title.ToString()) ?? Common.Config.Configs.Param.left.title.ToString();
-                btn_left_title.Text = strPushLeft;
-                string strPushRight = L8Driver.Utility.LanguageString(Common.Config.Configs.Param.right.title.ToString()) ?? Common.Config.Configs.Param.right.title.ToString();
-                btn_right_title.Text = strPushRight;
-                string strPushWheel = L8Driver.Utility.LanguageString(Common.Config.Configs.Param.wheel_click.title.ToString()) ?? Common.Config.Configs.Param.wheel_click.title.ToString();
-                btn_wheel_click_title.Text = strPushWheel;
-                string strPushDpi = L8Driver.Utility.LanguageString(Common.Config.Configs.Param.dpi_key.title.ToString()) ?? Common.Config.Configs.Param.dpi_key.title.ToString();
-                btn_dpi_key_title.Text = strPushDpi;
-                string strPushKey5 = L8Driver.Utility.LanguageString(Common.Config.Configs.Param.key_5.title.ToString()) ?? Common.Config.Configs.Param.key_5.title.ToString();
-                btn_key_5_title.Text = strPushKey5;
-                string strPushKey4 = L8Driver.Utility.LanguageString(Common.Config.Configs.Param.key_4.title.ToString()) ?? Common.Config.Configs.Param.key_4.title.ToString();
-                btn_key_4_title.Text = strPushKey4;
+                btn_left_title.Text = L8Driver.Utility.LanguageString(Common.Config.Configs.Param.left.title.ToString()) ?? Common.Config.Configs.Param.left.title.ToString();
+                btn_right_title.Text = L8Driver.Utility.LanguageString(Common.Config.Configs.Param.right.title.ToString()) ?? Common.Config.Configs.Param.right.title.ToString();
+                btn_wheel_click_title.Text = L8Driver.Utility.LanguageString(Common.Config.Configs.Param.wheel_click.title.ToString()) ?? Common.Config.Configs.Param.wheel_click.title.ToString();
+                btn_dpi_key_title.Text = L8Driver.Utility.LanguageString(Common.Config.Configs.Param.dpi_key.title.ToString()) ?? Common.Config.Configs.Param.dpi_key.title.ToString();
+                btn_key_5_title.Text = L8Driver.Utility.LanguageString(Common.Config.Configs.Param.key_5.title.ToString()) ?? Common.Config.Configs.Param.key_5.title.ToString();
+                btn_key_4_title.Text = L8Driver.Utility.LanguageString(Common.Config.Configs.Param.key_4.title.ToString()) ?? Common.Config.Configs.Param.key_4.title.ToString();
             });
         }
         #endregion
