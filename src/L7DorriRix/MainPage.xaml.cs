@@ -182,8 +182,6 @@ namespace L7DorriRix
             {
                 LogHelper.logInfo("keycode:" + keycode);
                 string txt;
-                string txt2;
-                string txt3;
                 // The keycode group picks the action: 063xxx opens the button's message as a web
                 // address, 062xxx pastes its preset_txt, and 061xxx starts its message as a
                 // command. The next digit picks the button (1 left, 2 right, 3 wheel click, 6
