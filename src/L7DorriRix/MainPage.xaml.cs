@@ -40,18 +40,18 @@ namespace L7DorriRix
 
         private void Page_Loaded(object sender, RoutedEventArgs e)
         {
-            CZNotification.Add("ENABLE", (Action<dynamic>)(obj =>
+            CZNotification.Add("ENABLE", obj =>
             {
-                this.Dispatcher.Invoke((Action)(() =>
+                this.Dispatcher.Invoke(() =>
                 {
                     this.list_box.IsEnabled = obj;
                     this.Btn_OK.IsEnabled = obj;
                     this.Btn_Default.IsEnabled = obj;
-                }));
-            }));
+                });
+            });
 
 
-            CZNotification.Add("DEVICEREFRESH", (Action<dynamic>)(obj =>
+            CZNotification.Add("DEVICEREFRESH", obj =>
             {
                 if (obj != null)
                 {
@@ -76,9 +76,9 @@ namespace L7DorriRix
                         RefreshBattery(true);
                     }
                 }
-            }));
+            });
 
-            CZNotification.Add("PRESETTEXT", (Action<dynamic>)(obj =>
+            CZNotification.Add("PRESETTEXT", obj =>
             {
                 LogHelper.logInfo(string.Format("L7DorriRix PRESETTEXT NOTI - notiDeviceId:{0}", (object)obj.deviceId));
                 LogHelper.logInfo(string.Format("PRESETTEXT NOTI - keycode:{0}", (object)obj.keycode));
@@ -90,12 +90,12 @@ namespace L7DorriRix
                     return;
                 }
                 this.PrintPresetText(obj.keycode);
-            }));
+            });
 
-            CZNotification.Add("CHANGELANGUAGE", (Action<object>)(obj =>
+            CZNotification.Add("CHANGELANGUAGE", obj =>
             {
                 this.list_box.DataContext = L7DorriRix.Common.JsonData.menuInfos;
-            }));
+            });
 
             // Menu data loads off the UI thread. Selecting the first item afterwards raises
             // SelectionChanged, which opens the button page.
@@ -556,7 +556,7 @@ namespace L7DorriRix
                 this.Btn_OK.IsEnabled = true;
                 this.Btn_Default.IsEnabled = true;
                 this.list_box.IsEnabled = true;
-                CZNotification.Post("ENABLE", (object)true);
+                CZNotification.Post("ENABLE", true);
             }
             else
             {
@@ -565,7 +565,7 @@ namespace L7DorriRix
                 this.Btn_Default.IsEnabled = false;
                 this.Btn_OK.IsEnabled = false;
                 this.list_box.IsEnabled = false;
-                CZNotification.Post("ENABLE", (object)false);
+                CZNotification.Post("ENABLE", false);
             }
         }
 
@@ -648,7 +648,7 @@ namespace L7DorriRix
             // Open message boxes are closed first. The handlers are removed next so the hidden
             // page no longer reacts to device events, and only then does the page hide and ask the
             // host to go back.
-            CZNotification.Post("MESSAGEBOXCLOSE", (object)true);
+            CZNotification.Post("MESSAGEBOXCLOSE", true);
 
             CZNotification.RemoveAll("ENABLE");
             CZNotification.RemoveAll("PRESETTEXT");
@@ -656,7 +656,7 @@ namespace L7DorriRix
             CZNotification.RemoveAll("CHANGELANGUAGE");
 
             this.Hide();
-            CZNotification.Post("GOBACK", (object)true);
+            CZNotification.Post("GOBACK", true);
         }
     }
 }
