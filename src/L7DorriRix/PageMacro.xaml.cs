@@ -107,11 +107,11 @@ namespace L7DorriRix
 
         private Key[] systemKeys = new Key[] { Key.LeftAlt, Key.RightAlt, Key.LeftCtrl, Key.RightCtrl, Key.LeftShift, Key.RightShift, Key.LWin, Key.RWin };
 
-        private static uint wm_in = 0x50;
-        private static int hw_board = 0xffff;
+        private static uint WM_INPUTLANGCHANGEREQUEST = 0x50;
+        private static int HWND_BROADCAST = 0xffff;
         private static string en = "00000409";
         private static string cn = "00000804";
-        private static uint klf = 1u;
+        private static uint KLF_ACTIVATE = 1u;
         /// <summary>
         /// Delay mode pending save: "0" recorded, "1" fixed, "2" none, matching the radio Tags.
         /// </summary>
@@ -248,9 +248,9 @@ namespace L7DorriRix
                         {
                             languageBack = false;
                         }
-                        // Posts wm_in to hw_board with the layout loaded from en, before any keys
-                        // are captured.
-                        PostMessage(hw_board, wm_in, IntPtr.Zero, LoadKeyboardLayout(en, klf));
+                        // Posts WM_INPUTLANGCHANGEREQUEST to HWND_BROADCAST with the layout loaded
+                        // from en, before any keys are captured.
+                        PostMessage(HWND_BROADCAST, WM_INPUTLANGCHANGEREQUEST, IntPtr.Zero, LoadKeyboardLayout(en, KLF_ACTIVATE));
                         Console.WriteLine(GetCultureType());
                         previous = 0;
                         // Selecting the first step fires list_info_SelectionChanged, which sets
@@ -261,7 +261,7 @@ namespace L7DorriRix
                     {
                         if (languageBack)
                         {
-                            PostMessage(hw_board, wm_in, IntPtr.Zero, LoadKeyboardLayout(cn, klf));
+                            PostMessage(HWND_BROADCAST, WM_INPUTLANGCHANGEREQUEST, IntPtr.Zero, LoadKeyboardLayout(cn, KLF_ACTIVATE));
                         }
                     }
                     break;
