@@ -143,9 +143,9 @@ namespace L7DorriRix
                 {
                     // In the WPF Key enum, 34 to 43 are D0 to D9, so the top-row digits become "0"
                     // to "9". For example, Key.D7 (41) gives "7".
-                    if (vkey >= 34 && vkey <= 43)
+                    if (vkey >= (int)Key.D0 && vkey <= (int)Key.D9)
                     {
-                        str = (vkey - 34).ToString();
+                        str = (vkey - (int)Key.D0).ToString();
                     }
                     else
                     {

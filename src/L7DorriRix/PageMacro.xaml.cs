@@ -938,7 +938,7 @@ namespace L7DorriRix
             {
                 // In the WPF Key enum 34..43 are D0..D9 and 74..83 are NumPad0..NumPad9. Only
                 // digits, Back and Delete reach the box.
-                if ((key >= 34 && key <= 43) || ((key >= 74) && (key <= 83)))
+                if ((key >= (int)Key.D0 && key <= (int)Key.D9) || ((key >= (int)Key.NumPad0) && (key <= (int)Key.NumPad9)))
                 {
                     e.Handled = false;
                 }
@@ -1053,9 +1053,9 @@ namespace L7DorriRix
                 else
                 {
                     // D0..D9 (34..43) map to their digit, e.g. Key.D7 (41) gives "7".
-                    if (k >= 34 && k <= 43)
+                    if (k >= (int)Key.D0 && k <= (int)Key.D9)
                     {
-                        text = (k - 34).ToString();
+                        text = (k - (int)Key.D0).ToString();
                     }
                     else
                     {
