@@ -232,8 +232,8 @@ namespace L7DorriRix
             // A missing or unreadable file version counts as not newer.
             // Only a strictly newer file is offered. An equal version is refused like an older
             // one.
-            bool ischeck = Utility.IsNewerVersion(fileMouseFwVer, JsonData.firmware);
-            if (!ischeck)
+            bool isNewer = Utility.IsNewerVersion(fileMouseFwVer, JsonData.firmware);
+            if (!isNewer)
             {
                 MessageBoxHelper.Info($"{Application.Current.Resources["about_fw_upgrade_unable3"]}", Utility.LanguageString("tips"), (callback) => { }, MessageBoxWindow.ButtonType.OK);
                 return;
@@ -256,8 +256,8 @@ namespace L7DorriRix
         //升级dongle固件
         private void Btn_DongleUpgrade_Click(object sender, RoutedEventArgs e)
         {
-            bool ischeck = Utility.IsNewerVersion(fileDongleFwVer, Config.sDongleVer);//对比大小
-            if (!ischeck)
+            bool isNewer = Utility.IsNewerVersion(fileDongleFwVer, Config.sDongleVer);//对比大小
+            if (!isNewer)
             {
                 MessageBoxHelper.Info(Utility.LanguageString("about_fw_upgrade_unable3"), Utility.LanguageString("tips"), (callback) => { }, MessageBoxWindow.ButtonType.OK);
                 return;
