@@ -692,23 +692,23 @@ namespace L7DorriRix
         {
             // With Alt held, WPF reports Key.System and puts the real key in SystemKey.
             var key = keyEvent.Key == Key.System ? keyEvent.SystemKey : keyEvent.Key;
-            var j_event = string.Format("{0} {1}", key, keyEvent.IsDown);
+            var curEvent = string.Format("{0} {1}", key, keyEvent.IsDown);
             buttonStatus.IsEdit = true;
             if (k_event == null)
             {
-                k_event = j_event;
+                k_event = curEvent;
             }
             else
             {
                 // A held key repeats KeyDown with the same "Key True" pair; only the first one
                 // becomes a step. Only the immediately previous event is compared.
-                if (k_event.Equals(j_event))
+                if (k_event.Equals(curEvent))
                 {
                     return;
                 }
                 else
                 {
-                    k_event = j_event;
+                    k_event = curEvent;
                 }
             }
             // A macro holds at most 50 steps; further events are dropped with a message.
