@@ -425,13 +425,13 @@ namespace L7DorriRix
                 switch (Grid_Rename.Tag.ToString())
                 {
                     case "0":
-                        Macro macro1 = new Macro();
+                        Macro newMacro = new Macro();
                         // Tick count as id; the rename sync and the save lookup match macros by
                         // this string.
-                        macro1.id = DateTime.Now.Ticks.ToString();
-                        macro1.title = Txt_NewName.Text;
-                        macro1.MacroInfos = new string[] { };
-                        JsonData.mouseMacro.Add(macro1);
+                        newMacro.id = DateTime.Now.Ticks.ToString();
+                        newMacro.title = Txt_NewName.Text;
+                        newMacro.MacroInfos = new string[] { };
+                        JsonData.mouseMacro.Add(newMacro);
                         // Selecting the new row runs list_box_SelectionChanged, which sets
                         // selMacro. The title sync below reads selMacro.id.
                         list_box.SelectedIndex = JsonData.mouseMacro.Count - 1;
@@ -584,14 +584,14 @@ namespace L7DorriRix
                                 }
                             }
                         }
-                        Macro macro1 = new Macro();
-                        macro1.id = DateTime.Now.Ticks.ToString();
-                        macro1.title = title;
-                        macro1.MacroInfos = new string[array.Length - 1];
+                        Macro newMacro = new Macro();
+                        newMacro.id = DateTime.Now.Ticks.ToString();
+                        newMacro.title = title;
+                        newMacro.MacroInfos = new string[array.Length - 1];
                         // Steps are copied as raw strings; they are parsed only when the macro is
                         // selected.
-                        Array.Copy(array, 1, macro1.MacroInfos, 0, macro1.MacroInfos.Length);
-                        JsonData.mouseMacro.Add(macro1);
+                        Array.Copy(array, 1, newMacro.MacroInfos, 0, newMacro.MacroInfos.Length);
+                        JsonData.mouseMacro.Add(newMacro);
                         list_box.SelectedIndex = JsonData.mouseMacro.Count - 1;
                     }
                 }
