@@ -56,10 +56,10 @@ namespace L7DorriRix
 
         private void CheckBoxChange_Click(object sender, RoutedEventArgs e)
         {
-            var button = (System.Windows.Controls.CheckBox)sender;
+            var checkBox = (System.Windows.Controls.CheckBox)sender;
             // IsChecked.Value throws if the box is in its indeterminate (null) state. The setting
             // is stored before interchange() and the caption refresh run.
-            L7DorriRix.Common.Config.Configs.Param.interchange = button.IsChecked.Value;
+            L7DorriRix.Common.Config.Configs.Param.interchange = checkBox.IsChecked.Value;
             interchange();
             this.RefreshButtonTitle();
         }
