@@ -143,7 +143,7 @@ namespace L7DorriRix
             }
 
             string[] binFiles = Directory.GetFiles(folderPath, "*.bin", SearchOption.AllDirectories);
-            string v = "0.0";
+            string maxVer = "0.0";
             //选出版本最高的文件
             foreach (string file in binFiles)
             {
@@ -153,9 +153,9 @@ namespace L7DorriRix
                 // Only the text after the last '-' in the file name counts. "V" is stripped and
                 // the rest is compared part by part as numbers, so "fw-V1.10" beats "fw-V1.9" and
                 // both beat the starting "0.0". A segment that is not a version is skipped.
-                if (Utility.IsNewerVersion(words[words.Length - 1].ToUpper().Replace("V", ""), v))
+                if (Utility.IsNewerVersion(words[words.Length - 1].ToUpper().Replace("V", ""), maxVer))
                 {
-                    v = words[words.Length - 1].ToUpper().Replace("V", "");
+                    maxVer = words[words.Length - 1].ToUpper().Replace("V", "");
                     filePath = file;
                 }
             }
