@@ -107,11 +107,11 @@ namespace L7DorriRix
 
         private Key[] systemKeys = new Key[] { Key.LeftAlt, Key.RightAlt, Key.LeftCtrl, Key.RightCtrl, Key.LeftShift, Key.RightShift, Key.LWin, Key.RWin };
 
-        private static uint wm_in = 0x50;
-        private static int hw_board = 0xffff;
+        private static uint WM_INPUTLANGCHANGEREQUEST = 0x50;
+        private static int HWND_BROADCAST = 0xffff;
         private static string en = "00000409";
         private static string cn = "00000804";
-        private static uint klf = 1u;
+        private static uint KLF_ACTIVATE = 1u;
         /// <summary>
         /// Delay mode pending save: "0" recorded, "1" fixed, "2" none, matching the radio Tags.
         /// </summary>
@@ -248,9 +248,9 @@ namespace L7DorriRix
                         {
                             languageBack = false;
                         }
-                        // Posts wm_in to hw_board with the layout loaded from en, before any keys
-                        // are captured.
-                        PostMessage(hw_board, wm_in, IntPtr.Zero, LoadKeyboardLayout(en, klf));
+                        // Posts WM_INPUTLANGCHANGEREQUEST to HWND_BROADCAST with the layout loaded
+                        // from en, before any keys are captured.
+                        PostMessage(HWND_BROADCAST, WM_INPUTLANGCHANGEREQUEST, IntPtr.Zero, LoadKeyboardLayout(en, KLF_ACTIVATE));
                         Console.WriteLine(GetCultureType());
                         previous = 0;
                         // Selecting the first step fires list_info_SelectionChanged, which sets
@@ -261,7 +261,7 @@ namespace L7DorriRix
                     {
                         if (languageBack)
                         {
-                            PostMessage(hw_board, wm_in, IntPtr.Zero, LoadKeyboardLayout(cn, klf));
+                            PostMessage(HWND_BROADCAST, WM_INPUTLANGCHANGEREQUEST, IntPtr.Zero, LoadKeyboardLayout(cn, KLF_ACTIVATE));
                         }
                     }
                     break;
@@ -425,13 +425,13 @@ namespace L7DorriRix
                 switch (Grid_Rename.Tag.ToString())
                 {
                     case "0":
-                        Macro macro1 = new Macro();
+                        Macro newMacro = new Macro();
                         // Tick count as id; the rename sync and the save lookup match macros by
                         // this string.
-                        macro1.id = DateTime.Now.Ticks.ToString();
-                        macro1.title = Txt_NewName.Text;
-                        macro1.MacroInfos = new string[] { };
-                        JsonData.mouseMacro.Add(macro1);
+                        newMacro.id = DateTime.Now.Ticks.ToString();
+                        newMacro.title = Txt_NewName.Text;
+                        newMacro.MacroInfos = new string[] { };
+                        JsonData.mouseMacro.Add(newMacro);
                         // Selecting the new row runs list_box_SelectionChanged, which sets
                         // selMacro. The title sync below reads selMacro.id.
                         list_box.SelectedIndex = JsonData.mouseMacro.Count - 1;
@@ -584,14 +584,14 @@ namespace L7DorriRix
                                 }
                             }
                         }
-                        Macro macro1 = new Macro();
-                        macro1.id = DateTime.Now.Ticks.ToString();
-                        macro1.title = title;
-                        macro1.MacroInfos = new string[array.Length - 1];
+                        Macro newMacro = new Macro();
+                        newMacro.id = DateTime.Now.Ticks.ToString();
+                        newMacro.title = title;
+                        newMacro.MacroInfos = new string[array.Length - 1];
                         // Steps are copied as raw strings; they are parsed only when the macro is
                         // selected.
-                        Array.Copy(array, 1, macro1.MacroInfos, 0, macro1.MacroInfos.Length);
-                        JsonData.mouseMacro.Add(macro1);
+                        Array.Copy(array, 1, newMacro.MacroInfos, 0, newMacro.MacroInfos.Length);
+                        JsonData.mouseMacro.Add(newMacro);
                         list_box.SelectedIndex = JsonData.mouseMacro.Count - 1;
                     }
                 }
@@ -692,23 +692,23 @@ namespace L7DorriRix
         {
             // With Alt held, WPF reports Key.System and puts the real key in SystemKey.
             var key = keyEvent.Key == Key.System ? keyEvent.SystemKey : keyEvent.Key;
-            var j_event = string.Format("{0} {1}", key, keyEvent.IsDown);
+            var curEvent = string.Format("{0} {1}", key, keyEvent.IsDown);
             buttonStatus.IsEdit = true;
             if (k_event == null)
             {
-                k_event = j_event;
+                k_event = curEvent;
             }
             else
             {
                 // A held key repeats KeyDown with the same "Key True" pair; only the first one
                 // becomes a step. Only the immediately previous event is compared.
-                if (k_event.Equals(j_event))
+                if (k_event.Equals(curEvent))
                 {
                     return;
                 }
                 else
                 {
-                    k_event = j_event;
+                    k_event = curEvent;
                 }
             }
             // A macro holds at most 50 steps; further events are dropped with a message.
@@ -938,7 +938,7 @@ namespace L7DorriRix
             {
                 // In the WPF Key enum 34..43 are D0..D9 and 74..83 are NumPad0..NumPad9. Only
                 // digits, Back and Delete reach the box.
-                if ((key >= 34 && key <= 43) || ((key >= 74) && (key <= 83)))
+                if ((key >= (int)Key.D0 && key <= (int)Key.D9) || ((key >= (int)Key.NumPad0) && (key <= (int)Key.NumPad9)))
                 {
                     e.Handled = false;
                 }
@@ -1053,9 +1053,9 @@ namespace L7DorriRix
                 else
                 {
                     // D0..D9 (34..43) map to their digit, e.g. Key.D7 (41) gives "7".
-                    if (k >= 34 && k <= 43)
+                    if (k >= (int)Key.D0 && k <= (int)Key.D9)
                     {
-                        text = (k - 34).ToString();
+                        text = (k - (int)Key.D0).ToString();
                     }
                     else
                     {
