@@ -44,63 +44,63 @@ namespace L8Air
 			switch (select)
 			{
 				case "1":
-					((dynamic)L8Air.Common.Config.Configs).Param.left.title = key;
-					((dynamic)L8Air.Common.Config.Configs).Param.left.code = code;
-					((dynamic)L8Air.Common.Config.Configs).Param.left.macro_id = macroId;
-					((dynamic)L8Air.Common.Config.Configs).Param.left.macro_loop_count = macroloopcount;
-					((dynamic)L8Air.Common.Config.Configs).Param.left.message = msg;
-					((dynamic)L8Air.Common.Config.Configs).Param.left.preset_id = presetid;
-					((dynamic)L8Air.Common.Config.Configs).Param.left.preset_txt = presettxt;
+					L8Air.Common.Config.Configs.Param.left.title = key;
+					L8Air.Common.Config.Configs.Param.left.code = code;
+					L8Air.Common.Config.Configs.Param.left.macro_id = macroId;
+					L8Air.Common.Config.Configs.Param.left.macro_loop_count = macroloopcount;
+					L8Air.Common.Config.Configs.Param.left.message = msg;
+					L8Air.Common.Config.Configs.Param.left.preset_id = presetid;
+					L8Air.Common.Config.Configs.Param.left.preset_txt = presettxt;
 					btn_left_title.Text = langtitle;
 					break;
 				case "2":
-					((dynamic)L8Air.Common.Config.Configs).Param.right.title = key;
-					((dynamic)L8Air.Common.Config.Configs).Param.right.code = code;
-					((dynamic)L8Air.Common.Config.Configs).Param.right.macro_id = macroId;
-					((dynamic)L8Air.Common.Config.Configs).Param.right.macro_loop_count = macroloopcount;
-					((dynamic)L8Air.Common.Config.Configs).Param.right.message = msg;
-					((dynamic)L8Air.Common.Config.Configs).Param.right.preset_id = presetid;
-					((dynamic)L8Air.Common.Config.Configs).Param.right.preset_txt = presettxt;
+					L8Air.Common.Config.Configs.Param.right.title = key;
+					L8Air.Common.Config.Configs.Param.right.code = code;
+					L8Air.Common.Config.Configs.Param.right.macro_id = macroId;
+					L8Air.Common.Config.Configs.Param.right.macro_loop_count = macroloopcount;
+					L8Air.Common.Config.Configs.Param.right.message = msg;
+					L8Air.Common.Config.Configs.Param.right.preset_id = presetid;
+					L8Air.Common.Config.Configs.Param.right.preset_txt = presettxt;
 					btn_right_title.Text = langtitle;
 					break;
 				case "3":
-					((dynamic)L8Air.Common.Config.Configs).Param.wheel_click.title = key;
-					((dynamic)L8Air.Common.Config.Configs).Param.wheel_click.code = code;
-					((dynamic)L8Air.Common.Config.Configs).Param.wheel_click.macro_id = macroId;
-					((dynamic)L8Air.Common.Config.Configs).Param.wheel_click.macro_loop_count = macroloopcount;
-					((dynamic)L8Air.Common.Config.Configs).Param.wheel_click.message = msg;
-					((dynamic)L8Air.Common.Config.Configs).Param.wheel_click.preset_id = presetid;
-					((dynamic)L8Air.Common.Config.Configs).Param.wheel_click.preset_txt = presettxt;
+					L8Air.Common.Config.Configs.Param.wheel_click.title = key;
+					L8Air.Common.Config.Configs.Param.wheel_click.code = code;
+					L8Air.Common.Config.Configs.Param.wheel_click.macro_id = macroId;
+					L8Air.Common.Config.Configs.Param.wheel_click.macro_loop_count = macroloopcount;
+					L8Air.Common.Config.Configs.Param.wheel_click.message = msg;
+					L8Air.Common.Config.Configs.Param.wheel_click.preset_id = presetid;
+					L8Air.Common.Config.Configs.Param.wheel_click.preset_txt = presettxt;
 					btn_wheel_click_title.Text = langtitle;
 					break;
 				case "6":
-					((dynamic)L8Air.Common.Config.Configs).Param.key_5.title = key;
-					((dynamic)L8Air.Common.Config.Configs).Param.key_5.code = code;
-					((dynamic)L8Air.Common.Config.Configs).Param.key_5.macro_id = macroId;
-					((dynamic)L8Air.Common.Config.Configs).Param.key_5.macro_loop_count = macroloopcount;
-					((dynamic)L8Air.Common.Config.Configs).Param.key_5.message = msg;
-					((dynamic)L8Air.Common.Config.Configs).Param.key_5.preset_id = presetid;
-					((dynamic)L8Air.Common.Config.Configs).Param.key_5.preset_txt = presettxt;
+					L8Air.Common.Config.Configs.Param.key_5.title = key;
+					L8Air.Common.Config.Configs.Param.key_5.code = code;
+					L8Air.Common.Config.Configs.Param.key_5.macro_id = macroId;
+					L8Air.Common.Config.Configs.Param.key_5.macro_loop_count = macroloopcount;
+					L8Air.Common.Config.Configs.Param.key_5.message = msg;
+					L8Air.Common.Config.Configs.Param.key_5.preset_id = presetid;
+					L8Air.Common.Config.Configs.Param.key_5.preset_txt = presettxt;
 					btn_key_5_title.Text = langtitle;
 					break;
 				case "7":
-					((dynamic)L8Air.Common.Config.Configs).Param.key_4.title = key;
-					((dynamic)L8Air.Common.Config.Configs).Param.key_4.code = code;
-					((dynamic)L8Air.Common.Config.Configs).Param.key_4.macro_id = macroId;
-					((dynamic)L8Air.Common.Config.Configs).Param.key_4.macro_loop_count = macroloopcount;
-					((dynamic)L8Air.Common.Config.Configs).Param.key_4.message = msg;
-					((dynamic)L8Air.Common.Config.Configs).Param.key_4.preset_id = presetid;
-					((dynamic)L8Air.Common.Config.Configs).Param.key_4.preset_txt = presettxt;
+					L8Air.Common.Config.Configs.Param.key_4.title = key;
+					L8Air.Common.Config.Configs.Param.key_4.code = code;
+					L8Air.Common.Config.Configs.Param.key_4.macro_id = macroId;
+					L8Air.Common.Config.Configs.Param.key_4.macro_loop_count = macroloopcount;
+					L8Air.Common.Config.Configs.Param.key_4.message = msg;
+					L8Air.Common.Config.Configs.Param.key_4.preset_id = presetid;
+					L8Air.Common.Config.Configs.Param.key_4.preset_txt = presettxt;
 					btn_key_4_title.Text = langtitle;
 					break;
 				case "8":
-					((dynamic)L8Air.Common.Config.Configs).Param.dpi_key.title = key;
-					((dynamic)L8Air.Common.Config.Configs).Param.dpi_key.code = code;
-					((dynamic)L8Air.Common.Config.Configs).Param.dpi_key.macro_id = macroId;
-					((dynamic)L8Air.Common.Config.Configs).Param.dpi_key.macro_loop_count = macroloopcount;
-					((dynamic)L8Air.Common.Config.Configs).Param.dpi_key.message = msg;
-					((dynamic)L8Air.Common.Config.Configs).Param.dpi_key.preset_id = presetid;
-					((dynamic)L8Air.Common.Config.Configs).Param.dpi_key.preset_txt = presettxt;
+					L8Air.Common.Config.Configs.Param.dpi_key.title = key;
+					L8Air.Common.Config.Configs.Param.dpi_key.code = code;
+					L8Air.Common.Config.Configs.Param.dpi_key.macro_id = macroId;
+					L8Air.Common.Config.Configs.Param.dpi_key.macro_loop_count = macroloopcount;
+					L8Air.Common.Config.Configs.Param.dpi_key.message = msg;
+					L8Air.Common.Config.Configs.Param.dpi_key.preset_id = presetid;
+					L8Air.Common.Config.Configs.Param.dpi_key.preset_txt = presettxt;
 					btn_dpi_key_title.Text = langtitle;
 					break;
 			}
