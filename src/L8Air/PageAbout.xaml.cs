@@ -95,11 +95,11 @@ namespace L8Air
             // CFU. An empty result keeps the reported value.
             if (L8Air.Common.JsonData.firmware == "0.0.32.0")
             {
-                string str2 = rtkCfu.GetMouseFirmwareRevision();
+                string revision = rtkCfu.GetMouseFirmwareRevision();
 
-                if (str2.Length != 0)
+                if (revision.Length != 0)
                 {
-                    L8Air.Common.JsonData.firmware = str2;
+                    L8Air.Common.JsonData.firmware = revision;
                 }
             }
             label_fw.Content = Utility.LanguageString("about_fw_ver") + L8Air.Common.JsonData.firmware;
@@ -144,20 +144,20 @@ namespace L8Air
             // Directory.GetFiles throws if this folder is missing, and since the constructor calls
             // this method, the page cannot be created without both the fw and dongle folders.
             string[] files = Directory.GetFiles(checkPathDevice, "*.zip", SearchOption.AllDirectories);
-            int num = 0;
-            foreach (var f1 in files)
+            int highestNumber = 0;
+            foreach (var file in files)
             {
-                string str1 = Path.GetFileNameWithoutExtension(f1);
-                string[] arr1 = str1.Split('_');
+                string fileName = Path.GetFileNameWithoutExtension(file);
+                string[] nameParts = fileName.Split('_');
                 // Picks the zip whose last underscore-separated name part is the highest integer.
                 // For example, pkg_3.zip and pkg_12.zip give pkg_12.zip. A non-numeric last part
-                // makes int.Parse throw. On a tie the first file found is kept. Because num starts
+                // makes int.Parse throw. On a tie the first file found is kept. Because highestNumber starts
                 // at 0, a part of 0 or below is never chosen, and an empty result comes back when
                 // nothing qualifies.
-                if (int.Parse(arr1[arr1.Length - 1]) > num)
+                if (int.Parse(nameParts[nameParts.Length - 1]) > highestNumber)
                 {
-                    filePath = f1;
-                    num = int.Parse(arr1[arr1.Length - 1]);
+                    filePath = file;
+                    highestNumber = int.Parse(nameParts[nameParts.Length - 1]);
                 }
             }
             return filePath;
@@ -196,12 +196,12 @@ namespace L8Air
             }
 
 
-            bool b1;
-            string s1;
-            // s1 receives the version that is shown in the confirmation prompt.
-            b1 = rtkCfu.CheckMouseUpdate(fwFilePath, L8Air.Common.JsonData.firmware, out s1);
+            bool canUpdate;
+            string fileVersion;
+            // fileVersion receives the version that is shown in the confirmation prompt.
+            canUpdate = rtkCfu.CheckMouseUpdate(fwFilePath, L8Air.Common.JsonData.firmware, out fileVersion);
 
-            if (!b1)
+            if (!canUpdate)
             {
                 string sLang;
                 sLang = (string)Application.Current.Resources["about_fw_upgrade_unable3"];
@@ -215,7 +215,7 @@ namespace L8Air
 
 
             MessageBoxHelper.Ask(
-                string.Format((string)Application.Current.Resources["about_fw_upgrade_confirm"], s1),
+                string.Format((string)Application.Current.Resources["about_fw_upgrade_confirm"], fileVersion),
                 (string)Application.Current.Resources["tips"],
                 delegate (MessageBoxResult callback)
                 {
@@ -231,11 +231,11 @@ namespace L8Air
 
         private void Btn_DongleUpgrade_Click(object sender, RoutedEventArgs e)
         {
-            bool b1;
-            string s1;
-            b1 = rtkCfu.CheckDongleUpdate(dongleFilePath, L8Air.Common.Config.sDongleVer, out s1);
+            bool canUpdate;
+            string fileVersion;
+            canUpdate = rtkCfu.CheckDongleUpdate(dongleFilePath, L8Air.Common.Config.sDongleVer, out fileVersion);
 
-            if (!b1)
+            if (!canUpdate)
             {
                 MessageBoxHelper.Info(
                     Utility.LanguageString("about_fw_upgrade_unable3"),
@@ -247,7 +247,7 @@ namespace L8Air
             }
 
             MessageBoxHelper.Ask(
-                string.Format((string)Application.Current.Resources["about_dongle_fw_upgrade_confirm"], s1),
+                string.Format((string)Application.Current.Resources["about_dongle_fw_upgrade_confirm"], fileVersion),
                 (string)Application.Current.Resources["tips"],
                 delegate (MessageBoxResult callback)
                 {
