@@ -321,12 +321,12 @@ namespace L8Air
                         //左右键 需要修改按键映射值
                         // A mouse step has a mouse code ("04xxxx") as key_message; the Left and
                         // Right arrow keys share its name but store a virtual-key number.
-                        bool flag = false;
+                        bool isMouseStep = false;
                         foreach (string key in dictMouseButton.Keys)
                         {
                             if (key == buttonStatus.selInfo.key && buttonStatus.selInfo.key_message.StartsWith("04"))
                             {
-                                flag = true;
+                                isMouseStep = true;
                                 break;
                             }
                         }
@@ -335,7 +335,7 @@ namespace L8Air
                         // matching cb_button row. IndexOf on the values finds the first
                         // occurrence, so Left to Backward land on 0 to 4, the order cb_button
                         // items are added in Page_Loaded.
-                        if (flag)
+                        if (isMouseStep)
                         {
                             cb_operation.SelectedIndex = 0;
                             int index = dictMouseButton.Values.ToList().IndexOf(buttonStatus.selInfo.key);
@@ -590,11 +590,11 @@ namespace L8Air
                 {
                     // Split always returns at least one part for a non-empty string, so a file
                     // holding only a title imports as a macro with no steps.
-                    string[] sss = config_string.Split('↖');
+                    string[] parts = config_string.Split('↖');
 
-                    if (sss.Length != 0)
+                    if (parts.Length != 0)
                     {
-                        string macro_title = sss[0];
+                        string macro_title = parts[0];
                         Macro macro = JsonData.mouseMacro.FirstOrDefault(ma => ma.title.Equals(macro_title));
                         if (macro != null)
                         {
@@ -617,9 +617,9 @@ namespace L8Air
                         new_macro.title = macro_title;
                         // Imported steps are copied as stored strings and parsed only when the
                         // macro is selected.
-                        new_macro.MacroInfos = new string[sss.Length - 1];
+                        new_macro.MacroInfos = new string[parts.Length - 1];
 
-                        Array.Copy(sss, 1, new_macro.MacroInfos, 0, new_macro.MacroInfos.Length);
+                        Array.Copy(parts, 1, new_macro.MacroInfos, 0, new_macro.MacroInfos.Length);
 
                         JsonData.mouseMacro.Add(new_macro);
                         list_box.SelectedIndex = JsonData.mouseMacro.Count - 1;
@@ -691,7 +691,7 @@ namespace L8Air
                 {
                     selMacro.MacroInfos = infos;
                     selMacro.status = curStatus;
-                    bool flag = false;
+                    bool replaced = false;
                     // This replaces the stored macro with the same id, or appends it when no id
                     // matches.
                     for (int i = 0; i < JsonData.mouseMacro.Count; i++)
@@ -700,12 +700,12 @@ namespace L8Air
                         if (macro.id == selMacro.id)
                         {
                             JsonData.mouseMacro[i] = selMacro;
-                            flag = true;
+                            replaced = true;
                             break;
                         }
                     }
 
-                    if (!flag)
+                    if (!replaced)
                     {
                         JsonData.mouseMacro.Add(selMacro);
                     }
@@ -738,7 +738,7 @@ namespace L8Air
             Grid_MacroDetails.IsEnabled = true;
         }
 
-        string k_event = null;
+        string lastEventText = null;
 
         string newKeyMessage = "";
 
@@ -748,21 +748,21 @@ namespace L8Air
             // With Alt held, WPF reports Key.System and puts the real key in SystemKey; Alt+F
             // arrives as System with SystemKey F.
             Key key = keyEvent.Key == Key.System ? keyEvent.SystemKey : keyEvent.Key;
-            string s = string.Format("{0} {1}", key, keyEvent.IsDown);
+            string eventText = string.Format("{0} {1}", key, keyEvent.IsDown);
 
             buttonStatus.IsEdit = true;
 
             // Holding a key repeats KeyDown with the same text, e.g. "A True". Only a change of
             // key or direction is recorded, so auto-repeat adds one step, not many.
-            if (k_event == null)
+            if (lastEventText == null)
             {
-                k_event = s;
+                lastEventText = eventText;
             }
             else
             {
-                if (!k_event.Equals(s))
+                if (!lastEventText.Equals(eventText))
                 {
-                    k_event = s;
+                    lastEventText = eventText;
                 }
                 else return;
             }
@@ -865,23 +865,23 @@ namespace L8Air
 
                     string mac_string = selMacro.MacroInfos[i];
 
-                    string[] ss = mac_string.Split(' ');
+                    string[] fields = mac_string.Split(' ');
                     // A stored step with fewer than six parts or a non-numeric id ends loading
                     // here. That happens before the steps are bound to list_info and before the
                     // timing mode is read, so the step list stays empty for this macro.
-                    if (ss.Length < 6 || !long.TryParse(ss[0], out long id))// 缺少
+                    if (fields.Length < 6 || !long.TryParse(fields[0], out long id))// 缺少
                     {
                         return;
                     }
 
                     MacroInfo mac = new MacroInfo();
                     mac.id = id;
-                    mac.interval = ss[1];             //"0ms";
-                    mac.interval_orginal = ss[1];     //"0ms";
-                    mac.device = ss[2];               //"";
-                    mac.flag = ss[3];                 //"↓";
-                    mac.key = ss[4];                  //"Up";
-                    mac.key_message = ss[5];          //"38";
+                    mac.interval = fields[1];         //"0ms";
+                    mac.interval_orginal = fields[1]; //"0ms";
+                    mac.device = fields[2];           //"";
+                    mac.flag = fields[3];             //"↓";
+                    mac.key = fields[4];              //"Up";
+                    mac.key_message = fields[5];      //"38";
                     macroInfos.Add(mac);
 
                     // Only the last step's interval survives the loop; in fixed mode it seeds
@@ -1026,12 +1026,12 @@ namespace L8Air
         {
             // In WPF's Key enum, 34 to 43 are D0 to D9 and 74 to 83 are NumPad0 to NumPad9. Only
             // those, Backspace and Delete pass.
-            int k = (int)e.Key;
+            int keyValue = (int)e.Key;
             if (e.Key == Key.Back || e.Key == Key.Delete)
             {
                 e.Handled = false;//删除
             }
-            else if ((k >= 34 && k <= 43) || (k >= 74 && k <= 83))
+            else if ((keyValue >= 34 && keyValue <= 43) || (keyValue >= 74 && keyValue <= 83))
             {
                 e.Handled = false;//数字
             }
@@ -1087,10 +1087,10 @@ namespace L8Air
                 dic_escapes = new Dictionary<string, string>();
                 foreach (string line in escapes)
                 {
-                    string[] ss = line.Split(' ');
-                    if (ss.Length == 2)
+                    string[] pair = line.Split(' ');
+                    if (pair.Length == 2)
                     {
-                        dic_escapes.Add(ss[0], ss[1]);
+                        dic_escapes.Add(pair[0], pair[1]);
                     }
                 }
             }
@@ -1108,17 +1108,17 @@ namespace L8Air
             {
                 if (e.IsDown)
                 {
-                    bool flag = false;
+                    bool alreadyHeld = false;
                     foreach (var item in listSystemKey)
                     {
-                        string k = key.ToString().ToLower().Substring(key.ToString().Length - 3, 3);
-                        if (item.ToString().ToLower().Contains(k))
+                        string keySuffix = key.ToString().ToLower().Substring(key.ToString().Length - 3, 3);
+                        if (item.ToString().ToLower().Contains(keySuffix))
                         {
-                            flag = true;
+                            alreadyHeld = true;
                             break;
                         }
                     }
-                    if (!flag) listSystemKey.Add(key);
+                    if (!alreadyHeld) listSystemKey.Add(key);
                 }
                 else
                 {
@@ -1135,29 +1135,29 @@ namespace L8Air
             else//非功能键
             {
                 TextBox box = (TextBox)sender;
-                int k = (int)key;
-                string s = "";
+                int keyValue = (int)key;
+                string text = "";
                 if (dic_escapes.ContainsKey(key.ToString()))
                 {
                     // Mapped names replace key names, e.g. OemMinus shows "-".
-                    s = dic_escapes[key.ToString()];
+                    text = dic_escapes[key.ToString()];
                 }
                 else
                 {
                     // D0 is 34 in the Key enum, so D7 (41) shows "7".
-                    if (k >= 34 && k <= 43)//主键盘上数字键
+                    if (keyValue >= 34 && keyValue <= 43)//主键盘上数字键
                     {
-                        s = (k - 34).ToString();
+                        text = (keyValue - 34).ToString();
                     }
                     else//key
                     {
-                        s = key.ToString();
+                        text = key.ToString();
                     }
 
-                    s = s.Replace("NumPad", "");
+                    text = text.Replace("NumPad", "");
                 }
 
-                box.Text = s;
+                box.Text = text;
                 // The virtual-key code is kept in newKeyMessage and applied by FindKeyPair on
                 // confirm.
                 newKeyMessage = KeyInterop.VirtualKeyFromKey(key).ToString();
