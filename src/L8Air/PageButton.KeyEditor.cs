@@ -104,9 +104,9 @@ namespace L8Air
                 {
                     // In the WPF Key enum, D0..D9 occupy 34..43, so the top-row digits are shown
                     // as "0".."9" rather than "D0".."D9".
-                    if (keyValue >= 34 && keyValue <= 43)
+                    if (keyValue >= (int)Key.D0 && keyValue <= (int)Key.D9)
                     {
-                        text = (keyValue - 34).ToString();
+                        text = (keyValue - (int)Key.D0).ToString();
                     }
                     else
                     {

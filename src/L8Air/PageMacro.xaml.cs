@@ -1031,7 +1031,7 @@ namespace L8Air
             {
                 e.Handled = false;//删除
             }
-            else if ((keyValue >= 34 && keyValue <= 43) || (keyValue >= 74 && keyValue <= 83))
+            else if ((keyValue >= (int)Key.D0 && keyValue <= (int)Key.D9) || (keyValue >= (int)Key.NumPad0 && keyValue <= (int)Key.NumPad9))
             {
                 e.Handled = false;//数字
             }
@@ -1145,9 +1145,9 @@ namespace L8Air
                 else
                 {
                     // D0 is 34 in the Key enum, so D7 (41) shows "7".
-                    if (keyValue >= 34 && keyValue <= 43)//主键盘上数字键
+                    if (keyValue >= (int)Key.D0 && keyValue <= (int)Key.D9)//主键盘上数字键
                     {
-                        text = (keyValue - 34).ToString();
+                        text = (keyValue - (int)Key.D0).ToString();
                     }
                     else//key
                     {
