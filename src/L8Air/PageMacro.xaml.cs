@@ -231,7 +231,7 @@ namespace L8Air
                         }
                         // This switches to the layout named by en for the duration of insert mode.
                         // The matching request with cn runs when insert stops.
-                        PostMessage(hw_board, WM_INPUTLANGCHANGEREQUEST, IntPtr.Zero, LoadKeyboardLayout(en, KLF_ACTIVATE));//改变当前输入法
+                        PostMessage(HWND_BROADCAST, WM_INPUTLANGCHANGEREQUEST, IntPtr.Zero, LoadKeyboardLayout(en, KLF_ACTIVATE));//改变当前输入法
 
                         Console.WriteLine(GetCultureType());
                         previous = 0;
@@ -245,7 +245,7 @@ namespace L8Air
                     {
                         if (languageBack)
                         {
-                            PostMessage(hw_board, WM_INPUTLANGCHANGEREQUEST, IntPtr.Zero, LoadKeyboardLayout(cn, KLF_ACTIVATE));//改变当前输入法
+                            PostMessage(HWND_BROADCAST, WM_INPUTLANGCHANGEREQUEST, IntPtr.Zero, LoadKeyboardLayout(cn, KLF_ACTIVATE));//改变当前输入法
                         }
                     }
 
@@ -1351,7 +1351,7 @@ namespace L8Air
 
         #region 输入法
         private static UInt32 WM_INPUTLANGCHANGEREQUEST = 0x0050;
-        private static int hw_board = 0xffff;//win标志
+        private static int HWND_BROADCAST = 0xffff;//win标志
 
         private static string en = "00000409";
         private static string cn = "00000804";
