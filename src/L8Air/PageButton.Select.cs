@@ -107,53 +107,53 @@ namespace L8Air
             // Cleared so that only the macro branch leaves a current macro code.
             curMacroCode = "";
 
-            string button_action = "";
-            string macro_name = "";
-            string macro_code = "";
-            string extraInfo = "";
+            string message = "";
+            string title = "";
+            string code = "";
+            string loopCount = "";
 
             // 如果選的是自訂
             if (selectButton.name == Utility.LanguageString("button_custom"))
             {
-                // A tag with no case here, or a non-string tag, leaves macro_code empty, so the
+                // A tag with no case here, or a non-string tag, leaves code empty, so the
                 // final else branch treats it as a standard key.
                 switch (button_select.Tag as string)
                 {
                     case "1":
-                        macro_name = Config.Configs.Param.left.title;
-                        macro_code = Config.Configs.Param.left.code;
-                        button_action = Config.Configs.Param.left.message;
-                        extraInfo = Config.Configs.Param.left.macro_loop_count;
+                        title = Config.Configs.Param.left.title;
+                        code = Config.Configs.Param.left.code;
+                        message = Config.Configs.Param.left.message;
+                        loopCount = Config.Configs.Param.left.macro_loop_count;
                         break;
                     case "2":
-                        macro_name = Config.Configs.Param.right.title;
-                        macro_code = Config.Configs.Param.right.code;
-                        button_action = Config.Configs.Param.right.message;
-                        extraInfo = Config.Configs.Param.right.macro_loop_count;
+                        title = Config.Configs.Param.right.title;
+                        code = Config.Configs.Param.right.code;
+                        message = Config.Configs.Param.right.message;
+                        loopCount = Config.Configs.Param.right.macro_loop_count;
                         break;
                     case "3":
-                        macro_name = Config.Configs.Param.wheel_click.title;
-                        macro_code = Config.Configs.Param.wheel_click.code;
-                        button_action = Config.Configs.Param.wheel_click.message;
-                        extraInfo = Config.Configs.Param.wheel_click.macro_loop_count;
+                        title = Config.Configs.Param.wheel_click.title;
+                        code = Config.Configs.Param.wheel_click.code;
+                        message = Config.Configs.Param.wheel_click.message;
+                        loopCount = Config.Configs.Param.wheel_click.macro_loop_count;
                         break;
                     case "6":
-                        macro_name = Config.Configs.Param.key_5.title;
-                        macro_code = Config.Configs.Param.key_5.code;
-                        button_action = Config.Configs.Param.key_5.message;
-                        extraInfo = Config.Configs.Param.key_5.macro_loop_count;
+                        title = Config.Configs.Param.key_5.title;
+                        code = Config.Configs.Param.key_5.code;
+                        message = Config.Configs.Param.key_5.message;
+                        loopCount = Config.Configs.Param.key_5.macro_loop_count;
                         break;
                     case "7":
-                        macro_name = Config.Configs.Param.key_4.title;
-                        macro_code = Config.Configs.Param.key_4.code;
-                        button_action = Config.Configs.Param.key_4.message;
-                        extraInfo = Config.Configs.Param.key_4.macro_loop_count;
+                        title = Config.Configs.Param.key_4.title;
+                        code = Config.Configs.Param.key_4.code;
+                        message = Config.Configs.Param.key_4.message;
+                        loopCount = Config.Configs.Param.key_4.macro_loop_count;
                         break;
                     case "8":
-                        macro_name = Config.Configs.Param.dpi_key.title;
-                        macro_code = Config.Configs.Param.dpi_key.code;
-                        button_action = Config.Configs.Param.dpi_key.message;
-                        extraInfo = Config.Configs.Param.dpi_key.macro_loop_count;
+                        title = Config.Configs.Param.dpi_key.title;
+                        code = Config.Configs.Param.dpi_key.code;
+                        message = Config.Configs.Param.dpi_key.message;
+                        loopCount = Config.Configs.Param.dpi_key.macro_loop_count;
                         break;
                 }
 
@@ -161,10 +161,10 @@ namespace L8Air
                 // Order matters: "062" (profile switch) must be tested before "06" (program or
                 // URL), because every "062" code also starts with "06"; "10" marks a recorded
                 // macro.
-                if (macro_code.StartsWith("10"))
+                if (code.StartsWith("10"))
                 {
                     // 巨集
-                    curMacroCode = macro_code;
+                    curMacroCode = code;
 
 
                     // 初始化左右鍵tab避免異常
@@ -172,7 +172,7 @@ namespace L8Air
 
                     text_custom.Text = "";
                     Tab_Default.SelectedIndex = 1;
-                    combo_Macros.SelectedItem = macro_name;
+                    combo_Macros.SelectedItem = title;
                     radio_default.IsChecked = false;
                     radio_release.IsChecked = false;
                     radio_press.IsChecked = false;
@@ -182,15 +182,15 @@ namespace L8Air
                     text_count.Text = "3";
 
                     // An empty stored loop count is treated as the default mode.
-                    if (extraInfo == "")
+                    if (loopCount == "")
                     {
-                        extraInfo = "0";
+                        loopCount = "0";
                     }
 
                     // Loop count encoding: 0 is the default mode, 10001 repeats while pressed,
                     // 10002 repeats until released, and any other number is a repeat count. A
                     // non-numeric value throws here.
-                    switch (int.Parse(extraInfo))
+                    switch (int.Parse(loopCount))
                     {
                         case 0:
                             radio_default.IsChecked = true;
@@ -203,29 +203,29 @@ namespace L8Air
                             break;
                         default:
                             radio_count.IsChecked = true;
-                            text_count.Text = extraInfo.ToString();
+                            text_count.Text = loopCount.ToString();
                             break;
                     }
                 }
-                else if (macro_code.StartsWith("062"))
+                else if (code.StartsWith("062"))
                 {
                     // 如果是這個, 則表示選的是slot
                     // 初始化左右鍵tab避免異常
                     this.InitTabStartup();
                     Tab_Default.SelectedIndex = 3;
-                    combo_Preset.SelectedItem = macro_name;
+                    combo_Preset.SelectedItem = title;
                 }
-                else if (macro_code.StartsWith("06"))
+                else if (code.StartsWith("06"))
                 {
                     Tab_Default.SelectedIndex = 2;
                     // Program and URL are told apart only by the stored title. Any title other
                     // than the run-program string is shown as a URL.
-                    if (macro_name == Utility.LanguageString("button_run_program"))
+                    if (title == Utility.LanguageString("button_run_program"))
                     {
                         radio_cmd.IsChecked = true;
                         text_exe.IsEnabled = true;
                         button_exe.IsEnabled = true;
-                        text_exe.Text = button_action;
+                        text_exe.Text = message;
                         radio_url.IsChecked = false;
                         text_url.IsEnabled = false;
                         txtInit = true;
@@ -240,7 +240,7 @@ namespace L8Air
                         radio_url.IsChecked = true;
                         text_url.IsEnabled = true;
                         txtInit = false;
-                        text_url.Text = button_action;
+                        text_url.Text = message;
                     }
                 }
                 else
