@@ -39,10 +39,10 @@ namespace L8Air
                 dic_escapes = new Dictionary<string, string>();
                 for (int i = 0; i < escapes.Length; i++)
                 {
-                    string[] value = escapes[i].Split(' ');
-                    if (value.Length == 2)
+                    string[] pair = escapes[i].Split(' ');
+                    if (pair.Length == 2)
                     {
-                        dic_escapes.Add(value[0], value[1]);
+                        dic_escapes.Add(pair[0], pair[1]);
                     }
                 }
             }
@@ -62,9 +62,9 @@ namespace L8Air
                         // The last three letters of the key name identify the modifier regardless
                         // of side, e.g. "LeftCtrl" and "RightCtrl" both give "trl" and "LWin"
                         // gives "win", so left and right of one modifier are stored only once.
-                        string strKeyFlag = key.ToString().ToLower().Substring((key.ToString().Length - 3), 3);
+                        string keySuffix = key.ToString().ToLower().Substring((key.ToString().Length - 3), 3);
                         //判断左右是否重复
-                        if (item.ToString().ToLower().Contains(strKeyFlag))
+                        if (item.ToString().ToLower().Contains(keySuffix))
                         {
                             Isadd = true;
                             break;
@@ -142,10 +142,10 @@ namespace L8Air
                 dic_escapes = new Dictionary<string, string>();
                 for (int i = 0; i < escapes.Length; i++)
                 {
-                    string[] value = escapes[i].Split(' ');
-                    if (value.Length == 2)
+                    string[] pair = escapes[i].Split(' ');
+                    if (pair.Length == 2)
                     {
-                        dic_escapes.Add(value[0], value[1]);
+                        dic_escapes.Add(pair[0], pair[1]);
                     }
                 }
             }
@@ -167,15 +167,15 @@ namespace L8Air
             else
             {
                 //取消选中状态
-                var selKey = checkKeys[int.Parse(checkBoxControl.Tag.ToString()) - 1];
+                var uncheckedKey = checkKeys[int.Parse(checkBoxControl.Tag.ToString()) - 1];
                 // Unchecking drops both the left and the right form of that modifier, using the
                 // same suffix match as key entry.
                 List<System.Windows.Input.Key> listCurrent = new List<System.Windows.Input.Key>();
                 foreach (var item in listSystemKey)
                 {
-                    string strKeyFlag = selKey.ToString().ToLower().Substring((selKey.ToString().Length - 3), 3);
+                    string keySuffix = uncheckedKey.ToString().ToLower().Substring((uncheckedKey.ToString().Length - 3), 3);
                     //判断左右是否重复
-                    if (!item.ToString().ToLower().Contains(strKeyFlag))
+                    if (!item.ToString().ToLower().Contains(keySuffix))
                     {
                         listCurrent.Add(item);
                     }
@@ -296,11 +296,11 @@ namespace L8Air
             // Rebuilds the custom editor from the current label, e.g. "Ctrl+Alt+A" checks Ctrl and
             // Alt and puts "A" in the text box. The key is converted back into selKey, a longer
             // name (F5, Space) as a Key name.
-            string strCode = ((TextBlock)button_select.Content).Text;
-            string[] keys = strCode.Split('+');
-            for (int i = 0; i < keys.Length; i++)
+            string label = ((TextBlock)button_select.Content).Text;
+            string[] parts = label.Split('+');
+            for (int i = 0; i < parts.Length; i++)
             {
-                var key = keys[i];
+                var key = parts[i];
                 switch (key.Trim().ToLower())
                 {
                     case "win":
