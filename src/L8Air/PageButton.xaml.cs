@@ -66,7 +66,7 @@ namespace L8Air
         {
             CZNotification.Add("UNCHECK", new Action<object>(obj =>
             {
-                checkbox.IsChecked = false;
+                Check_Interchange.IsChecked = false;
             }));
 
             CZNotification.Add("ENABLE", new Action<object>(obj =>
@@ -130,11 +130,11 @@ namespace L8Air
             // being parsed as a bool.
             if ((Convert.ToString(L8Air.Common.Config.Configs.Param.interchange) == ""))
             {
-                checkbox.IsChecked = false;
+                Check_Interchange.IsChecked = false;
             }
             else
             {
-                checkbox.IsChecked = L8Air.Common.Config.Configs.Param.interchange.ToObject<bool>();
+                Check_Interchange.IsChecked = L8Air.Common.Config.Configs.Param.interchange.ToObject<bool>();
             }
             this.list_record.SelectionChanged += new System.Windows.Controls.SelectionChangedEventHandler(this.list_record_SelectionChanged);
         }
