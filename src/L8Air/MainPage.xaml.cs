@@ -326,7 +326,7 @@ namespace L8Air
             // replaced before Ctrl+V is sent. The lock does not wait for the thread to finish.
             lock (lockTxt)
             {
-                Thread t = new Thread(new ThreadStart(() =>
+                Thread pasteThread = new Thread(new ThreadStart(() =>
                 {
                     try
                     {
@@ -343,8 +343,8 @@ namespace L8Air
                         LogHelper.logInfo(e.Message);
                     }
                 }));
-                t.TrySetApartmentState(ApartmentState.STA);
-                t.Start();
+                pasteThread.TrySetApartmentState(ApartmentState.STA);
+                pasteThread.Start();
                 Thread.Sleep(300);
             }
         }
