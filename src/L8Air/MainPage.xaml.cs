@@ -11,6 +11,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Navigation;
+using windows_daltazo_cfu;
 
 namespace L8Air
 {
@@ -50,7 +51,7 @@ namespace L8Air
                     LogHelper.logInfo(string.Format("L8AirDaltazo DEVICEREFRESH NOTI: {0}", obj.devicePID));
                     // Only these two PIDs concern this page. Other devices' refresh events are
                     // logged and otherwise ignored.
-                    if (obj.devicePID == 163 || obj.devicePID == 180)
+                    if (obj.devicePID == RtkCfu.PID_AIR || obj.devicePID == RtkCfu.DONGLE_PID_AIR)
                     {
                         GetCurrentDevice();
                         // Neither wired nor wireless is active, so the page is hidden and the host
