@@ -203,7 +203,7 @@ namespace L8Air
                             break;
                         default:
                             radio_count.IsChecked = true;
-                            text_count.Text = loopCount.ToString();
+                            text_count.Text = loopCount;
                             break;
                     }
                 }
