@@ -45,7 +45,6 @@ namespace L8Air
             curSelectKeyTag = int.Parse(button_select.Tag.ToString());
 
             tabview.Visibility = Visibility.Visible;
-            TextBlock block = (TextBlock)button_select.Content;
 
             LoadMacroComboBox();
             LoadPresetComboBox();
