@@ -774,36 +774,36 @@ namespace L8Air
             }
             else
             {
-                MacroInfo mac = new MacroInfo();
+                MacroInfo step = new MacroInfo();
                 // Ticks are 100 ns units, so dividing by 10000 gives milliseconds. The id is also
                 // the step's timestamp for intervals, the identity FindKeyPair searches for, and
                 // the ordering key for "delete last".
-                mac.id = DateTime.Now.Ticks / 10000;
-                mac.key = key.ToString();
+                step.id = DateTime.Now.Ticks / 10000;
+                step.key = key.ToString();
                 // Top-row digits are named D0 to D9; dropping the D stores "5" instead of "D5".
                 // The length check keeps the plain D key as "D". NumPad keys lose their prefix
                 // too, so "NumPad5" also becomes "5".
-                if (mac.key.Length == 2 && mac.key.StartsWith("D"))
+                if (step.key.Length == 2 && step.key.StartsWith("D"))
                 {
-                    mac.key = mac.key.Replace("D", "");
+                    step.key = step.key.Replace("D", "");
                 }
-                mac.key = mac.key.Replace("NumPad", "");
+                step.key = step.key.Replace("NumPad", "");
                 // key_message holds the Win32 virtual-key code as a decimal string; saving refuses
                 // a step where it is empty.
-                mac.key_message = KeyInterop.VirtualKeyFromKey(key).ToString();
+                step.key_message = KeyInterop.VirtualKeyFromKey(key).ToString();
 
-                mac.flag = keyEvent.IsDown ? "↓" : "↑";
+                step.flag = keyEvent.IsDown ? "↓" : "↑";
 
                 if (previous == 0)
                 {
-                    mac.interval_orginal = "0ms";
+                    step.interval_orginal = "0ms";
                 }
                 else
                 {
                     // This is the gap to the previous step in ms; for example, ids 1000 and 1120
                     // give "120ms". previous is 0 right after recording starts or stops, or
                     // insert mode starts, so the first step gets "0ms".
-                    mac.interval_orginal = $"{(mac.id - previous)}ms";
+                    step.interval_orginal = $"{(step.id - previous)}ms";
                 }
 
                 // The timing mode decides what is kept: the measured gap, the fixed value typed in
@@ -811,19 +811,19 @@ namespace L8Air
                 // delay" can restore it.
                 if (radio_normal.IsChecked.Value)
                 {
-                    mac.interval = mac.interval_orginal;
+                    step.interval = step.interval_orginal;
                 }
                 else if (radio_lock.IsChecked.Value)
                 {
-                    mac.interval = text_lock.Text + "ms";
+                    step.interval = text_lock.Text + "ms";
                 }
                 else
                 {
-                    mac.interval = "0ms";
+                    step.interval = "0ms";
                 }
 
-                previous = mac.id;
-                mac.device = "";
+                previous = step.id;
+                step.device = "";
 
 
                 // Insert mode puts the step before the selected one and then advances the index,
@@ -831,13 +831,13 @@ namespace L8Air
                 // leaves A at 2 and B at 3.
                 if (record_mode == 2)
                 {
-                    macroInfos.Insert(insert_index, mac);
+                    macroInfos.Insert(insert_index, step);
 
                     insert_index++;
                 }
                 else
                 {
-                    macroInfos.Add(mac);
+                    macroInfos.Add(step);
                 }
             }
         }
@@ -863,9 +863,9 @@ namespace L8Air
                 for (int i = 0; i < selMacro.MacroInfos.Length; i++)
                 {
 
-                    string mac_string = selMacro.MacroInfos[i];
+                    string entry = selMacro.MacroInfos[i];
 
-                    string[] fields = mac_string.Split(' ');
+                    string[] fields = entry.Split(' ');
                     // A stored step with fewer than six parts or a non-numeric id ends loading
                     // here. That happens before the steps are bound to list_info and before the
                     // timing mode is read, so the step list stays empty for this macro.
@@ -874,19 +874,19 @@ namespace L8Air
                         return;
                     }
 
-                    MacroInfo mac = new MacroInfo();
-                    mac.id = id;
-                    mac.interval = fields[1];         //"0ms";
-                    mac.interval_orginal = fields[1]; //"0ms";
-                    mac.device = fields[2];           //"";
-                    mac.flag = fields[3];             //"↓";
-                    mac.key = fields[4];              //"Up";
-                    mac.key_message = fields[5];      //"38";
-                    macroInfos.Add(mac);
+                    MacroInfo step = new MacroInfo();
+                    step.id = id;
+                    step.interval = fields[1];         //"0ms";
+                    step.interval_orginal = fields[1]; //"0ms";
+                    step.device = fields[2];           //"";
+                    step.flag = fields[3];             //"↓";
+                    step.key = fields[4];              //"Up";
+                    step.key_message = fields[5];      //"38";
+                    macroInfos.Add(step);
 
                     // Only the last step's interval survives the loop; in fixed mode it seeds
                     // text_lock.
-                    interval = mac.interval;
+                    interval = step.interval;
 
                 }
 
