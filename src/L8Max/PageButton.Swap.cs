@@ -10,30 +10,30 @@ namespace L8Max
         private void interchange()
         {
             //上
-            dynamic pass = L8Max.Common.Config.Configs.Param.left.title;
-            string color = L8Max.Common.Config.Configs.Param.left.code;
+            dynamic title = L8Max.Common.Config.Configs.Param.left.title;
+            string code = L8Max.Common.Config.Configs.Param.left.code;
             // A code starting with "06" must be at least three characters long, and no code may be
             // null, or this check and the cut below throw.
-            if(color.StartsWith("06"))
+            if(code.StartsWith("06"))
             {
                 // The left code goes to the right side, so it gets the "200" ending: "0611"
                 // becomes "061200". Everything after the third character is dropped.
-                color = color.Substring(0, 3) + "200";
+                code = code.Substring(0, 3) + "200";
             }
 
-            dynamic passright = L8Max.Common.Config.Configs.Param.right.title;
-            string colorright = L8Max.Common.Config.Configs.Param.right.code;
-            if(colorright.StartsWith("06"))
+            dynamic title_right = L8Max.Common.Config.Configs.Param.right.title;
+            string code_right = L8Max.Common.Config.Configs.Param.right.code;
+            if(code_right.StartsWith("06"))
             {
                 // The right code goes to the left side, so it gets the "100" ending.
-                colorright = colorright.Substring(0, 3) + "100";
+                code_right = code_right.Substring(0, 3) + "100";
             }
 
 
             //下
 
-            dynamic passdown = L8Max.Common.Config.Configs.Param.left.enable;
-            dynamic colordown = L8Max.Common.Config.Configs.Param.right.enable;
+            dynamic enable = L8Max.Common.Config.Configs.Param.left.enable;
+            dynamic enable_right = L8Max.Common.Config.Configs.Param.right.enable;
 
             dynamic macro_id = L8Max.Common.Config.Configs.Param.left.macro_id;
             dynamic macro_id_right = L8Max.Common.Config.Configs.Param.right.macro_id;
@@ -53,17 +53,17 @@ namespace L8Max
             /// <summary>
             ///  上
             /// </summary>
-            L8Max.Common.Config.Configs.Param.right.title= pass;
-            L8Max.Common.Config.Configs.Param.left.title= passright;
+            L8Max.Common.Config.Configs.Param.right.title= title;
+            L8Max.Common.Config.Configs.Param.left.title= title_right;
 
-            L8Max.Common.Config.Configs.Param.right.code= color;
-            L8Max.Common.Config.Configs.Param.left.code= colorright;
+            L8Max.Common.Config.Configs.Param.right.code= code;
+            L8Max.Common.Config.Configs.Param.left.code= code_right;
 
             /// <summary>
             /// 下
             /// </summary>
-            L8Max.Common.Config.Configs.Param.left.enable= colordown;
-            L8Max.Common.Config.Configs.Param.right.enable= passdown;
+            L8Max.Common.Config.Configs.Param.left.enable= enable_right;
+            L8Max.Common.Config.Configs.Param.right.enable= enable;
 
             L8Max.Common.Config.Configs.Param.left.macro_id= macro_id_right;
             L8Max.Common.Config.Configs.Param.right.macro_id= macro_id;
