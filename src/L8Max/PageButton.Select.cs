@@ -12,16 +12,16 @@ namespace L8Max
         {
             // The previous selection is kept before button_select is overwritten, so its hover
             // state can be reset once the new button is recorded.
-            Button button = null;
+            Button previousButton = null;
             if (button_select != null)
             {
-                button = this.button_select;
+                previousButton = this.button_select;
             }
             button_select = (Button)sender;
             this.curMacroTitle = null;
-            if (button != null)
+            if (previousButton != null)
             {
-                Button_MouseLeave(button, null);
+                Button_MouseLeave(previousButton, null);
             }
             // Tag must hold an integer string, or int.Parse throws.
             this.curSelectKeyTag = int.Parse(this.button_select.Tag.ToString());
@@ -41,80 +41,80 @@ namespace L8Max
             this.listPredefine.Add("DPI");
             // The DPI button's label is looked up under the default entry's name. Every other
             // button is matched by its visible label text.
-            L8Driver.PredefinedKey predefinedKey2 = L8Max.Common.JsonData.predefinedKeys.FirstOrDefault((L8Driver.PredefinedKey p) => p.name == ((textBlock.Text == L8Driver.Utility.LanguageString("button_dpi")) ? L8Driver.Utility.LanguageString("button_default") : textBlock.Text));
-            if (predefinedKey2 == null)
+            L8Driver.PredefinedKey selectedKey = L8Max.Common.JsonData.predefinedKeys.FirstOrDefault((L8Driver.PredefinedKey p) => p.name == ((textBlock.Text == L8Driver.Utility.LanguageString("button_dpi")) ? L8Driver.Utility.LanguageString("button_default") : textBlock.Text));
+            if (selectedKey == null)
             {
                 // If no name matches, the last predefined entry is selected instead. That entry is
                 // what the button_custom comparison below then sees.
-                predefinedKey2 = L8Max.Common.JsonData.predefinedKeys[L8Max.Common.JsonData.predefinedKeys.Count - 1];
+                selectedKey = L8Max.Common.JsonData.predefinedKeys[L8Max.Common.JsonData.predefinedKeys.Count - 1];
             }
-            this.list_box.SelectedItem = predefinedKey2;
-            this.list_box.ScrollIntoView(predefinedKey2);
+            this.list_box.SelectedItem = selectedKey;
+            this.list_box.ScrollIntoView(selectedKey);
 
             // These are reset so values from the previously selected button don't carry over.
             this.curMacroCode = "";
-            string text = "";
-            string text2 = "";
-            string obj = "";
-            string text3 = "";
-            if (predefinedKey2.name == L8Driver.Utility.LanguageString("button_custom"))
+            string code = "";
+            string message = "";
+            string title = "";
+            string loopCount = "";
+            if (selectedKey.name == L8Driver.Utility.LanguageString("button_custom"))
             {
                 // Tag is read with "as string", so a non-string Tag leaves all four fields empty
                 // and the code falls through to the final else branch. Tags other than 1, 2, 3, 6,
                 // 7 and 8 do the same.
-                string a = this.button_select.Tag as string;
-                if (a != null)
+                string tag = this.button_select.Tag as string;
+                if (tag != null)
                 {
-                    if (a == "1")
+                    if (tag == "1")
                     {
-                        obj = (string)L8Max.Common.Config.Configs.Param.left.title;
-                        text = (string)L8Max.Common.Config.Configs.Param.left.code;
-                        text2 = (string)L8Max.Common.Config.Configs.Param.left.message;
-                        text3 = (string)L8Max.Common.Config.Configs.Param.left.macro_loop_count;
+                        title = (string)L8Max.Common.Config.Configs.Param.left.title;
+                        code = (string)L8Max.Common.Config.Configs.Param.left.code;
+                        message = (string)L8Max.Common.Config.Configs.Param.left.message;
+                        loopCount = (string)L8Max.Common.Config.Configs.Param.left.macro_loop_count;
                     }
-                    else if (a == "2")
+                    else if (tag == "2")
                     {
-                        obj = (string)L8Max.Common.Config.Configs.Param.right.title;
-                        text = (string)L8Max.Common.Config.Configs.Param.right.code;
-                        text2 = (string)L8Max.Common.Config.Configs.Param.right.message;
-                        text3 = (string)L8Max.Common.Config.Configs.Param.right.macro_loop_count;
+                        title = (string)L8Max.Common.Config.Configs.Param.right.title;
+                        code = (string)L8Max.Common.Config.Configs.Param.right.code;
+                        message = (string)L8Max.Common.Config.Configs.Param.right.message;
+                        loopCount = (string)L8Max.Common.Config.Configs.Param.right.macro_loop_count;
                     }
-                    else if (a == "3")
+                    else if (tag == "3")
                     {
-                        obj = (string)L8Max.Common.Config.Configs.Param.wheel_click.title;
-                        text = (string)L8Max.Common.Config.Configs.Param.wheel_click.code;
-                        text2 = (string)L8Max.Common.Config.Configs.Param.wheel_click.message;
-                        text3 = (string)L8Max.Common.Config.Configs.Param.wheel_click.macro_loop_count;
+                        title = (string)L8Max.Common.Config.Configs.Param.wheel_click.title;
+                        code = (string)L8Max.Common.Config.Configs.Param.wheel_click.code;
+                        message = (string)L8Max.Common.Config.Configs.Param.wheel_click.message;
+                        loopCount = (string)L8Max.Common.Config.Configs.Param.wheel_click.macro_loop_count;
                     }
-                    else if (a == "6")
+                    else if (tag == "6")
                     {
-                        obj = (string)L8Max.Common.Config.Configs.Param.key_5.title;
-                        text = (string)L8Max.Common.Config.Configs.Param.key_5.code;
-                        text2 = (string)L8Max.Common.Config.Configs.Param.key_5.message;
-                        text3 = (string)L8Max.Common.Config.Configs.Param.key_5.macro_loop_count;
+                        title = (string)L8Max.Common.Config.Configs.Param.key_5.title;
+                        code = (string)L8Max.Common.Config.Configs.Param.key_5.code;
+                        message = (string)L8Max.Common.Config.Configs.Param.key_5.message;
+                        loopCount = (string)L8Max.Common.Config.Configs.Param.key_5.macro_loop_count;
                     }
-                    else if (a == "7")
+                    else if (tag == "7")
                     {
-                        obj = (string)L8Max.Common.Config.Configs.Param.key_4.title;
-                        text = (string)L8Max.Common.Config.Configs.Param.key_4.code;
-                        text2 = (string)L8Max.Common.Config.Configs.Param.key_4.message;
-                        text3 = (string)L8Max.Common.Config.Configs.Param.key_4.macro_loop_count;
+                        title = (string)L8Max.Common.Config.Configs.Param.key_4.title;
+                        code = (string)L8Max.Common.Config.Configs.Param.key_4.code;
+                        message = (string)L8Max.Common.Config.Configs.Param.key_4.message;
+                        loopCount = (string)L8Max.Common.Config.Configs.Param.key_4.macro_loop_count;
                     }
-                    else if (a == "8")
+                    else if (tag == "8")
                     {
-                        obj = (string)L8Max.Common.Config.Configs.Param.dpi_key.title;
-                        text = (string)L8Max.Common.Config.Configs.Param.dpi_key.code;
-                        text2 = (string)L8Max.Common.Config.Configs.Param.dpi_key.message;
-                        text3 = (string)L8Max.Common.Config.Configs.Param.dpi_key.macro_loop_count;
+                        title = (string)L8Max.Common.Config.Configs.Param.dpi_key.title;
+                        code = (string)L8Max.Common.Config.Configs.Param.dpi_key.code;
+                        message = (string)L8Max.Common.Config.Configs.Param.dpi_key.message;
+                        loopCount = (string)L8Max.Common.Config.Configs.Param.dpi_key.macro_loop_count;
                     }
                 }
-                if (text.StartsWith("10"))
+                if (code.StartsWith("10"))
                 {
-                    this.curMacroCode = text;
+                    this.curMacroCode = code;
                     this.InitTabStartup();
                     this.text_custom.Text = "";
                     this.Tab_Default.SelectedIndex = 1;
-                    this.combo_Macros.SelectedItem = obj;
+                    this.combo_Macros.SelectedItem = title;
                     // All four mode radios are cleared before exactly one is checked. The count
                     // box falls back to 3 when count mode isn't the one in use.
                     this.radio_default.IsChecked = new bool?(false);
@@ -124,15 +124,14 @@ namespace L8Max
                     this.text_count.Text = "3";
                     // An empty loop count is treated as 0, the default mode. Other non-numeric
                     // text makes int.Parse throw.
-                    if (text3 == "")
+                    if (loopCount == "")
                     {
-                        text3 = "0";
+                        loopCount = "0";
                     }
-                    int num = int.Parse(text3);
                     // The loop count does two jobs. 0 is the default mode, 10001 is press mode,
                     // 10002 is release mode, and any other value is a repeat count. For example,
                     // "5" checks the count radio and shows 5.
-                    switch (num)
+                    switch (int.Parse(loopCount))
                     {
                         case 0:
                             this.radio_default.IsChecked = new bool?(true);
@@ -145,27 +144,27 @@ namespace L8Max
                             break;
                         default:
                             this.radio_count.IsChecked = new bool?(true);
-                            this.text_count.Text = text3.ToString();
+                            this.text_count.Text = loopCount.ToString();
                             break;
                     }
                 }
-                else if (text.StartsWith("062"))
+                else if (code.StartsWith("062"))
                 {
                     this.InitTabStartup();
                     this.Tab_Default.SelectedIndex = 3;
-                    this.combo_Preset.SelectedItem = obj;
+                    this.combo_Preset.SelectedItem = title;
                 }
-                else if (text.StartsWith("06"))
+                else if (code.StartsWith("06"))
                 {
                     this.Tab_Default.SelectedIndex = 2;
                     // Only a title equal to the localized run-program label selects the program
                     // option. Any other title is shown as a web address.
-                    if (obj == L8Driver.Utility.LanguageString("button_run_program"))
+                    if (title == L8Driver.Utility.LanguageString("button_run_program"))
                     {
                         this.radio_cmd.IsChecked = new bool?(true);
                         this.text_exe.IsEnabled = true;
                         this.button_exe.IsEnabled = true;
-                        this.text_exe.Text = text2;
+                        this.text_exe.Text = message;
                         this.radio_url.IsChecked = new bool?(false);
                         this.text_url.IsEnabled = false;
                         this.txtInit = true;
@@ -180,7 +179,7 @@ namespace L8Max
                         this.radio_url.IsChecked = new bool?(true);
                         this.text_url.IsEnabled = true;
                         this.txtInit = false;
-                        this.text_url.Text = text2;
+                        this.text_url.Text = message;
                     }
                 }
                 else
