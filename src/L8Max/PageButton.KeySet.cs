@@ -26,8 +26,8 @@ namespace L8Max
                 return;
             }
 
-            var button = button_select.Tag.ToString();
-            Console.WriteLine($"KeySet: {button} == {code}");
+            var tag = button_select.Tag.ToString();
+            Console.WriteLine($"KeySet: {tag} == {code}");
             var tKey = name;
             // The loop has no break, so the last predefined entry with a matching code wins. If
             // none match, tKey stays as name.
@@ -57,12 +57,12 @@ namespace L8Max
             // Such a code must be at least three characters long, or Substring throws.
             if (code.StartsWith("06"))
             {
-                code = code.Substring(0, 3) + button + "00";
+                code = code.Substring(0, 3) + tag + "00";
             }
 
             // Tag "1" is left, "2" right, "3" wheel click, "6" key_5 and "7" key_4. Any other tag
             // matches no case, so nothing is stored or relabelled.
-            switch (button)
+            switch (tag)
             {
                 // Each case overwrites all seven fields, so fields left at their empty defaults
                 // clear the button's earlier macro or preset.
