@@ -29,10 +29,10 @@ namespace L8Max
                 dic_escapes = new Dictionary<string, string>();
                 foreach (string item in escapes)
                 {
-                    string[] t = item.Split(' ');
-                    if (t.Length == 2)
+                    string[] pair = item.Split(' ');
+                    if (pair.Length == 2)
                     {
-                        dic_escapes.Add(t[0], t[1]);
+                        dic_escapes.Add(pair[0], pair[1]);
                     }
                 }
             }
@@ -55,8 +55,8 @@ namespace L8Max
                         // ("LeftCtrl" and "RightCtrl" both give "trl", "LWin" and "RWin" give
                         // "win"). Only the first side pressed is kept, so a modifier never appears
                         // twice.
-                        string re = key.ToString().ToLower().Substring(key.ToString().Length - 3, 3);
-                        if (item.ToString().ToLower().Contains(re))
+                        string suffix = key.ToString().ToLower().Substring(key.ToString().Length - 3, 3);
+                        if (item.ToString().ToLower().Contains(suffix))
                         {
                             have = true;
                             break;
@@ -135,10 +135,10 @@ namespace L8Max
                 dic_escapes = new Dictionary<string, string>();
                 foreach (string item in escapes)
                 {
-                    string[] t = item.Split(' ');
-                    if (t.Length == 2)
+                    string[] pair = item.Split(' ');
+                    if (pair.Length == 2)
                     {
-                        dic_escapes.Add(t[0], t[1]);
+                        dic_escapes.Add(pair[0], pair[1]);
                     }
                 }
             }
@@ -166,8 +166,8 @@ namespace L8Max
                 {
                     // Unchecking removes both the left and the right variant of that modifier,
                     // using the same three-letter suffix match as the key handler.
-                    string re = curKey.ToString().ToLower().Substring(curKey.ToString().Length - 3, 3);
-                    if (!item.ToString().ToLower().Contains(re))
+                    string suffix = curKey.ToString().ToLower().Substring(curKey.ToString().Length - 3, 3);
+                    if (!item.ToString().ToLower().Contains(suffix))
                     {
                         keysTemp.Add(item);
                     }
@@ -272,13 +272,13 @@ namespace L8Max
             InitCustomKeyGroup();
             text_custom.Text = "";
             selKey = Key.None;
-            string str = ((TextBlock)button_select.Content).Text;
+            string label = ((TextBlock)button_select.Content).Text;
             // The button label is split on '+'. Chinese and predefined parts are not taken as a
             // custom key.
-            string[] _str = str.Split('+');
-            for (int i = 0; i < _str.Length; i++)
+            string[] parts = label.Split('+');
+            for (int i = 0; i < parts.Length; i++)
             {
-                var item = _str[i];
+                var item = parts[i];
                 if (item.Trim().ToLower().Equals("win"))
                 {
                     Check_Win.IsChecked = true;
