@@ -36,11 +36,11 @@ namespace L8Max
         /// Arguments for the layout switch around insert mode. en and cn are the layout identifier
         /// strings passed to LoadKeyboardLayout.
         /// </summary>
-        static uint wm_in = 0x0050u;
-        static int hw_board = 0xffff;
+        static uint WM_INPUTLANGCHANGEREQUEST = 0x0050u;
+        static int HWND_BROADCAST = 0xffff;
         static string en = "00000409";
         static string cn = "00000804";
-        static uint klf = 1;
+        static uint KLF_ACTIVATE = 1;
 
         public MacroButtonStatus buttonStatus { get; set; }
         private ObservableCollection<MacroInfo> macroInfos;
@@ -272,7 +272,7 @@ namespace L8Max
                         // Posts the layout loaded from en before capturing inserted keys, then
                         // moves the selection to the first step so list_info_SelectionChanged
                         // takes insert_index from it.
-                        PostMessage(hw_board, wm_in, IntPtr.Zero, LoadKeyboardLayout(en, klf));
+                        PostMessage(HWND_BROADCAST, WM_INPUTLANGCHANGEREQUEST, IntPtr.Zero, LoadKeyboardLayout(en, KLF_ACTIVATE));
                         Console.WriteLine(GetCultureType());
                         previous = 0;
                         list_info.SelectedIndex = 0;
@@ -281,7 +281,7 @@ namespace L8Max
                     {
                         if (languageBack)
                         {
-                            PostMessage(hw_board, wm_in, IntPtr.Zero, LoadKeyboardLayout(cn, klf));
+                            PostMessage(HWND_BROADCAST, WM_INPUTLANGCHANGEREQUEST, IntPtr.Zero, LoadKeyboardLayout(cn, KLF_ACTIVATE));
                         }
                     }
                     break;
