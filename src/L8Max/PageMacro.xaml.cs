@@ -291,17 +291,17 @@ namespace L8Max
                     // recorded one even if insert mode placed it mid-list. With equal ids, the
                     // later entry in the list wins. An empty list leaves last as null and nothing
                     // is removed.
-                    foreach (MacroInfo key in macroInfos)
+                    foreach (MacroInfo step in macroInfos)
                     {
                         if (last == null)
                         {
-                            last = key;
+                            last = step;
                         }
                         else
                         {
-                            if (last.id <= key.id)
+                            if (last.id <= step.id)
                             {
-                                last = key;
+                                last = step;
                             }
                         }
                     }
@@ -604,9 +604,9 @@ namespace L8Max
                 if (dialog.ShowDialog() == true)
                 {
                     // The export written is the title, then each stored step, all joined by '↖'.
-                    string wr = string.Join("↖", selMacro.MacroInfos);
-                    wr = selMacro.title + "↖" + wr;
-                    File.WriteAllText(dialog.FileName, wr);
+                    string exportText = string.Join("↖", selMacro.MacroInfos);
+                    exportText = selMacro.title + "↖" + exportText;
+                    File.WriteAllText(dialog.FileName, exportText);
                 }
             }
         }
@@ -621,14 +621,14 @@ namespace L8Max
             dialog.Filter = "macro files (*.macro)|*.macro";
             if (dialog.ShowDialog() == true)
             {
-                string json = File.ReadAllText(dialog.FileName);
+                string fileText = File.ReadAllText(dialog.FileName);
 
-                if (!string.IsNullOrEmpty(json))
+                if (!string.IsNullOrEmpty(fileText))
                 {
 
                     // The import file is the title followed by the stored steps, separated by '↖',
                     // the same layout SaveMacorFile writes.
-                    string[] datas = json.Split('↖');
+                    string[] datas = fileText.Split('↖');
                     if (datas.Length > 0)
                     {
                         string title = datas[0];
@@ -734,19 +734,19 @@ namespace L8Max
 
                 // The saved macro replaces the entry with the same id, or is appended if no entry
                 // has that id.
-                bool tag = false;
+                bool replaced = false;
                 for (int index = 0; index < JsonData.mouseMacro.Count; index++)
                 {
                     Macro tempMacro = JsonData.mouseMacro[index];
                     if (tempMacro.id == selMacro.id)
                     {
                         JsonData.mouseMacro[index] = selMacro;
-                        tag = true;
+                        replaced = true;
                         break;
                     }
                 }
 
-                if (!tag)
+                if (!replaced)
                 {
                     JsonData.mouseMacro.Add(selMacro);
                 }
@@ -782,20 +782,20 @@ namespace L8Max
         private void ScanerHook_KeborderEvent(KeyEventArgs keyEvent)
         {
             Key key = keyEvent.Key == Key.System ? keyEvent.SystemKey : keyEvent.Key;
-            string snawer = string.Format("{0} {1}", key, keyEvent.IsDown);
+            string keyState = string.Format("{0} {1}", key, keyEvent.IsDown);
             buttonStatus.IsEdit = true;
             // Holding a key repeats KeyDown with the same key and state. A step is added only when
             // the key or its up/down state differs from the last event, so auto-repeat adds
             // nothing and a press after a release still counts.
             if (k_event == null)
             {
-                k_event = snawer;
+                k_event = keyState;
             }
             else
             {
-                if (!k_event.Equals(snawer))
+                if (!k_event.Equals(keyState))
                 {
-                    k_event = snawer;
+                    k_event = keyState;
                 }
                 else
                 {
@@ -816,59 +816,59 @@ namespace L8Max
             }
             else
             {
-                MacroInfo temp = new MacroInfo();
+                MacroInfo step = new MacroInfo();
                 // Ticks / 10000 gives milliseconds. Two events at ids 1000 and 1250 give an
                 // interval of "250ms". Undo and FindKeyPair also use this id to identify a step.
-                temp.id = DateTime.Now.Ticks / 10000;
-                temp.key = key.ToString();
+                step.id = DateTime.Now.Ticks / 10000;
+                step.key = key.ToString();
                 // Digit keys are named "D0" to "D9", so a two-character name starting with D is
                 // cut to the digit: "D5" becomes "5".
-                if (temp.key.Length == 2 && temp.key.StartsWith("D"))
+                if (step.key.Length == 2 && step.key.StartsWith("D"))
                 {
-                    temp.key = temp.key.Replace("D", "");
+                    step.key = step.key.Replace("D", "");
                 }
                 // "NumPad7" is shown as "7". It stays distinct from the top-row 7 only through
                 // key_message.
-                temp.key = temp.key.Replace("NumPad", "");
-                temp.key_message = KeyInterop.VirtualKeyFromKey(key).ToString();
+                step.key = step.key.Replace("NumPad", "");
+                step.key_message = KeyInterop.VirtualKeyFromKey(key).ToString();
 
-                temp.flag = keyEvent.IsDown ? "↓" : "↑";
+                step.flag = keyEvent.IsDown ? "↓" : "↑";
                 // previous is reset when recording or insert mode starts, so the first step after
                 // that gets 0ms.
                 if (previous == 0)
                 {
-                    temp.interval_orginal = "0ms";
+                    step.interval_orginal = "0ms";
                 }
                 else
                 {
-                    temp.interval_orginal = string.Format("{0}ms", temp.id - previous);
+                    step.interval_orginal = string.Format("{0}ms", step.id - previous);
                 }
                 // interval_orginal always keeps the measured delay. That lets switching back to
                 // the recorded mode restore it after fixed or zero mode.
                 if (radio_normal.IsChecked.Value)
                 {
-                    temp.interval = temp.interval_orginal;
+                    step.interval = step.interval_orginal;
                 }
                 else if (radio_lock.IsChecked.Value)
                 {
-                    temp.interval = text_lock.Text + "ms";
+                    step.interval = text_lock.Text + "ms";
                 }
                 else
                 {
-                    temp.interval = "0ms";
+                    step.interval = "0ms";
                 }
-                previous = temp.id;
-                temp.device = "";
+                previous = step.id;
+                step.device = "";
                 // In insert mode each new step goes in at insert_index, and the index then
                 // advances so consecutive keys keep their order.
                 if (record_mode == 2)
                 {
-                    macroInfos.Insert(insert_index, temp);
+                    macroInfos.Insert(insert_index, step);
                     insert_index++;
                 }
                 else
                 {
-                    macroInfos.Add(temp);
+                    macroInfos.Add(step);
                 }
             }
         }
@@ -899,16 +899,16 @@ namespace L8Max
                     {
                         return;
                     }
-                    MacroInfo temp = new MacroInfo();
-                    temp.id = id;
-                    temp.interval = infos[1];
-                    temp.interval_orginal = infos[1];
-                    temp.device = infos[2];
-                    temp.flag = infos[3];
-                    temp.key = infos[4];
-                    temp.key_message = infos[5];
-                    macroInfos.Add(temp);
-                    interval = temp.interval;
+                    MacroInfo step = new MacroInfo();
+                    step.id = id;
+                    step.interval = infos[1];
+                    step.interval_orginal = infos[1];
+                    step.device = infos[2];
+                    step.flag = infos[3];
+                    step.key = infos[4];
+                    step.key_message = infos[5];
+                    macroInfos.Add(step);
+                    interval = step.interval;
                 }
                 buttonStatus.enable21 = true;
                 // A macro saved without a status is treated as the recorded-interval mode.
@@ -1125,9 +1125,9 @@ namespace L8Max
                 // Each entry is a key name and its shown text, split on the first space. For
                 // example, "OemMinus -" maps OemMinus to "-".
                 dic_escapes = new Dictionary<string, string>();
-                foreach (string abc in escapes)
+                foreach (string item in escapes)
                 {
-                    string[] info = abc.Split(' ');
+                    string[] info = item.Split(' ');
                     if (info.Length == 2)
                     {
                         dic_escapes.Add(info[0], info[1]);
@@ -1151,8 +1151,8 @@ namespace L8Max
                         // Left and right variants of one modifier share a name suffix, so only one
                         // of them is tracked at a time. For example, "LeftCtrl" gives "trl", which
                         // is also found in "rightctrl"; "LWin" gives "win".
-                        string tempString = key.ToString().ToLower().Substring(key.ToString().Length - 3, 3);
-                        if (ke.ToString().ToLower().Contains(tempString))
+                        string suffix = key.ToString().ToLower().Substring(key.ToString().Length - 3, 3);
+                        if (ke.ToString().ToLower().Contains(suffix))
                         {
                             isin = true;
                             break;
@@ -1218,11 +1218,11 @@ namespace L8Max
             string flag = "";
             for (int index = 0; index < macroInfos.Count; index++)
             {
-                MacroInfo temp = macroInfos[index];
-                if (temp.id == buttonStatus.selInfo.id)
+                MacroInfo step = macroInfos[index];
+                if (step.id == buttonStatus.selInfo.id)
                 {
                     position = index;
-                    flag = temp.flag;
+                    flag = step.flag;
                     break;
                 }
             }
