@@ -95,9 +95,9 @@ namespace L8Max
                 {
                     // In the WPF Key enum, D0..D9 are 34..43, so Key.D7 (41) gives "7". Number pad
                     // keys fall through and lose their "NumPad" prefix, so NumPad5 gives "5".
-                    if (val >= 34 && val <= 43)
+                    if (val >= (int)Key.D0 && val <= (int)Key.D9)
                     {
-                        str = (val - 34).ToString();
+                        str = (val - (int)Key.D0).ToString();
                     }
                     else
                     {

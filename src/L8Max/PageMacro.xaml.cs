@@ -1051,13 +1051,13 @@ namespace L8Max
             {
                 // Only Back, Delete, Key.D0 to Key.D9 (34 to 43) and Key.NumPad0 to Key.NumPad9
                 // (74 to 83) reach the box.
-                if (inputKey >= 34 && inputKey <= 43)
+                if (inputKey >= (int)Key.D0 && inputKey <= (int)Key.D9)
                 {
                     e.Handled = false;
                 }
                 else
                 {
-                    if (inputKey >= 74 && inputKey <= 83)
+                    if (inputKey >= (int)Key.NumPad0 && inputKey <= (int)Key.NumPad9)
                     {
                         e.Handled = false;
                     }
@@ -1188,9 +1188,9 @@ namespace L8Max
 
                 // Key.D0 to Key.D9 are 34 to 43 in the WPF Key enum, so subtracting 34 gives the
                 // digit shown.
-                if (inputKey >= 34 && inputKey <= 43)
+                if (inputKey >= (int)Key.D0 && inputKey <= (int)Key.D9)
                 {
-                    showKey = (inputKey - 34).ToString();
+                    showKey = (inputKey - (int)Key.D0).ToString();
                 }
                 else
                 {
