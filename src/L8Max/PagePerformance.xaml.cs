@@ -383,7 +383,7 @@ namespace L8Max
             Console.WriteLine(lbl.Tag);
             // Brush text has the form #AARRGGBB. Dropping "#" and the alpha byte gives #RRGGBB to
             // match against Config.Colors, e.g. "#FF12AB34" becomes "#12AB34".
-            var c = "#" + lbl.Background.ToString().Substring(3);
+            var color = "#" + lbl.Background.ToString().Substring(3);
             foreach (MouseSensity item in JsonData.mouseSensities)
             {
 
@@ -394,24 +394,24 @@ namespace L8Max
                 }
             }
 
-            var curIndex = curSensity.title;
-            Console.WriteLine(curIndex);
+            var curTitle = curSensity.title;
+            Console.WriteLine(curTitle);
             // Reads only the last character of the title, which InitData ends with lv. A title
             // ending in 3 selects index 2, so only single-digit levels map correctly.
-            list_box.SelectedIndex = int.Parse(curSensity.title.Substring(curIndex.Length - 1)) - 1;
+            list_box.SelectedIndex = int.Parse(curSensity.title.Substring(curTitle.Length - 1)) - 1;
 
             Stack_Color.Visibility = Visibility.Visible;
-            var n = 0;
+            var colorIndex = 0;
             for (int i = 0; i < Config.Colors.Length; i++)
             {
-                if (Config.Colors[i] == c)
+                if (Config.Colors[i] == color)
                 {
-                    n = i;
+                    colorIndex = i;
                     break;
                 }
             }
             // If the colour is not in Config.Colors, the first colour is selected.
-            list_color.SelectedIndex = n;
+            list_color.SelectedIndex = colorIndex;
         }
 
         /// <summary>
