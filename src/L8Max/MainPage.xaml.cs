@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
+using windows_daltazo_cfu;
 
 namespace L8Max
 {
@@ -59,7 +60,7 @@ namespace L8Max
                         return;
                     LogHelper.logInfo($"L8MaxDaltazo DEVICEREFRESH NOTI: {obj.devicePID}");
                     // Only PIDs 19 and 20 belong to this page. Other device refreshes are ignored.
-                    if (obj.devicePID != 19 && obj.devicePID != 20)
+                    if (obj.devicePID != RtkCfu.PID_MAX && obj.devicePID != RtkCfu.DONGLE_PID_MAX)
                         return;
 
                     GetCurrentDevice();
