@@ -151,11 +151,11 @@ namespace L8Max
             {
                 // Flag 0x0001 marks an extended key and 0x0002 adds key-up, so this branch
                 // releases the key and the other branch presses it.
-                keybd_event((byte)key, 0x45, (uint)0x02 | (uint)0x0001, UIntPtr.Zero);
+                keybd_event((byte)key, 0x45, 0x02 | 0x0001, UIntPtr.Zero);
             }
             else
             {
-                keybd_event((byte)key, 0x45, (uint)0x0001, UIntPtr.Zero);
+                keybd_event((byte)key, 0x45, 0x0001, UIntPtr.Zero);
             }
         }
 
