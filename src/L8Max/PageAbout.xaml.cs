@@ -372,8 +372,8 @@ namespace L8Max
                     details.ToLower().Contains("再起動"))
                     {
 
-                        string driveLetter = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location);
-                        Process.Start(driveLetter + "\\L8 Driver.exe");
+                        string programFolder = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location);
+                        Process.Start(programFolder + "\\L8 Driver.exe");
                         System.Windows.Application.Current.Shutdown();
                     }
                     else
