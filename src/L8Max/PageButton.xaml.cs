@@ -82,7 +82,7 @@ namespace L8Max
         {
             CZNotification.Add("UNCHECK", obj =>
             {
-                checkbox.IsChecked = false;
+                Check_Interchange.IsChecked = false;
             });
 
             CZNotification.Add("ENABLE", obj =>
@@ -148,11 +148,11 @@ namespace L8Max
             // value must convert to a bool.
             if (Config.Configs.Param.interchange.ToString() == "")
             {
-                checkbox.IsChecked = false;
+                Check_Interchange.IsChecked = false;
             }
             else
             {
-                checkbox.IsChecked = Config.Configs.Param.interchange.ToObject<bool>();
+                Check_Interchange.IsChecked = Config.Configs.Param.interchange.ToObject<bool>();
             }
 
             list_record.SelectionChanged += list_record_SelectionChanged;
