@@ -117,10 +117,10 @@ namespace L8Max
                     this.combo_Macros.SelectedItem = title;
                     // All four mode radios are cleared before exactly one is checked. The count
                     // box falls back to 3 when count mode isn't the one in use.
-                    this.radio_default.IsChecked = new bool?(false);
-                    this.radio_release.IsChecked = new bool?(false);
-                    this.radio_press.IsChecked = new bool?(false);
-                    this.radio_count.IsChecked = new bool?(false);
+                    this.radio_default.IsChecked = false;
+                    this.radio_release.IsChecked = false;
+                    this.radio_press.IsChecked = false;
+                    this.radio_count.IsChecked = false;
                     this.text_count.Text = "3";
                     // An empty loop count is treated as 0, the default mode. Other non-numeric
                     // text makes int.Parse throw.
@@ -134,16 +134,16 @@ namespace L8Max
                     switch (int.Parse(loopCount))
                     {
                         case 0:
-                            this.radio_default.IsChecked = new bool?(true);
+                            this.radio_default.IsChecked = true;
                             break;
                         case 10001:
-                            this.radio_press.IsChecked = new bool?(true);
+                            this.radio_press.IsChecked = true;
                             break;
                         case 10002:
-                            this.radio_release.IsChecked = new bool?(true);
+                            this.radio_release.IsChecked = true;
                             break;
                         default:
-                            this.radio_count.IsChecked = new bool?(true);
+                            this.radio_count.IsChecked = true;
                             this.text_count.Text = loopCount.ToString();
                             break;
                     }
@@ -161,22 +161,22 @@ namespace L8Max
                     // option. Any other title is shown as a web address.
                     if (title == L8Driver.Utility.LanguageString("button_run_program"))
                     {
-                        this.radio_cmd.IsChecked = new bool?(true);
+                        this.radio_cmd.IsChecked = true;
                         this.text_exe.IsEnabled = true;
                         this.button_exe.IsEnabled = true;
                         this.text_exe.Text = message;
-                        this.radio_url.IsChecked = new bool?(false);
+                        this.radio_url.IsChecked = false;
                         this.text_url.IsEnabled = false;
                         this.txtInit = true;
                         this.text_url.Text = "";
                     }
                     else
                     {
-                        this.radio_cmd.IsChecked = new bool?(false);
+                        this.radio_cmd.IsChecked = false;
                         this.text_exe.IsEnabled = false;
                         this.button_exe.IsEnabled = false;
                         this.text_exe.Text = "";
-                        this.radio_url.IsChecked = new bool?(true);
+                        this.radio_url.IsChecked = true;
                         this.text_url.IsEnabled = true;
                         this.txtInit = false;
                         this.text_url.Text = message;
