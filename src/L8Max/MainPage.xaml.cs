@@ -459,21 +459,21 @@ namespace L8Max
                         startTime = DateTime.Now;
                         timerout.Start();
                     });
-                    string str = "";
+                    string result = "";
                     switch (lastSelectIndex)
                     {
                         case 0:
-                            str = L8Max.Common.JsonData.Set_MouseButton();
+                            result = L8Max.Common.JsonData.Set_MouseButton();
                             break;
                         case 1:
-                            str = L8Max.Common.JsonData.Set_Performance();
+                            result = L8Max.Common.JsonData.Set_Performance();
                             break;
                     }
                     Dispatcher.Invoke(() =>
                     {
                         SetButtonEnable(true);
-                        string str1 = L8Driver.Utility.LanguageString("tips_setting_complete");
-                        MessageBoxHelper.Info(str1, L8Driver.Utility.LanguageString("tips"), (callback) => { }, MessageBoxWindow.ButtonType.OK);
+                        string message = L8Driver.Utility.LanguageString("tips_setting_complete");
+                        MessageBoxHelper.Info(message, L8Driver.Utility.LanguageString("tips"), (callback) => { }, MessageBoxWindow.ButtonType.OK);
                     });
                 });
             }
@@ -516,8 +516,8 @@ namespace L8Max
                     Dispatcher.Invoke(() =>
                     {
                         SetButtonEnable(true);
-                        string str1 = L8Driver.Utility.LanguageString("tips_setting_failed");
-                        MessageBoxHelper.Info(str1, L8Driver.Utility.LanguageString("tips"), (callback) => { }, MessageBoxWindow.ButtonType.OK);
+                        string message = L8Driver.Utility.LanguageString("tips_setting_failed");
+                        MessageBoxHelper.Info(message, L8Driver.Utility.LanguageString("tips"), (callback) => { }, MessageBoxWindow.ButtonType.OK);
                     });
                 }
             }
