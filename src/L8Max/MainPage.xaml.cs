@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
+using windows_daltazo_cfu;
 
 namespace L8Max
 {
@@ -59,7 +60,7 @@ namespace L8Max
                         return;
                     LogHelper.logInfo($"L8MaxDaltazo DEVICEREFRESH NOTI: {obj.devicePID}");
                     // Only PIDs 19 and 20 belong to this page. Other device refreshes are ignored.
-                    if (obj.devicePID != 19 && obj.devicePID != 20)
+                    if (obj.devicePID != RtkCfu.PID_MAX && obj.devicePID != RtkCfu.DONGLE_PID_MAX)
                         return;
 
                     GetCurrentDevice();
@@ -150,11 +151,11 @@ namespace L8Max
             {
                 // Flag 0x0001 marks an extended key and 0x0002 adds key-up, so this branch
                 // releases the key and the other branch presses it.
-                keybd_event((byte)key, 0x45, (uint)0x02 | (uint)0x0001, UIntPtr.Zero);
+                keybd_event((byte)key, 0x45, 0x02 | 0x0001, UIntPtr.Zero);
             }
             else
             {
-                keybd_event((byte)key, 0x45, (uint)0x0001, UIntPtr.Zero);
+                keybd_event((byte)key, 0x45, 0x0001, UIntPtr.Zero);
             }
         }
 
@@ -458,21 +459,21 @@ namespace L8Max
                         startTime = DateTime.Now;
                         timerout.Start();
                     });
-                    string str = "";
+                    string result = "";
                     switch (lastSelectIndex)
                     {
                         case 0:
-                            str = L8Max.Common.JsonData.Set_MouseButton();
+                            result = L8Max.Common.JsonData.Set_MouseButton();
                             break;
                         case 1:
-                            str = L8Max.Common.JsonData.Set_Performance();
+                            result = L8Max.Common.JsonData.Set_Performance();
                             break;
                     }
                     Dispatcher.Invoke(() =>
                     {
                         SetButtonEnable(true);
-                        string str1 = L8Driver.Utility.LanguageString("tips_setting_complete");
-                        MessageBoxHelper.Info(str1, L8Driver.Utility.LanguageString("tips"), (callback) => { }, MessageBoxWindow.ButtonType.OK);
+                        string message = L8Driver.Utility.LanguageString("tips_setting_complete");
+                        MessageBoxHelper.Info(message, L8Driver.Utility.LanguageString("tips"), (callback) => { }, MessageBoxWindow.ButtonType.OK);
                     });
                 });
             }
@@ -515,8 +516,8 @@ namespace L8Max
                     Dispatcher.Invoke(() =>
                     {
                         SetButtonEnable(true);
-                        string str1 = L8Driver.Utility.LanguageString("tips_setting_failed");
-                        MessageBoxHelper.Info(str1, L8Driver.Utility.LanguageString("tips"), (callback) => { }, MessageBoxWindow.ButtonType.OK);
+                        string message = L8Driver.Utility.LanguageString("tips_setting_failed");
+                        MessageBoxHelper.Info(message, L8Driver.Utility.LanguageString("tips"), (callback) => { }, MessageBoxWindow.ButtonType.OK);
                     });
                 }
             }
