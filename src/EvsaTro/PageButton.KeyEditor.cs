@@ -97,9 +97,9 @@ namespace EvsaTro
                 {
                     // In the WPF Key enum, D0 to D9 are 34 to 43, so the top-row digits show as a
                     // bare digit: D7 (41) gives "7".
-                    if ( enumValue >= 34 && enumValue <= 43 )
+                    if ( enumValue >= (int)Key.D0 && enumValue <= (int)Key.D9 )
                     {
-                        content = ( enumValue - 34 ).ToString();
+                        content = ( enumValue - (int)Key.D0 ).ToString();
                     }
                     else
                     {

@@ -1010,7 +1010,7 @@ namespace EvsaTro
             }
             else
             {
-                if ((key >= 34 && key <= 43) || (key >= 74 && key <= 83))
+                if ((key >= (int)Key.D0 && key <= (int)Key.D9) || (key >= (int)Key.NumPad0 && key <= (int)Key.NumPad9))
                 {
                     e.Handled = false;
                 }
@@ -1123,9 +1123,9 @@ namespace EvsaTro
                 {
                     // A Key value from 34 to 43 becomes a single digit by subtracting 34. For
                     // example, 36 → "2".
-                    if (key >= 34 && key <= 43)
+                    if (key >= (int)Key.D0 && key <= (int)Key.D9)
                     {
-                        text = (key - 34).ToString();
+                        text = (key - (int)Key.D0).ToString();
                     }
                     else
                     {
