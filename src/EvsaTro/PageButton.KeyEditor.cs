@@ -49,7 +49,7 @@ namespace EvsaTro
             {
                 if ( e.IsDown )
                 {
-                    bool boo = false;
+                    bool exist = false;
                     foreach ( var key in listSystemKey )
                     {
                         // Left and right variants are matched by the last three letters of the key
@@ -58,11 +58,11 @@ namespace EvsaTro
                         string substring = curKey.ToString().ToLower().Substring( curKey.ToString().Length - 3, 3 );
                         if ( key.ToString().ToLower().Contains( substring ) )
                         {
-                            boo = true;
+                            exist = true;
                             break;
                         }
                     }
-                    if ( !boo )
+                    if ( !exist )
                     {
                         listSystemKey.Add( curKey );
                     }
@@ -318,8 +318,8 @@ namespace EvsaTro
                             {
                                 try
                                 {
-                                    KeyConverter keyConverter_top = new KeyConverter();
-                                    selKey = (Key)keyConverter_top.ConvertFromString( key );
+                                    KeyConverter keyConverter = new KeyConverter();
+                                    selKey = (Key)keyConverter.ConvertFromString( key );
                                 }
                                 catch ( Exception )
                                 {
@@ -420,22 +420,22 @@ namespace EvsaTro
 
                 // Repeat mode: "0" is the default mode, "10001" is press, "10002" is release, and
                 // otherwise the repeat count text is sent.
-                string hex = "0";
+                string loopCount = "0";
                 if ( radio_press.IsChecked.Value )
                 {
-                    hex = "10001";
+                    loopCount = "10001";
                 }
                 else if ( radio_release.IsChecked.Value )
                 {
-                    hex = "10002";
+                    loopCount = "10002";
                 }
                 else if ( radio_count.IsChecked.Value )
                 {
-                    hex = text_count.Text.Trim();
+                    loopCount = text_count.Text.Trim();
                 }
                 // The button Tag is padded to two digits: Tag "3" gives "100377".
                 curMacroCode = "10" + button_select.Tag.ToString().PadLeft( 2, '0' ) + "77";
-                KeySet( curMacroTitle, curMacroCode, curMacro.id, "", "", "", hex );
+                KeySet( curMacroTitle, curMacroCode, curMacro.id, "", "", "", loopCount );
             }
         }
         /// <summary>
@@ -467,7 +467,7 @@ namespace EvsaTro
         /// <param name="e"></param>
         private void radio_Checked( object sender, RoutedEventArgs e )
         {
-            string hex = "0";
+            string loopCount = "0";
             RadioButton radioButton = (RadioButton)sender;
             radioButton.IsChecked = true;
             // The radio buttons are exclusive only through this switch. Tags 0 to 3 mean default,
@@ -479,21 +479,21 @@ namespace EvsaTro
                     break;
                 case "1":
                     radio_count.IsChecked = radio_release.IsChecked = radio_default.IsChecked = false;
-                    hex = "10001";
+                    loopCount = "10001";
                     break;
                 case "2":
                     radio_count.IsChecked = radio_default.IsChecked = radio_press.IsChecked = false;
-                    hex = "10002";
+                    loopCount = "10002";
                     break;
                 case "3":
                     radio_default.IsChecked = radio_release.IsChecked = radio_press.IsChecked = false;
-                    hex = text_count.Text.Trim();
+                    loopCount = text_count.Text.Trim();
                     break;
             }
             // Sends only after a macro has been chosen. tabviewClose clears curMacroTitle.
             if ( curMacroTitle != null )
             {
-                KeySet( curMacroTitle, curMacroCode, curMacro.id, "", "", "", hex );
+                KeySet( curMacroTitle, curMacroCode, curMacro.id, "", "", "", loopCount );
             }
         }
         /// <summary>
@@ -509,14 +509,14 @@ namespace EvsaTro
             // Clamps the count to 1..10000. Setting Text raises this handler again, but the value
             // is then in range, so it stops. The caret is moved back to the end. Text that does
             // not parse, such as an empty box, is sent unchanged.
-            if ( int.TryParse( text_count.Text, out int pos ) )
+            if ( int.TryParse( text_count.Text, out int count ) )
             {
-                if ( pos > 10000 )
+                if ( count > 10000 )
                 {
                     text_count.Text = "10000";
                     text_count.CaretIndex = text_count.Text.Length;
                 }
-                else if ( pos <= 0 )
+                else if ( count <= 0 )
                 {
                     text_count.Text = "1";
                     text_count.CaretIndex = text_count.Text.Length;

@@ -47,9 +47,9 @@ namespace EvsaTro
                 }
             }
 
-            string ln = Utility.LanguageString(title);
-            if (ln == null)
-                ln = name;
+            string localizedTitle = Utility.LanguageString(title);
+            if (localizedTitle == null)
+                localizedTitle = name;
 
             // This check comes after the title lookup, so a null code still runs the loop and
             // localization but stores nothing.
@@ -77,7 +77,7 @@ namespace EvsaTro
                     Common.Config.Configs.Param.left.preset_txt = presettxt;
                     // The label shows the localized text, while the config keeps the untranslated
                     // title.
-                    btn_left_title.Text = ln;
+                    btn_left_title.Text = localizedTitle;
                     break;
                 case "2":
                     Common.Config.Configs.Param.right.title = title;
@@ -87,7 +87,7 @@ namespace EvsaTro
                     Common.Config.Configs.Param.right.message = msg;
                     Common.Config.Configs.Param.right.preset_id = presetid;
                     Common.Config.Configs.Param.right.preset_txt = presettxt;
-                    btn_right_title.Text = ln;
+                    btn_right_title.Text = localizedTitle;
                     break;
                 case "3":
                     Common.Config.Configs.Param.wheel_click.title = title;
@@ -97,7 +97,7 @@ namespace EvsaTro
                     Common.Config.Configs.Param.wheel_click.message = msg;
                     Common.Config.Configs.Param.wheel_click.preset_id = presetid;
                     Common.Config.Configs.Param.wheel_click.preset_txt = presettxt;
-                    btn_wheel_click_title.Text = ln;
+                    btn_wheel_click_title.Text = localizedTitle;
                     break;
                 case "6":
                     Common.Config.Configs.Param.key_5.title = title;
@@ -107,7 +107,7 @@ namespace EvsaTro
                     Common.Config.Configs.Param.key_5.message = msg;
                     Common.Config.Configs.Param.key_5.preset_id = presetid;
                     Common.Config.Configs.Param.key_5.preset_txt = presettxt;
-                    btn_key_5_title.Text = ln;
+                    btn_key_5_title.Text = localizedTitle;
                     break;
                 case "7":
                     Common.Config.Configs.Param.key_4.title = title;
@@ -117,7 +117,7 @@ namespace EvsaTro
                     Common.Config.Configs.Param.key_4.message = msg;
                     Common.Config.Configs.Param.key_4.preset_id = presetid;
                     Common.Config.Configs.Param.key_4.preset_txt = presettxt;
-                    btn_key_4_title.Text = ln;
+                    btn_key_4_title.Text = localizedTitle;
                     break;
                 case "8":
                     Common.Config.Configs.Param.dpi_key.title = title;
@@ -127,7 +127,7 @@ namespace EvsaTro
                     Common.Config.Configs.Param.dpi_key.message = msg;
                     Common.Config.Configs.Param.dpi_key.preset_id = presetid;
                     Common.Config.Configs.Param.dpi_key.preset_txt = presettxt;
-                    btn_dpi_key_title.Text = ln;
+                    btn_dpi_key_title.Text = localizedTitle;
                     break;
             }
         }

@@ -22,13 +22,13 @@ namespace EvsaTro
         {
             // Keep the previous selection so that its hover look can be reset through
             // Button_MouseLeave before the new button takes over.
-            Button b = null;
-            if (button_select != null) { b = button_select; }
+            Button previousButton = null;
+            if (button_select != null) { previousButton = button_select; }
             button_select = (Button)sender;
             curMacroTitle = null;
-            if (b != null)
+            if (previousButton != null)
             {
-                Button_MouseLeave(b, null);
+                Button_MouseLeave(previousButton, null);
             }
             // Tag must hold an integer string, or int.Parse throws.
             curSelectKeyTag = int.Parse(button_select.Tag.ToString());
