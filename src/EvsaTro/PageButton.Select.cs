@@ -33,7 +33,6 @@ namespace EvsaTro
             // Tag must hold an integer string, or int.Parse throws.
             curSelectKeyTag = int.Parse(button_select.Tag.ToString());
             tabview.Visibility = Visibility.Visible;
-            TextBlock t1 = (System.Windows.Controls.TextBlock)(button_select.Content);
             LoadMacroComboBox();
             LoadPresetComboBox();
             // The list is rebuilt on every click. Left and Right are left out, and DPI is always
