@@ -342,16 +342,16 @@ namespace EvsaTro
                         newKeyMessage = buttonStatus.selInfo.key_message;
                         // A mouse step has a mouse code ("04xxxx") as key_message; the Left and
                         // Right arrow keys share its name but store a virtual-key number.
-                        bool b1 = false;
+                        bool isMouseStep = false;
                         foreach (string k in dictMouseButton.Keys)
                         {
                             if (k == buttonStatus.selInfo.key && buttonStatus.selInfo.key_message.StartsWith("04"))
                             {
-                                b1 = true;
+                                isMouseStep = true;
                                 break;
                             }
                         }
-                        if (b1)
+                        if (isMouseStep)
                         {
                             cb_operation.SelectedIndex = 0;
                             // Stored mouse keys are English names. IndexOf finds their first
@@ -612,19 +612,19 @@ namespace EvsaTro
                     // The first part is the title and the rest are step strings. A file with only
                     // a title imports as an empty macro. Steps are not parsed here; they are
                     // parsed when the new item is selected.
-                    string[] arrs = result.Split('↖');
-                    if (arrs.Length >= 1)
+                    string[] parts = result.Split('↖');
+                    if (parts.Length >= 1)
                     {
-                        string title = arrs[0];
-                        Macro isexist = JsonData.mouseMacro.FirstOrDefault(ma => ma.title.Equals(title));
-                        if (isexist != null)
+                        string title = parts[0];
+                        Macro existing = JsonData.mouseMacro.FirstOrDefault(ma => ma.title.Equals(title));
+                        if (existing != null)
                         {
                             // On a name clash, tries "title(1)" through "title(9999)" and takes
                             // the first free one. If all are taken, the original title is kept.
                             for (int i = 1; i < 10000; i++)
                             {
-                                isexist = JsonData.mouseMacro.FirstOrDefault(ma => ma.title.Equals($"{title}({i})"));
-                                if (isexist is null)
+                                existing = JsonData.mouseMacro.FirstOrDefault(ma => ma.title.Equals($"{title}({i})"));
+                                if (existing is null)
                                 {
                                     title = $"{title}({i})";
                                     break;
@@ -634,8 +634,8 @@ namespace EvsaTro
                         Macro info = new Macro();
                         info.id = DateTime.Now.Ticks.ToString();
                         info.title = title;
-                        info.MacroInfos = new string[arrs.Length - 1];
-                        Array.Copy(arrs, 1, info.MacroInfos, 0, info.MacroInfos.Length);
+                        info.MacroInfos = new string[parts.Length - 1];
+                        Array.Copy(parts, 1, info.MacroInfos, 0, info.MacroInfos.Length);
                         JsonData.mouseMacro.Add(info);
                         // Selecting the new last item raises list_box_SelectionChanged, which
                         // makes it selMacro.
@@ -754,20 +754,20 @@ namespace EvsaTro
         {
             // Keys pressed with Alt arrive as Key.System, and the real key is in SystemKey.
             Key k = keyEvent.Key == Key.System ? keyEvent.SystemKey : keyEvent.Key;
-            string k1 = $"{k} {keyEvent.IsDown}";
+            string currentEvent = $"{k} {keyEvent.IsDown}";
             buttonStatus.IsEdit = true;
             // Keyboard auto-repeat sends the same "key True" event again and again. Only the first
             // one is recorded, and an identical event is ignored until a different key or
             // direction arrives.
             if (k_event is null)
             {
-                k_event = k1;
+                k_event = currentEvent;
             }
             else
             {
-                if (!k_event.Equals(k1))
+                if (!k_event.Equals(currentEvent))
                 {
-                    k_event = k1;
+                    k_event = currentEvent;
                 }
                 else
                 {
@@ -852,8 +852,8 @@ namespace EvsaTro
                 for (int i = 0; i < selMacro.MacroInfos.Length; i++)
                 {
                     string item = selMacro.MacroInfos[i];
-                    string[] ay = item.Split(' ');
-                    if (ay.Length < 6 || !long.TryParse(ay[0], out long id))
+                    string[] fields = item.Split(' ');
+                    if (fields.Length < 6 || !long.TryParse(fields[0], out long id))
                     {
                         // A step string with fewer than six fields or a non-numeric id stops
                         // parsing. list_info is then left without data.
@@ -861,12 +861,12 @@ namespace EvsaTro
                     }
                     MacroInfo info = new MacroInfo();
                     info.id = id;
-                    info.interval = ay[1];
-                    info.interval_orginal = ay[1];
-                    info.device = ay[2];
-                    info.flag = ay[3];
-                    info.key = ay[4];
-                    info.key_message = ay[5];
+                    info.interval = fields[1];
+                    info.interval_orginal = fields[1];
+                    info.device = fields[2];
+                    info.flag = fields[3];
+                    info.key = fields[4];
+                    info.key_message = fields[5];
                     macroInfos.Add(info);
                     time = info.interval;
                 }
@@ -907,16 +907,16 @@ namespace EvsaTro
             else
             {
                 // 检测一下选择项是否被删除
-                Macro selmacro;
+                Macro storedMacro;
                 if (selMacro != null)
                 {
-                    selmacro = JsonData.mouseMacro.FirstOrDefault(m => m.id.Equals(selMacro.id));
+                    storedMacro = JsonData.mouseMacro.FirstOrDefault(m => m.id.Equals(selMacro.id));
                 }
                 else
                 {
-                    selmacro = null;
+                    storedMacro = null;
                 }
-                if (selmacro == null)
+                if (storedMacro == null)
                 {
                     selMacro = null;
                     list_info.DataContext = null;
@@ -1062,12 +1062,12 @@ namespace EvsaTro
             if (dic_escapes is null)
             {
                 dic_escapes = new Dictionary<string, string>();
-                foreach (string s in escapes)
+                foreach (string escape in escapes)
                 {
-                    string[] ss = s.Split(' ');
-                    if (ss.Length == 2)
+                    string[] parts = escape.Split(' ');
+                    if (parts.Length == 2)
                     {
-                        dic_escapes.Add(ss[0], ss[1]);
+                        dic_escapes.Add(parts[0], parts[1]);
                     }
                 }
             }
@@ -1084,10 +1084,10 @@ namespace EvsaTro
                 if (e.IsDown)
                 {
                     bool exist = false;
-                    foreach (Key kk in listSystemKey)
+                    foreach (Key heldKey in listSystemKey)
                     {
-                        string kkk = k.ToString().ToLower().Substring(k.ToString().Length - 3,3);
-                        if (kk.ToString().ToLower().Contains(kkk))
+                        string substring = k.ToString().ToLower().Substring(k.ToString().Length - 3,3);
+                        if (heldKey.ToString().ToLower().Contains(substring))
                         {
                             exist = true;
                             break;
@@ -1152,9 +1152,9 @@ namespace EvsaTro
         /// </summary>
         private void FindKeyPair()
         {
-            MacroInfo ku = new MacroInfo();
+            MacroInfo candidate = new MacroInfo();
             Console.WriteLine(buttonStatus.selInfo.key);
-            int k = -1;
+            int selIndex = -1;
             string flag = "";
             // 弄清楚当前操作的是up还是down
             for (int i = 0; i < macroInfos.Count; i++)
@@ -1162,19 +1162,19 @@ namespace EvsaTro
                 MacroInfo info = macroInfos[i];
                 if (info.id == buttonStatus.selInfo.id)
                 {
-                    k = i;
+                    selIndex = i;
                     flag = info.flag;
                     break;
                 }
             }
             if (flag == "↑")
             {
-                for (int i = k - 1; i >= 0; i--)
+                for (int i = selIndex - 1; i >= 0; i--)
                 {
-                    ku = macroInfos[i];
-                    if (ku.key == buttonStatus.selInfo.key)
+                    candidate = macroInfos[i];
+                    if (candidate.key == buttonStatus.selInfo.key)
                     {
-                        if (ku.flag != flag)
+                        if (candidate.flag != flag)
                         {
                             macroInfos[i].key = text_button.Text;
                             if (cb_button.Visibility == Visibility.Visible)
@@ -1194,12 +1194,12 @@ namespace EvsaTro
             }
             else
             {
-                for (int i = k + 1; i < macroInfos.Count; i++)
+                for (int i = selIndex + 1; i < macroInfos.Count; i++)
                 {
-                    ku = macroInfos[i];
-                    if (ku.key == buttonStatus.selInfo.key)
+                    candidate = macroInfos[i];
+                    if (candidate.key == buttonStatus.selInfo.key)
                     {
-                        if (ku.flag != flag)
+                        if (candidate.flag != flag)
                         {
                             macroInfos[i].key = text_button.Text;
                             if (cb_button.Visibility == Visibility.Visible)
