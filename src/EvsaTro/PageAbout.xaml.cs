@@ -250,10 +250,7 @@ namespace EvsaTro
                 }
                 else
                 {
-                    string ver = fileMouseFwVer;
-
-
-                    MessageBoxHelper.Ask(string.Format((string)Application.Current.Resources["about_fw_upgrade_confirm"], ver), Utility.LanguageString("tips"), (callback) =>
+                    MessageBoxHelper.Ask(string.Format((string)Application.Current.Resources["about_fw_upgrade_confirm"], fileMouseFwVer), Utility.LanguageString("tips"), (callback) =>
                     {
                         if (callback == MessageBoxResult.OK)
                         {
@@ -280,9 +277,7 @@ namespace EvsaTro
             }
             else
             {
-                string ver = fileDongleFwVer;
-
-                MessageBoxHelper.Ask(string.Format((string)Application.Current.Resources["about_dongle_fw_upgrade_confirm"], ver), Utility.LanguageString("tips"), (callback) =>
+                MessageBoxHelper.Ask(string.Format((string)Application.Current.Resources["about_dongle_fw_upgrade_confirm"], fileDongleFwVer), Utility.LanguageString("tips"), (callback) =>
                 {
                     if (callback == MessageBoxResult.OK)
                     {
