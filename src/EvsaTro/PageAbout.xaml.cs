@@ -424,8 +424,8 @@ namespace EvsaTro
                         {
                             // The executable is looked up in the program's own folder. It is
                             // launched before the shutdown.
-                            string pPath = Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location);
-                            Process.Start(pPath+  "\\L8 Driver.exe");
+                            string programFolder = Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location);
+                            Process.Start(programFolder+  "\\L8 Driver.exe");
                             Application.Current.Shutdown();
                         }
                         else
