@@ -58,7 +58,7 @@ namespace DrateMex
 
         private void Page_Loaded(object sender, RoutedEventArgs e)
         {
-            CZNotification.Add("UNCHECK", (obj)=>checkbox.IsChecked=false);
+            CZNotification.Add("UNCHECK", (obj)=>Check_Interchange.IsChecked=false);
             CZNotification.Add("ENABLE",(obj)=> {
                 lblUnable.Visibility = Visibility.Collapsed;
                 tabview.Visibility = Visibility.Hidden;
@@ -118,9 +118,9 @@ namespace DrateMex
 
             // An empty stored value leaves the box unchecked instead of being parsed as a bool.
             if (Config.Configs.Param.interchange.ToString() == "")
-                checkbox.IsChecked = false;
+                Check_Interchange.IsChecked = false;
             else
-                checkbox.IsChecked = Config.Configs.Param.interchange.ToObject<bool>();
+                Check_Interchange.IsChecked = Config.Configs.Param.interchange.ToObject<bool>();
 
             //绑定数据更改事件
             list_record.SelectionChanged += new SelectionChangedEventHandler(list_record_SelectionChanged);

@@ -27,7 +27,7 @@ namespace DrateMex
         static extern bool PostMessage(int hwnd, uint msg, IntPtr wparam, IntPtr lparam);
 
         private static uint WM_INPUTLANGCHANGEREQUEST = 0x50;
-        private static int hw_board = 0xffff;
+        private static int HWND_BROADCAST = 0xffff;
         [DllImport("user32.dll", EntryPoint = "LoadKeyboardLayout")]
         static extern IntPtr LoadKeyboardLayout(string pwszKLID, uint flags);
         private static string en = "00000409";
@@ -231,7 +231,7 @@ namespace DrateMex
                         {
                             languageBack = false;
                         }
-                        PostMessage(hw_board, WM_INPUTLANGCHANGEREQUEST, IntPtr.Zero, LoadKeyboardLayout(en, KLF_ACTIVATE));
+                        PostMessage(HWND_BROADCAST, WM_INPUTLANGCHANGEREQUEST, IntPtr.Zero, LoadKeyboardLayout(en, KLF_ACTIVATE));
                         Console.WriteLine(GetCultureType());
                         // Selecting the first row sets insert_index to 0 through
                         // list_info_SelectionChanged, so inserts start at the top unless another
@@ -241,7 +241,7 @@ namespace DrateMex
                     {
                         if (languageBack)
                         {
-                            PostMessage(hw_board, WM_INPUTLANGCHANGEREQUEST, IntPtr.Zero, LoadKeyboardLayout(cn, KLF_ACTIVATE));
+                            PostMessage(HWND_BROADCAST, WM_INPUTLANGCHANGEREQUEST, IntPtr.Zero, LoadKeyboardLayout(cn, KLF_ACTIVATE));
                         }
                     }
                     break;

@@ -79,7 +79,7 @@ namespace EvsaTro {
 
     private void Page_Loaded(object sender, RoutedEventArgs e) {
       CZNotification.Add("UNCHECK", (obj) => {
-        checkbox.IsChecked = false;
+        Check_Interchange.IsChecked = false;
       });
       CZNotification.Add("ENABLE", (obj) => {
         lblUnable.Visibility = Visibility.Collapsed;
@@ -125,9 +125,9 @@ namespace EvsaTro {
       list_record.SelectedItem = select;
       // An empty stored value means unchecked; any other value is read as a bool.
       if (Config.Configs.Param.interchange.ToString() == "") {
-        checkbox.IsChecked = false;
+        Check_Interchange.IsChecked = false;
       } else {
-        checkbox.IsChecked = Config.Configs.Param.interchange.ToObject<bool>();
+        Check_Interchange.IsChecked = Config.Configs.Param.interchange.ToObject<bool>();
       }
       list_record.SelectionChanged += list_record_SelectionChanged;
     }

@@ -47,12 +47,12 @@ namespace EvsaTro
         [DllImport("user32.dll", EntryPoint = "LoadKeyboardLayout")]
         private static extern IntPtr LoadKeyboardLayout(string pwszKLID, UInt32 flags);
         // 定义不同语言的常量
-        private static UInt32 wm_in = 0x0050;
+        private static UInt32 WM_INPUTLANGCHANGEREQUEST = 0x0050;
 
-        private static int hw_board = 0xffff;
+        private static int HWND_BROADCAST = 0xffff;
         private static string en = "00000409";
         private static string cn = "00000804";
-        private static uint klf = 1;
+        private static uint KLF_ACTIVATE = 1;
         private static string GetCultureType()
         {
             System.Windows.Forms.InputLanguage input = System.Windows.Forms.InputLanguage.CurrentInputLanguage;
@@ -258,7 +258,7 @@ namespace EvsaTro
                         {
                             languageBack = false;
                         }
-                        PostMessage(hw_board, wm_in, IntPtr.Zero, LoadKeyboardLayout(en, klf));
+                        PostMessage(HWND_BROADCAST, WM_INPUTLANGCHANGEREQUEST, IntPtr.Zero, LoadKeyboardLayout(en, KLF_ACTIVATE));
                         Console.WriteLine(PageMacro.GetCultureType());
                         previous = 0;
                         // Selecting the first step runs list_info_SelectionChanged, which sets
@@ -269,7 +269,7 @@ namespace EvsaTro
                     {
                         if (languageBack)
                         {
-                            PostMessage(hw_board, wm_in, IntPtr.Zero, LoadKeyboardLayout(cn, klf));
+                            PostMessage(HWND_BROADCAST, WM_INPUTLANGCHANGEREQUEST, IntPtr.Zero, LoadKeyboardLayout(cn, KLF_ACTIVATE));
                         }
                     }
                     break;

@@ -69,7 +69,7 @@ namespace L7DorriRix
         {
             CZNotification.Add("UNCHECK", (obj) =>
             {
-                checkbox.IsChecked = false;
+                Check_Interchange.IsChecked = false;
             });
             CZNotification.Add("ENABLE", (obj) =>
             {
@@ -141,11 +141,11 @@ namespace L7DorriRix
             // CheckBoxChange_Click does not swap the buttons here.
             if (Config.Configs.Param.interchange.ToString() == "")
             {
-                checkbox.IsChecked = false;
+                Check_Interchange.IsChecked = false;
             }
             else
             {
-                checkbox.IsChecked = Config.Configs.Param.interchange.ToObject<bool>();
+                Check_Interchange.IsChecked = Config.Configs.Param.interchange.ToObject<bool>();
             }
             list_record.SelectionChanged += list_record_SelectionChanged;
         }

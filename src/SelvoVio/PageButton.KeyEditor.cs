@@ -90,9 +90,9 @@ namespace SelvoVio
                 else
                 {
                     // Maps key values 34..43 onto digits 0..9, so key value 39 shows as "5".
-                    if (keyNum >= 34 && keyNum <= 43)
+                    if (keyNum >= (int)Key.D0 && keyNum <= (int)Key.D9)
                     {
-                        text = (keyNum - 34).ToString();
+                        text = (keyNum - (int)Key.D0).ToString();
                     }
                     else
                     {

@@ -1146,7 +1146,7 @@ namespace SelvoVio
             {
                 e.Handled = false;
             }
-            else if (key >= 34 && key <= 43 || (key >= 74 && key <= 83))
+            else if (key >= (int)Key.D0 && key <= (int)Key.D9 || (key >= (int)Key.NumPad0 && key <= (int)Key.NumPad9))
             {
                 e.Handled = false;
             }
@@ -1274,9 +1274,9 @@ namespace SelvoVio
                 {
                     // Key.D0 to Key.D9 are 34 to 43, so this turns a top-row digit into "0" to
                     // "9", e.g. Key.D7 (41) gives "7".
-                    if (keyNum >= 34 && keyNum <= 43)
+                    if (keyNum >= (int)Key.D0 && keyNum <= (int)Key.D9)
                     {
-                        text = (keyNum - 34).ToString();
+                        text = (keyNum - (int)Key.D0).ToString();
 
                     }
                     else
