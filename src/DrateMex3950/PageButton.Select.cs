@@ -19,14 +19,14 @@ namespace DrateMex3950
         {
             // Keep the previous selection before button_select is overwritten, so
             // Button_MouseLeave can restore that button's look afterwards.
-            Button b = null;
+            Button previousButton = null;
             if (this.button_select != null)
             {
-                b = this.button_select;
+                previousButton = this.button_select;
             }
             this.button_select = (Button)sender;
             this.curMacroTitle = null;
-            if (b != null) this.Button_MouseLeave(b, null);
+            if (previousButton != null) this.Button_MouseLeave(previousButton, null);
             // The Tag must be an integer string, or int.Parse throws.
             this.curSelectKeyTag = int.Parse(this.button_select.Tag.ToString());
             this.tabview.Visibility = Visibility.Visible;
@@ -57,10 +57,10 @@ namespace DrateMex3950
             this.list_box.ScrollIntoView(predefined);
             // This is cleared here and set again only when the assignment is a macro.
             this.curMacroCode = "";
-            string str1 = "";
-            string str2 = "";
-            string str3 = "";
-            string str4 = "";
+            string title = "";
+            string message = "";
+            string code = "";
+            string loopCount = "";
             if (predefined.name == "button_custom".LanguageString())
             {
                 // The Tag is matched against string constants. Tags not listed here, and
@@ -69,40 +69,40 @@ namespace DrateMex3950
                 switch (this.button_select.Tag)
                 {
                     case "1":
-                        str1 = Config.Configs.Param.left.title;
-                        str3 = Config.Configs.Param.left.code;
-                        str2 = Config.Configs.Param.left.message;
-                        str4 = Config.Configs.Param.left.macro_loop_count;
+                        title = Config.Configs.Param.left.title;
+                        code = Config.Configs.Param.left.code;
+                        message = Config.Configs.Param.left.message;
+                        loopCount = Config.Configs.Param.left.macro_loop_count;
                         break;
                     case "2":
-                        str1 = Config.Configs.Param.right.title;
-                        str3 = Config.Configs.Param.right.code;
-                        str2 = Config.Configs.Param.right.message;
-                        str4 = Config.Configs.Param.right.macro_loop_count;
+                        title = Config.Configs.Param.right.title;
+                        code = Config.Configs.Param.right.code;
+                        message = Config.Configs.Param.right.message;
+                        loopCount = Config.Configs.Param.right.macro_loop_count;
                         break;
                     case "3":
-                        str1 = Config.Configs.Param.wheel_click.title;
-                        str3 = Config.Configs.Param.wheel_click.code;
-                        str2 = Config.Configs.Param.wheel_click.message;
-                        str4 = Config.Configs.Param.wheel_click.macro_loop_count;
+                        title = Config.Configs.Param.wheel_click.title;
+                        code = Config.Configs.Param.wheel_click.code;
+                        message = Config.Configs.Param.wheel_click.message;
+                        loopCount = Config.Configs.Param.wheel_click.macro_loop_count;
                         break;
                     case "6":
-                        str1 = Config.Configs.Param.key_5.title;
-                        str3 = Config.Configs.Param.key_5.code;
-                        str2 = Config.Configs.Param.key_5.message;
-                        str4 = Config.Configs.Param.key_5.macro_loop_count;
+                        title = Config.Configs.Param.key_5.title;
+                        code = Config.Configs.Param.key_5.code;
+                        message = Config.Configs.Param.key_5.message;
+                        loopCount = Config.Configs.Param.key_5.macro_loop_count;
                         break;
                     case "7":
-                        str1 = Config.Configs.Param.key_4.title;
-                        str3 = Config.Configs.Param.key_4.code;
-                        str2 = Config.Configs.Param.key_4.message;
-                        str4 = Config.Configs.Param.key_4.macro_loop_count;
+                        title = Config.Configs.Param.key_4.title;
+                        code = Config.Configs.Param.key_4.code;
+                        message = Config.Configs.Param.key_4.message;
+                        loopCount = Config.Configs.Param.key_4.macro_loop_count;
                         break;
                     case "8":
-                        str1 = Config.Configs.Param.dpi_key.title;
-                        str3 = Config.Configs.Param.dpi_key.code;
-                        str2 = Config.Configs.Param.dpi_key.message;
-                        str4 = Config.Configs.Param.dpi_key.macro_loop_count;
+                        title = Config.Configs.Param.dpi_key.title;
+                        code = Config.Configs.Param.dpi_key.code;
+                        message = Config.Configs.Param.dpi_key.message;
+                        loopCount = Config.Configs.Param.dpi_key.macro_loop_count;
                         break;
                     default:
                         break;
@@ -110,13 +110,13 @@ namespace DrateMex3950
                 // The prefix order matters. "062" (preset) must be tested before "06" (program or
                 // link), because every "062" code also starts with "06". Codes with neither prefix
                 // fall through to the standard key tab.
-                if (str3.StartsWith("10"))
+                if (code.StartsWith("10"))
                 {
-                    this.curMacroCode = str3;
+                    this.curMacroCode = code;
                     this.InitTabStartup();
                     this.text_custom.Text = "";
                     this.Tab_Default.SelectedIndex = 1;
-                    this.combo_Macros.SelectedItem = str1;
+                    this.combo_Macros.SelectedItem = title;
                     this.radio_default.IsChecked = new bool?(false);
                     this.radio_release.IsChecked = new bool?(false);
                     this.radio_press.IsChecked = new bool?(false);
@@ -126,11 +126,11 @@ namespace DrateMex3950
                     this.text_count.Text = "3";
                     // An empty loop count counts as the default mode. Any other non-numeric text
                     // makes int.Parse throw.
-                    if (str4 == "")
-                        str4 = "0";
+                    if (loopCount == "")
+                        loopCount = "0";
                     // 0 is the default mode, 10001 is press and 10002 is release. Any other number
                     // is a repeat count, for example "5" checks radio_count and shows 5.
-                    switch (int.Parse(str4))
+                    switch (int.Parse(loopCount))
                     {
                         case 0:
                             this.radio_default.IsChecked = new bool?(true);
@@ -143,27 +143,27 @@ namespace DrateMex3950
                             break;
                         default:
                             this.radio_count.IsChecked = new bool?(true);
-                            this.text_count.Text = str4.ToString();
+                            this.text_count.Text = loopCount.ToString();
                             break;
                     }
                 }
-                else if (str3.StartsWith("062"))
+                else if (code.StartsWith("062"))
                 {
                     this.InitTabStartup();
                     this.Tab_Default.SelectedIndex = 3;
-                    this.combo_Preset.SelectedItem = str1;
+                    this.combo_Preset.SelectedItem = title;
                 }
-                else if (str3.StartsWith("06"))
+                else if (code.StartsWith("06"))
                 {
                     this.Tab_Default.SelectedIndex = 2;
                     // A program is told apart from a link only by its title matching the localized
                     // "button_run_program" text. The message holds the path or the URL.
-                    if (str1 == "button_run_program".LanguageString())
+                    if (title == "button_run_program".LanguageString())
                     {
                         this.radio_cmd.IsChecked = new bool?(true);
                         this.text_exe.IsEnabled = true;
                         this.button_exe.IsEnabled = true;
-                        this.text_exe.Text = str2;
+                        this.text_exe.Text = message;
                         this.radio_url.IsChecked = new bool?(false);
                         this.text_url.IsEnabled = false;
                         this.txtInit = true;
@@ -178,7 +178,7 @@ namespace DrateMex3950
                         this.radio_url.IsChecked = new bool?(true);
                         this.text_url.IsEnabled = true;
                         this.txtInit = false;
-                        this.text_url.Text = str2;
+                        this.text_url.Text = message;
                     }
                 }
                 else
