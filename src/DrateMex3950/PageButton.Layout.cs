@@ -15,8 +15,8 @@ namespace DrateMex3950
     {
         //页面控件，由InitializeComponent创建
         private bool _contentLoaded;
-        private Canvas Canvas1;
-        private Canvas Canvas2;
+        private Canvas Canvas_MouseButtons;
+        private Canvas Canvas_Profiles;
         private Image key1, key2, key3, key6, key7, key8;
         private TextBlock btn_left_title, btn_right_title, btn_wheel_click_title, btn_dpi_key_title, btn_key_5_title, btn_key_4_title;
         private CheckBox checkbox;
@@ -55,7 +55,7 @@ namespace DrateMex3950
             Grid root = new Grid();
 
             //鼠标按键区域
-            Canvas1 = new Canvas();
+            Canvas_MouseButtons = new Canvas();
             btn_left_title = new TextBlock();
             key1 = new Image();
             AddMouseButton("1", btn_left_title, key1);
@@ -74,23 +74,23 @@ namespace DrateMex3950
             btn_key_4_title = new TextBlock();
             key7 = new Image();
             AddMouseButton("7", btn_key_4_title, key7);
-            root.Children.Add(Canvas1);
+            root.Children.Add(Canvas_MouseButtons);
 
             //配置文件区域
-            Canvas2 = new Canvas();
+            Canvas_Profiles = new Canvas();
             checkbox = new CheckBox();
             checkbox.SetResourceReference(ContentControl.ContentProperty, "keyMapping_exchange_left_right");
             Canvas.SetLeft(checkbox, 300);
             checkbox.Click += CheckBoxChange_Click;
-            Canvas2.Children.Add(checkbox);
+            Canvas_Profiles.Children.Add(checkbox);
             list_record = new ListBox();
             Canvas.SetLeft(list_record, 300);
             Canvas.SetTop(list_record, 30);
             list_record.DisplayMemberPath = "title";
             list_record.SetBinding(ItemsControl.ItemsSourceProperty, new System.Windows.Data.Binding());
             list_record.SelectionChanged += list_record_SelectionChanged;
-            Canvas2.Children.Add(list_record);
-            root.Children.Add(Canvas2);
+            Canvas_Profiles.Children.Add(list_record);
+            root.Children.Add(Canvas_Profiles);
 
             //按键设置弹窗
             tabview = new StackPanel();
@@ -215,12 +215,12 @@ namespace DrateMex3950
             Button button = new Button();
             button.Tag = tag;
             button.Content = title;
-            Canvas.SetTop(button, Canvas1.Children.Count * 20);
+            Canvas.SetTop(button, Canvas_MouseButtons.Children.Count * 20);
             button.Click += Button_Click;
             button.MouseEnter += Button_MouseEnter;
             button.MouseLeave += Button_MouseLeave;
-            Canvas1.Children.Add(button);
-            Canvas1.Children.Add(image);
+            Canvas_MouseButtons.Children.Add(button);
+            Canvas_MouseButtons.Children.Add(image);
         }
 
         //创建自定义系统按键多选框
