@@ -289,8 +289,8 @@ namespace DrateMex3950
                         // The last three letters of the key name make left and right variants
                         // match. LeftCtrl and RightCtrl both give "trl", and LWin and RWin both
                         // give "win", so holding both sides adds only one entry.
-                        var count = key.ToString().ToLower().Substring(key.ToString().Length - 3, 3);
-                        if (item.ToString().ToLower().Contains(count))
+                        var suffix = key.ToString().ToLower().Substring(key.ToString().Length - 3, 3);
+                        if (item.ToString().ToLower().Contains(suffix))
                         {
                             isexit = true;
                             break;
@@ -322,7 +322,7 @@ namespace DrateMex3950
             {
                 //替换自定义快捷键显示文字
                 TextBox text = (TextBox)sender;
-                var hidValue = (int)key;
+                var keyValue = (int)key;
                 string title_key = string.Empty;
                 if (dic_escapes.ContainsKey(key.ToString()))
                 {
@@ -332,9 +332,9 @@ namespace DrateMex3950
                 {
                     // In WPF, Key.D0 through Key.D9 are 34 through 43. This turns the top-row
                     // digits into their digit, so D7 (41) shows as "7".
-                    if (hidValue >= 34 && hidValue <= 43)
+                    if (keyValue >= 34 && keyValue <= 43)
                     {
-                        title_key = $"{hidValue - 34}";
+                        title_key = $"{keyValue - 34}";
                     }
                     else
                     {
@@ -414,8 +414,8 @@ namespace DrateMex3950
                 {
                     // Removal also goes by the last three letters, so unticking a box drops both
                     // the left and right variant of that modifier.
-                    var count = key.ToString().ToLower().Substring(key.ToString().Length - 3, 3);
-                    if (!item.ToString().ToLower().Contains(count))
+                    var suffix = key.ToString().ToLower().Substring(key.ToString().Length - 3, 3);
+                    if (!item.ToString().ToLower().Contains(suffix))
                     {
                         tempList.Add(item);
                     }
