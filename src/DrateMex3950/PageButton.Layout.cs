@@ -332,9 +332,9 @@ namespace DrateMex3950
                 {
                     // In WPF, Key.D0 through Key.D9 are 34 through 43. This turns the top-row
                     // digits into their digit, so D7 (41) shows as "7".
-                    if (keyValue >= 34 && keyValue <= 43)
+                    if (keyValue >= (int)Key.D0 && keyValue <= (int)Key.D9)
                     {
-                        title_key = $"{keyValue - 34}";
+                        title_key = $"{keyValue - (int)Key.D0}";
                     }
                     else
                     {

@@ -820,7 +820,7 @@ namespace DrateMex3950
             MacroInfo info = new MacroInfo();
             // Ticks count 100 ns, so dividing by 10000 gives milliseconds. The value is the step's
             // identity and also its clock: events at 5000 and 5120 give "120ms".
-            info.id = DateTime.Now.Ticks / 10000;
+            info.id = DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
             info.key = key.ToString();
             // Digit-row keys are named D0 to D9, so "D7" becomes "7". The single letter D and
             // longer names such as Down are left unchanged.
@@ -1091,7 +1091,7 @@ namespace DrateMex3950
                 // In WPF's Key enum, 34–43 are D0–D9 and 74–83 are NumPad0–NumPad9. Besides Back
                 // and Delete these are the only keys let through, so arrows and Tab are blocked
                 // too.
-                if ((key >= 34 && key <= 43) || (key >= 74 && key <= 83))
+                if ((key >= (int)Key.D0 && key <= (int)Key.D9) || (key >= (int)Key.NumPad0 && key <= (int)Key.NumPad9))
                 {
                     e.Handled = false;
                 }
@@ -1226,9 +1226,9 @@ namespace DrateMex3950
                 else
                 {
                     // D0 is 34, so D7 (41) becomes "7".
-                    if (keyValue >= 34 && keyValue <= 43)    // 主键盘数字键转为数字
+                    if (keyValue >= (int)Key.D0 && keyValue <= (int)Key.D9)    // 主键盘数字键转为数字
                     {
-                        keyStr = (keyValue - 34).ToString();
+                        keyStr = (keyValue - (int)Key.D0).ToString();
                     }
                     else
                     {
