@@ -48,10 +48,10 @@ namespace DrateMex3950
         /// Win32 values: WM_INPUTLANGCHANGEREQUEST, HWND_BROADCAST and KLF_ACTIVATE. en and cn are
         /// layout ids for LoadKeyboardLayout.
         /// </summary>
-        static uint wm_in = 0x0050;
-        static int hw_board = 0xffff;
+        static uint WM_INPUTLANGCHANGEREQUEST = 0x0050;
+        static int HWND_BROADCAST = 0xffff;
         static string en = "00000409", cn = "00000804";
-        static uint klf = 1;
+        static uint KLF_ACTIVATE = 1;
 
         /// <summary>
         /// 检测已经按下了几个Key
@@ -283,7 +283,7 @@ namespace DrateMex3950
                         {
                             this.languageBack = false;
                         }
-                        PostMessage(hw_board, wm_in, IntPtr.Zero, LoadKeyboardLayout(en, klf));
+                        PostMessage(HWND_BROADCAST, WM_INPUTLANGCHANGEREQUEST, IntPtr.Zero, LoadKeyboardLayout(en, KLF_ACTIVATE));
                         Console.WriteLine(GetCultureType());
                         // When the macro has steps, selecting the first one sets insert_index to 0
                         // through list_info_SelectionChanged, so insertion starts at the top.
@@ -293,7 +293,7 @@ namespace DrateMex3950
                     {
                         if (languageBack)
                         {
-                            PostMessage(hw_board, wm_in, IntPtr.Zero, LoadKeyboardLayout(cn, klf));
+                            PostMessage(HWND_BROADCAST, WM_INPUTLANGCHANGEREQUEST, IntPtr.Zero, LoadKeyboardLayout(cn, KLF_ACTIVATE));
                         }
                     }
 
