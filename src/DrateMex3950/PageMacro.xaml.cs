@@ -461,9 +461,9 @@ namespace DrateMex3950
 
             // Titles are compared exactly against every macro, including the one being renamed, so
             // renaming to the unchanged title is rejected.
-            var ifs = JsonData.mouseMacro.FirstOrDefault(ma => ma.title.Equals(Txt_NewName.Text));
+            var existing = JsonData.mouseMacro.FirstOrDefault(ma => ma.title.Equals(Txt_NewName.Text));
 
-            if (ifs != null)
+            if (existing != null)
             {
                 MessageBoxHelper.Info(string.Format((string)Application.Current.Resources["macro_enter_name_tips2"], Txt_NewName.Text), Utility.LanguageString("tips"), (callback) => { },
                                        MessageBoxDemo.Components.MessageBoxWindow.ButtonType.OK);
@@ -609,9 +609,9 @@ namespace DrateMex3950
                 {
                     // Same layout ReadOtherConfig reads: title first, then each step line, joined
                     // with "↖".
-                    string s = string.Join("↖", selMacro.MacroInfos);
-                    s = selMacro.title + "↖" + s;
-                    System.IO.File.WriteAllText(saveFileDialog.FileName, s);
+                    string content = string.Join("↖", selMacro.MacroInfos);
+                    content = selMacro.title + "↖" + content;
+                    System.IO.File.WriteAllText(saveFileDialog.FileName, content);
                 }
             }
         }
@@ -625,28 +625,28 @@ namespace DrateMex3950
 
             if (dialog.ShowDialog().GetValueOrDefault())
             {
-                string s = System.IO.File.ReadAllText(dialog.FileName);
-                if (!string.IsNullOrEmpty(s))
+                string content = System.IO.File.ReadAllText(dialog.FileName);
+                if (!string.IsNullOrEmpty(content))
                 {
                     // The file is the title followed by the stored step lines, all joined with
                     // "↖". Steps are not checked here, and a file with only a title yields an
                     // empty macro.
-                    string[] ss = s.Split('↖');
-                    if (ss.Length != 0)
+                    string[] parts = content.Split('↖');
+                    if (parts.Length != 0)
                     {
-                        string title = ss[0];
-                        var ifs = JsonData.mouseMacro.FirstOrDefault(ma => ma.title.Equals(title));
+                        string title = parts[0];
+                        var existing = JsonData.mouseMacro.FirstOrDefault(ma => ma.title.Equals(title));
 
-                        if (ifs != null)
+                        if (existing != null)
                         {
                             // Tries "name(1)", "name(2)" and so on up to 9999 and takes the first
                             // free title. With "Combo" and "Combo(1)" taken, the import becomes
                             // "Combo(2)"; if every candidate is taken, the title stays duplicated.
                             for (int i = 1; i < 10000; i++)
                             {
-                                ifs = JsonData.mouseMacro.FirstOrDefault(ma => ma.title.Equals(string.Format("{0}({1})", title, i)));
+                                existing = JsonData.mouseMacro.FirstOrDefault(ma => ma.title.Equals(string.Format("{0}({1})", title, i)));
 
-                                if (ifs == null)
+                                if (existing == null)
                                 {
                                     title = string.Format("{0}({1})", title, i);
                                     break;
@@ -657,8 +657,8 @@ namespace DrateMex3950
                         Macro macro = new Macro();
                         macro.id = DateTime.Now.Ticks.ToString();
                         macro.title = title;
-                        macro.MacroInfos = new string[ss.Length - 1];
-                        Array.Copy(ss, 1, macro.MacroInfos, 0, macro.MacroInfos.Length);
+                        macro.MacroInfos = new string[parts.Length - 1];
+                        Array.Copy(parts, 1, macro.MacroInfos, 0, macro.MacroInfos.Length);
 
                         // Import only adds to the in-memory list; the caller then saves with
                         // JsonData.SaveMacro.
@@ -733,19 +733,19 @@ namespace DrateMex3950
 
                 // Replacing by id keeps the macro's position in the list; an id that is not found
                 // is appended.
-                bool b = false;
+                bool replaced = false;
                 for (int i = 0; i < JsonData.mouseMacro.Count; i++)
                 {
                     Macro item = JsonData.mouseMacro[i];
                     if (item.id == selMacro.id)
                     {
                         JsonData.mouseMacro[i] = selMacro;
-                        b = true;
+                        replaced = true;
                         break;
                     }
                 }
 
-                if (!b)
+                if (!replaced)
                 {
                     JsonData.mouseMacro.Add(selMacro);
                 }
@@ -903,23 +903,23 @@ namespace DrateMex3950
                 for (int i = 0; i < selMacro.MacroInfos.Length; i++)
                 {
                     string msg = selMacro.MacroInfos[i];
-                    string[] ss = msg.Split(' ');
+                    string[] fields = msg.Split(' ');
 
                     // A line with fewer than six fields or a non-numeric id stops loading here.
                     // list_info stays unbound, and the delay mode and buttons are not refreshed
                     // for this macro.
-                    if (ss.Length < 6 || !long.TryParse(ss[0], out long id))
+                    if (fields.Length < 6 || !long.TryParse(fields[0], out long id))
                     {
                         return;
                     }
                     MacroInfo macroInfo = new MacroInfo();
                     macroInfo.id = id;
-                    macroInfo.interval = ss[1];
-                    macroInfo.interval_orginal = ss[1];
-                    macroInfo.device = ss[2];
-                    macroInfo.flag = ss[3];
-                    macroInfo.key = ss[4];
-                    macroInfo.key_message = ss[5];
+                    macroInfo.interval = fields[1];
+                    macroInfo.interval_orginal = fields[1];
+                    macroInfo.device = fields[2];
+                    macroInfo.flag = fields[3];
+                    macroInfo.key = fields[4];
+                    macroInfo.key_message = fields[5];
 
                     macroInfos.Add(macroInfo);
 
@@ -964,8 +964,8 @@ namespace DrateMex3950
                 // Reached with null arguments from DeleteSelectMacro and whenever the selection is
                 // cleared. The page is reset only if the selected macro is no longer in
                 // JsonData.mouseMacro.
-                Macro mm = selMacro == null ? null : JsonData.mouseMacro.FirstOrDefault(m => m.id.Equals(selMacro.id));
-                if (mm == null)
+                Macro listed = selMacro == null ? null : JsonData.mouseMacro.FirstOrDefault(m => m.id.Equals(selMacro.id));
+                if (listed == null)
                 {
                     selMacro = null;
                     list_info.DataContext = null;
@@ -1183,22 +1183,22 @@ namespace DrateMex3950
             {
                 if (e.IsDown)
                 {
-                    bool b = false;
+                    bool isListed = false;
 
                     foreach (Key sk in listSystemKey)
                     {
                         // Left and right variants share their last three letters ("LeftCtrl" and
                         // "RightCtrl" both end in "trl"), so a modifier is listed once whichever
                         // side is held. A release removes only the exact key.
-                        string sskk = key.ToString().ToLower().Substring(key.ToString().Length - 3, 3);
-                        if (sk.ToString().ToLower().Contains(sskk))
+                        string suffix = key.ToString().ToLower().Substring(key.ToString().Length - 3, 3);
+                        if (sk.ToString().ToLower().Contains(suffix))
                         {
-                            b = true;
+                            isListed = true;
                             break;
                         }
                     }
 
-                    if (!b)
+                    if (!isListed)
                     {
                         listSystemKey.Add(key);
                     }
@@ -1422,10 +1422,10 @@ namespace DrateMex3950
         /// <param name="e"></param>
         private void text_lock_TextChanged(object sender, TextChangedEventArgs e)
         {
-            TextBox tt = (TextBox)sender;
+            TextBox textBox = (TextBox)sender;
             // Reassigning Text raises TextChanged again. The nested call finds no spaces and
             // assigns the same text, so the recursion stops there.
-            tt.Text = tt.Text.Replace(" ", "");
+            textBox.Text = textBox.Text.Replace(" ", "");
             if (macroInfos == null)
             {
                 return;
@@ -1450,8 +1450,8 @@ namespace DrateMex3950
         private static void SwitchToLanguageMode(string cultureType)
         {
             var inputLanguages = System.Windows.Forms.InputLanguage.InstalledInputLanguages;
-            var inputLanguage = inputLanguages.Cast<System.Windows.Forms.InputLanguage>().Any(i => i.Culture.Name == cultureType);
-            if (inputLanguage)
+            var isInstalled = inputLanguages.Cast<System.Windows.Forms.InputLanguage>().Any(i => i.Culture.Name == cultureType);
+            if (isInstalled)
             {
 
                 System.Windows.Forms.InputLanguage.CurrentInputLanguage = System.Windows.Forms.InputLanguage.FromCulture(System.Globalization.CultureInfo.GetCultureInfo(cultureType));
