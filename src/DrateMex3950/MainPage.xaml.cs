@@ -129,8 +129,7 @@ namespace DrateMex3950
         /// </summary>
         private void Page_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            bool value = (bool)e.NewValue;
-            if (value == true)
+            if ((bool)e.NewValue)
             {
                 GetCurrentDevice();
                 RefreshConnectStatus();

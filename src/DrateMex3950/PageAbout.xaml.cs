@@ -244,7 +244,6 @@ namespace DrateMex3950
 
             #endregion
 
-            string settingVersion = "";
             string latestVersion = fileMouseFwVer;
             MessageBoxHelper.Ask($"{string.Format((string)Application.Current.Resources["about_fw_upgrade_confirm"], latestVersion)}", L8Driver.Utility.LanguageString("tips"), callback =>
             {
@@ -269,7 +268,6 @@ namespace DrateMex3950
                 return;
             }
 
-            string settingVersion = "";
             string latestVersion = fileDongleFwVer;
             MessageBoxHelper.Ask($"{string.Format((string)Application.Current.Resources["about_dongle_fw_upgrade_confirm"], latestVersion)}", L8Driver.Utility.LanguageString("tips"), callback =>
             {
@@ -404,7 +402,6 @@ namespace DrateMex3950
                         // not restart the app.
                         if (details.Contains("重启") || details.ToLower().Contains("restart") || details.ToLower().Contains("reiniciará") || details.ToLower().Contains("reiniciado") || details.ToLower().Contains("перезапущено") || details.ToLower().Contains("再起動"))
                         {
-                            var tmp = Assembly.GetEntryAssembly();
                             string path = AppDomain.CurrentDomain.BaseDirectory;
                             // A new instance of the app is started before this one shuts down.
                             Process.Start(path + "\\L8 Driver.exe");

@@ -124,8 +124,7 @@ namespace DrateMex3950
         private static string GetCultureType()
         {
             System.Windows.Forms.InputLanguage culture = System.Windows.Forms.InputLanguage.CurrentInputLanguage;
-            var ss = culture.Culture;
-            return ss.Name;
+            return culture.Culture.Name;
         }
 
         public PageMacro()
