@@ -291,28 +291,28 @@ namespace DrateMex3950
             firmwarepath = isMouse ? mouseFwFilePath : dongleFwFilePath;
             pid = isMouse ? "0x0123" : "0x0144";
 
-            ProcessStartInfo P = new ProcessStartInfo();
-            P.FileName = System.AppDomain.CurrentDomain.BaseDirectory + "\\BurnTool\\BurnTool.exe"; //exe文件路径
+            ProcessStartInfo startInfo = new ProcessStartInfo();
+            startInfo.FileName = System.AppDomain.CurrentDomain.BaseDirectory + "\\BurnTool\\BurnTool.exe"; //exe文件路径
             // The firmware path is quoted because the install folder may contain spaces.
-            P.Arguments = "-bs25dfu -vid:" + vid + " -pid:" + pid + " -usage:0x01 -usagepage:0xffb1 -bin:" + "\"" + firmwarepath + "\"";
-            P.CreateNoWindow = true;//不创建窗口 
-            P.RedirectStandardOutput = true; //重定向输出
-            P.RedirectStandardError = true; //重定向输出错误
-            P.RedirectStandardInput = true; //重定向输入
-            P.WindowStyle = ProcessWindowStyle.Hidden; //隐藏窗口 
-            P.UseShellExecute = false;//是否使用shell执行 
-            P.Verb = "RunAs";
-            Process t = new Process();
-            t.StartInfo = P;
+            startInfo.Arguments = "-bs25dfu -vid:" + vid + " -pid:" + pid + " -usage:0x01 -usagepage:0xffb1 -bin:" + "\"" + firmwarepath + "\"";
+            startInfo.CreateNoWindow = true;//不创建窗口 
+            startInfo.RedirectStandardOutput = true; //重定向输出
+            startInfo.RedirectStandardError = true; //重定向输出错误
+            startInfo.RedirectStandardInput = true; //重定向输入
+            startInfo.WindowStyle = ProcessWindowStyle.Hidden; //隐藏窗口 
+            startInfo.UseShellExecute = false;//是否使用shell执行 
+            startInfo.Verb = "RunAs";
+            Process process = new Process();
+            process.StartInfo = startInfo;
             // Handlers are attached before Start. The async line reads must begin after Start and
             // need the redirected streams set above.
-            t.OutputDataReceived += new DataReceivedEventHandler(P_OutputDataReceived);
-            t.ErrorDataReceived += new DataReceivedEventHandler(P_ErrorDataReceived);
-            t.Exited += new EventHandler(P_Exited);
-            t.EnableRaisingEvents = true;
-            t.Start();
-            t.BeginOutputReadLine();
-            t.BeginErrorReadLine();
+            process.OutputDataReceived += new DataReceivedEventHandler(P_OutputDataReceived);
+            process.ErrorDataReceived += new DataReceivedEventHandler(P_ErrorDataReceived);
+            process.Exited += new EventHandler(P_Exited);
+            process.EnableRaisingEvents = true;
+            process.Start();
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
         }
 
         private void P_Exited(object sender, EventArgs e)
