@@ -80,10 +80,10 @@ namespace DrateMex3950
 
         private void RadioButton_Checked(object sender, RoutedEventArgs e)
         {
-            RadioButton s = (RadioButton)sender;
+            RadioButton radioButton = (RadioButton)sender;
             // Matches on the displayed text, so the radio content must equal the localized
             // resource string or the URL branch runs.
-            if (s.Content.ToString().Equals(Utility.LanguageString("button_run_program")))
+            if (radioButton.Content.ToString().Equals(Utility.LanguageString("button_run_program")))
             {
                 text_exe.IsEnabled = true;
                 button_exe.IsEnabled = true;

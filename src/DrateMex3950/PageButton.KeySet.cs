@@ -19,7 +19,7 @@ namespace DrateMex3950
 
             var tag = button_select.Tag.ToString();
             Console.WriteLine("KeySet: " + tag + " == " + code);
-            var n = name;
+            var title = name;
             // The loop has no break, so if several predefined keys share this code, the last one
             // supplies the key. If none matches, the caller's name is kept.
             foreach (var item in Common.JsonData.predefinedKeys)
@@ -27,13 +27,13 @@ namespace DrateMex3950
                 Console.WriteLine(item.code);
                 if (item.code == code)
                 {
-                    n = item.key;
+                    title = item.key;
                 }
             }
 
             // Falls back to the raw name when no translation is returned. The translated text is
-            // only displayed; the config stores the untranslated key n.
-            var t = L8Driver.Utility.LanguageString(n) ?? name;
+            // only displayed; the config stores the untranslated key title.
+            var shownText = L8Driver.Utility.LanguageString(title) ?? name;
 
             // A null code stores nothing and leaves the label unchanged.
             if (code == null)
@@ -54,69 +54,69 @@ namespace DrateMex3950
             switch (tag)
             {
                 case "1":
-                    Common.Config.Configs.Param.left.title = n;
+                    Common.Config.Configs.Param.left.title = title;
                     Common.Config.Configs.Param.left.code = code;
                     Common.Config.Configs.Param.left.macro_id = macroId;
                     Common.Config.Configs.Param.left.macro_loop_count = macroloopcount;
                     Common.Config.Configs.Param.left.message = msg;
                     Common.Config.Configs.Param.left.preset_id = presetid;
                     Common.Config.Configs.Param.left.preset_txt = presettxt;
-                    btn_left_title.Text = t;
+                    btn_left_title.Text = shownText;
                     break;
 
                 case "2":
-                    Common.Config.Configs.Param.right.title = n;
+                    Common.Config.Configs.Param.right.title = title;
                     Common.Config.Configs.Param.right.code = code;
                     Common.Config.Configs.Param.right.macro_id = macroId;
                     Common.Config.Configs.Param.right.macro_loop_count = macroloopcount;
                     Common.Config.Configs.Param.right.message = msg;
                     Common.Config.Configs.Param.right.preset_id = presetid;
                     Common.Config.Configs.Param.right.preset_txt = presettxt;
-                    btn_right_title.Text = t;
+                    btn_right_title.Text = shownText;
                     break;
 
                 case "3":
-                    Common.Config.Configs.Param.wheel_click.title = n;
+                    Common.Config.Configs.Param.wheel_click.title = title;
                     Common.Config.Configs.Param.wheel_click.code = code;
                     Common.Config.Configs.Param.wheel_click.macro_id = macroId;
                     Common.Config.Configs.Param.wheel_click.macro_loop_count = macroloopcount;
                     Common.Config.Configs.Param.wheel_click.message = msg;
                     Common.Config.Configs.Param.wheel_click.preset_id = presetid;
                     Common.Config.Configs.Param.wheel_click.preset_txt = presettxt;
-                    btn_wheel_click_title.Text = t;
+                    btn_wheel_click_title.Text = shownText;
                     break;
 
                 case "6":
-                    Common.Config.Configs.Param.key_5.title = n;
+                    Common.Config.Configs.Param.key_5.title = title;
                     Common.Config.Configs.Param.key_5.code = code;
                     Common.Config.Configs.Param.key_5.macro_id = macroId;
                     Common.Config.Configs.Param.key_5.macro_loop_count = macroloopcount;
                     Common.Config.Configs.Param.key_5.message = msg;
                     Common.Config.Configs.Param.key_5.preset_id = presetid;
                     Common.Config.Configs.Param.key_5.preset_txt = presettxt;
-                    btn_key_5_title.Text = t;
+                    btn_key_5_title.Text = shownText;
                     break;
 
                 case "7":
-                    Common.Config.Configs.Param.key_4.title = n;
+                    Common.Config.Configs.Param.key_4.title = title;
                     Common.Config.Configs.Param.key_4.code = code;
                     Common.Config.Configs.Param.key_4.macro_id = macroId;
                     Common.Config.Configs.Param.key_4.macro_loop_count = macroloopcount;
                     Common.Config.Configs.Param.key_4.message = msg;
                     Common.Config.Configs.Param.key_4.preset_id = presetid;
                     Common.Config.Configs.Param.key_4.preset_txt = presettxt;
-                    btn_key_4_title.Text = t;
+                    btn_key_4_title.Text = shownText;
                     break;
 
                 case "8":
-                    Common.Config.Configs.Param.dpi_key.title = n;
+                    Common.Config.Configs.Param.dpi_key.title = title;
                     Common.Config.Configs.Param.dpi_key.code = code;
                     Common.Config.Configs.Param.dpi_key.macro_id = macroId;
                     Common.Config.Configs.Param.dpi_key.macro_loop_count = macroloopcount;
                     Common.Config.Configs.Param.dpi_key.message = msg;
                     Common.Config.Configs.Param.dpi_key.preset_id = presetid;
                     Common.Config.Configs.Param.dpi_key.preset_txt = presettxt;
-                    btn_dpi_key_title.Text = t;
+                    btn_dpi_key_title.Text = shownText;
                     break;
             }
         }
