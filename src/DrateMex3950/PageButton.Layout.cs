@@ -19,7 +19,7 @@ namespace DrateMex3950
         private Canvas Canvas_Profiles;
         private Image key1, key2, key3, key6, key7, key8;
         private TextBlock btn_left_title, btn_right_title, btn_wheel_click_title, btn_dpi_key_title, btn_key_5_title, btn_key_4_title;
-        private CheckBox checkbox;
+        private CheckBox Check_Interchange;
         private ListBox list_record;
         private StackPanel tabview;
         private TabControl Tab_Default;
@@ -78,11 +78,11 @@ namespace DrateMex3950
 
             //配置文件区域
             Canvas_Profiles = new Canvas();
-            checkbox = new CheckBox();
-            checkbox.SetResourceReference(ContentControl.ContentProperty, "keyMapping_exchange_left_right");
-            Canvas.SetLeft(checkbox, 300);
-            checkbox.Click += CheckBoxChange_Click;
-            Canvas_Profiles.Children.Add(checkbox);
+            Check_Interchange = new CheckBox();
+            Check_Interchange.SetResourceReference(ContentControl.ContentProperty, "keyMapping_exchange_left_right");
+            Canvas.SetLeft(Check_Interchange, 300);
+            Check_Interchange.Click += CheckBoxChange_Click;
+            Canvas_Profiles.Children.Add(Check_Interchange);
             list_record = new ListBox();
             Canvas.SetLeft(list_record, 300);
             Canvas.SetTop(list_record, 30);
@@ -554,7 +554,7 @@ namespace DrateMex3950
                 {
                     case "win":
                         Check_Win.IsChecked = true;
-                        // The checkKeys order is Ctrl, Alt, Shift, Win, which matches the checkbox
+                        // The checkKeys order is Ctrl, Alt, Shift, Win, which matches the Check_Interchange
                         // tags 1 to 4.
                         listSystemKey.Add(checkKeys[3]);
                         break;

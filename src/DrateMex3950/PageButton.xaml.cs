@@ -66,7 +66,7 @@ namespace DrateMex3950
         {
             CZNotification.Add("UNCHECK", delegate (object obj)
             {
-                checkbox.IsChecked = false;
+                Check_Interchange.IsChecked = false;
             });
             CZNotification.Add("ENABLE", delegate (object obj)
             {
@@ -131,11 +131,11 @@ namespace DrateMex3950
             // through the JSON token.
             if (Config.Configs.Param.interchange.ToString() != "")
             {
-                checkbox.IsChecked = Config.Configs.Param.interchange.ToObject<bool>();
+                Check_Interchange.IsChecked = Config.Configs.Param.interchange.ToObject<bool>();
             }
             else
             {
-                checkbox.IsChecked = false;
+                Check_Interchange.IsChecked = false;
             }
             list_record.SelectionChanged += list_record_SelectionChanged;
         }

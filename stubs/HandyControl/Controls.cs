@@ -12,12 +12,12 @@ namespace HandyControl.Controls
     {
     }
 
-    // hc:ComboBox in the macro and performance pages; built in code in DrateMex3950/PageButton.7.
+    // hc:ComboBox in the macro and performance pages; built in code in DrateMex3950/PageButton.Layout.
     public class ComboBox : System.Windows.Controls.ComboBox
     {
     }
 
-    // hc:TextBox in the performance pages and L7DorriRix/PageButton; built in code in DrateMex3950/PageButton.7.
+    // hc:TextBox in the performance pages and L7DorriRix/PageButton; built in code in DrateMex3950/PageButton.Layout.
     public class TextBox : System.Windows.Controls.TextBox
     {
     }
