@@ -81,8 +81,8 @@ namespace L8Driver
             hotplugCallBack = new HidMouseList.HotplugCallback(HotplugCallBack);
             // Same value as the first column of every row in GetOpenMouseList's table; change both
             // together.
-            int[] dongle_ids = { 0x369B };
-            HidMouseList.set_hotplug_cb(dongle_ids, dongle_ids.Length, hotplugCallBack);
+            int[] vendor_ids = { RtkCfu.VID };
+            HidMouseList.set_hotplug_cb(vendor_ids, vendor_ids.Length, hotplugCallBack);
             GC.KeepAlive(hotplugCallBack);
             #endregion
 
